@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public partial class Game
+{
+    public int[] RoadChose = new int[0];//权重
+}

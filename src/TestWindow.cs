@@ -1,0 +1,30 @@
+using System;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class TestWindow : UIWindowBase
+{
+    public override void OnClose()
+    {
+       
+    }
+    public override void OnOpen()
+    {
+        Int32 str_index = 100000;
+        SetInputText("inp_test", str_index.ToString());
+        AddOnClickListener("btn_test", Btn_test);
+    }
+
+    void Btn_test(InputUIOnClickEvent e)
+    {
+        string idx = GetText("txt_test_level").text;
+        if (string.IsNullOrEmpty(idx))
+        {
+            return;
+        }
+        Int32 level = int.Parse(idx);
+        Debug.Log(string.Format("==>{0}", level));
+        ApplicationStatusManager.GetStatus<MainMenuStatus>().StartGame(level);
+
+    }
+}
