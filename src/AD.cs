@@ -112,7 +112,7 @@
 	public void OnAdClose(string ret)
 	{
 		Debug.Log(" ---- OnAdClose");
-		LorvaLor.GlobalEvent.DispatchEvent(LorvaLor.Event4Game.AdClose);
+		GlobalEvent.DispatchEvent(LorvaLor.Event4Game.AdClose);
 		is_play_ad = false;
 		AudioManager.s_SoundVolume = ad_tem_soundvolume;
 		AudioManager.s_MusicVolume = ad_tem_musicvolume;
@@ -161,23 +161,23 @@
 		ad_count = new Dictionary<string, int>();
 		ad_cd = new Dictionary<string, int>();
 		//初始化播放次数signin 
-		List< string> keys=new List<string>( LorvaLor.PlayerModel.GetInstence().SignData().Keys);
+		List< string> keys=new List<string>( PlayerModel.GetInstence().SignData().Keys);
 		for (int i = 0; i < keys.Count; i++)
 		{
 			
-		if (LorvaLor.PlayerModel.GetInstence().LoadInfoString("AD_DAY_"+keys[i])!=DateTime.Now.ToString("d"))
+		if (PlayerModel.GetInstence().LoadInfoString("AD_DAY_"+keys[i])!=DateTime.Now.ToString("d"))
 		{
-		LorvaLor.PlayerModel.GetInstence().SaveInfoString("AD_DAY_"+keys[i], DateTime.Now.ToString("d"));
-		ad_count.Add(keys[i].ToString(), LorvaLor.PlayerModel.GetInstence().SignData().GetLineFromKey(keys[i]).GetInt("times"));
-		LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_COUNT_"+keys[i], ad_count[keys[i].ToString()]);
+		PlayerModel.GetInstence().SaveInfoString("AD_DAY_"+keys[i], DateTime.Now.ToString("d"));
+		ad_count.Add(keys[i].ToString(), PlayerModel.GetInstence().SignData().GetLineFromKey(keys[i]).GetInt("times"));
+		PlayerModel.GetInstence().SaveInfo("AD_COUNT_"+keys[i], ad_count[keys[i].ToString()]);
 		ad_cd.Add(keys[i].ToString(), 0);
-        LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_CD_"+keys[i], ad_cd[keys[i].ToString()]);
+        PlayerModel.GetInstence().SaveInfo("AD_CD_"+keys[i], ad_cd[keys[i].ToString()]);
 
 		}
 		else
 		{
-		ad_count.Add(keys[i].ToString(), LorvaLor.PlayerModel.GetInstence().LoadInfo("AD_COUNT_"+keys[i]));
-		ad_cd.Add(keys[i].ToString(), LorvaLor.PlayerModel.GetInstence().LoadInfo("AD_CD_"+keys[i]));
+		ad_count.Add(keys[i].ToString(), PlayerModel.GetInstence().LoadInfo("AD_COUNT_"+keys[i]));
+		ad_cd.Add(keys[i].ToString(), PlayerModel.GetInstence().LoadInfo("AD_CD_"+keys[i]));
 		}
 			
 		}
@@ -200,21 +200,21 @@
       }
  public  bool ADCanSign_7Day()
       {
-	  Sign_id = LorvaLor.PlayerModel.GetInstence().LoadInfo("AD_SIGN_DAY");
+	  Sign_id = PlayerModel.GetInstence().LoadInfo("AD_SIGN_DAY");
        if (Sign_id==0 ) { Sign_id = 1;
      
-    	 LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY",1); 
+    	 PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY",1); 
           }
       return ADCanPlay(Sign_id);
       }
   public bool ADCanSign_BORAD()
   {
-	  Sign_id = LorvaLor.PlayerModel.GetInstence().LoadInfo("AD_SIGN_DAY_STAGE_BOARD");
+	  Sign_id = PlayerModel.GetInstence().LoadInfo("AD_SIGN_DAY_STAGE_BOARD");
 	  if (Sign_id == 0)
 	  {
 		  Sign_id = 101;
 
-		  LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY_STAGE_BOARD", 101);
+		  PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY_STAGE_BOARD", 101);
 	  }
 	  return ADCanPlay(Sign_id);
   }
@@ -228,20 +228,20 @@
 	}
 	public void ADSign()
       {
-	  Sign_id = LorvaLor.PlayerModel.GetInstence().LoadInfo("AD_SIGN_DAY");
+	  Sign_id = PlayerModel.GetInstence().LoadInfo("AD_SIGN_DAY");
        if (Sign_id == 0) { Sign_id = 1;
       
-             LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY", 1); }
+             PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY", 1); }
       TryAdPlay(Sign_id);
       }
 	public void ADPLAY_BROAD()
   {
-	  Sign_id = LorvaLor.PlayerModel.GetInstence().LoadInfo("AD_SIGN_DAY_STAGE_BOARD");
+	  Sign_id = PlayerModel.GetInstence().LoadInfo("AD_SIGN_DAY_STAGE_BOARD");
 	  if (Sign_id == 0)
 	  {
 		  Sign_id = 101;
 
-		  LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY_STAGE_BOARD", 101);
+		  PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY_STAGE_BOARD", 101);
 	  }
 	  TryAdPlay(Sign_id);
   }
@@ -253,8 +253,8 @@
 	{
 		if (is_play_ad)
 		{ return false;}
-		int t = LorvaLor.PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetInt("ad_type");
-		now_play_ad_scene = LorvaLor.PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetString("ad_play");
+		int t = PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetInt("ad_type");
+		now_play_ad_scene = PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetString("ad_play");
 		now_play_ad_type = t;
 		if (!Together.TGSDK.CouldShowAd(now_play_ad_scene))
 		{
@@ -272,7 +272,7 @@
 	public CanPlayInfo ADCanPlayInfo(int ad_id)
 	{
 		
-		int t = LorvaLor.PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetInt("ad_type");
+		int t = PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetInt("ad_type");
 		can_type_res.Count=GetAdPlayRem(ad_id, t);
 		can_type_res.Time=GetAdCd(ad_id, t);
 	can_type_res.CanPlay = true;
@@ -297,13 +297,13 @@
 		if (!Together.TGSDK.CouldShowAd(now_play_ad_scene))
 		{ 
 			return; }
-		int t = LorvaLor.PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetInt("ad_type");
+		int t = PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetInt("ad_type");
 		if (GetAdPlayRem(ad_id, t) > 0 && GetAdCd(ad_id, t) == 0)
 		{
 	reward_ok = false;
 	now_play_ad_id = ad_id;
 	now_play_ad_type = t;
-	now_play_ad_scene = LorvaLor.PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetString("ad_play");
+	now_play_ad_scene = PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetString("ad_play");
 	is_play_ad = true;
 	now_ADFun = playok;
 	PlayYomodAD();
@@ -317,7 +317,7 @@
 		
 			GiveAdReview(ad_id);
 			ADCDComp(ad_id,ad_type);
-		LorvaLor.GlobalEvent.DispatchEvent(PlayerModel.ModelEvents.Sign);
+		GlobalEvent.DispatchEvent(PlayerModel.ModelEvents.Sign);
 	}
 
 
@@ -325,39 +325,39 @@
 	private void ADCDComp(int ad_id, int ad_type)   //重置cd 广告使用增多---》cd，剩余次数减少,
 	{
 		ad_count[ad_type.ToString()] = ad_count[ad_type.ToString()] - 1;
-		LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_COUNT_" + ad_type, ad_count[ad_type.ToString()]);
+		PlayerModel.GetInstence().SaveInfo("AD_COUNT_" + ad_type, ad_count[ad_type.ToString()]);
 		//签到
 		if (ad_type == 1)
 		{
 			if (ad_id == 7)
 			{
-				LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY", 1);
+				PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY", 1);
 			}
 			else
 			{
-				LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY", ad_id + 1);
+				PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY", ad_id + 1);
 			}
 		}
 		else if (ad_type == 101)
 		{
 			if (ad_id == 105)
 			{
-				LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY_STAGE_BOARD", 101);
+				PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY_STAGE_BOARD", 101);
 			}
 			else
 			{
-				LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY_STAGE_BOARD", ad_id + 1);
+				PlayerModel.GetInstence().SaveInfo("AD_SIGN_DAY_STAGE_BOARD", ad_id + 1);
 			}
 		}
 		//cd
-		ad_cd[ad_type.ToString()] = LorvaLor.PlayerModel.GetInstence().SignData().GetLineFromKey(ad_type.ToString()).GetInt("CD") + LorvaLor.PlayerModel.GetInstence().GetTimeStap();
-		LorvaLor.PlayerModel.GetInstence().SaveInfo("AD_CD_" + ad_type, ad_cd[ad_type.ToString()]);
+		ad_cd[ad_type.ToString()] = PlayerModel.GetInstence().SignData().GetLineFromKey(ad_type.ToString()).GetInt("CD") + PlayerModel.GetInstence().GetTimeStap();
+		PlayerModel.GetInstence().SaveInfo("AD_CD_" + ad_type, ad_cd[ad_type.ToString()]);
 	}
 
 	public int GetAdCd(int ad_id, int ad_type)   //获得自己的cd,如果cd时间小于0 则返回0
   {
   int res;
-		 res = ad_cd[ad_type.ToString()] - LorvaLor.PlayerModel.GetInstence().GetTimeStap();
+		 res = ad_cd[ad_type.ToString()] - PlayerModel.GetInstence().GetTimeStap();
       if (res>=0) 
     { 
     return res; }
@@ -366,7 +366,7 @@
   /// 广告的回调函数，在播放成功后进行帮忙奖励领取
   public void GiveAdReview(int ad_id)  
   {
-		SingleData single_data_line = LorvaLor.PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString());
+		SingleData single_data_line = PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString());
  	 UnityEngine.Debug.Log("GiveAdReview ");
 
 		List<Game.Boxdata> alter_list = new List<Game.Boxdata>();

@@ -23,7 +23,7 @@ public class IOSPurchasing : IStoreListener
     public void Init()
     {
         //得到所有的商品
-        var shopData = LorvaLor.PlayerModel.GetInstence().ShopData();
+        var shopData = PlayerModel.GetInstence().ShopData();
 
         var list2 = shopData.TableIDs;
 
@@ -150,7 +150,7 @@ public class IOSPurchasing : IStoreListener
     {
         if (IsInitialized())
         {
-            var dt = LorvaLor.PlayerModel.GetInstence().ShopData();
+            var dt = PlayerModel.GetInstence().ShopData();
 
             var item = dt.GetLineFromKey(id);
             var platIdName1 = item.GetString("google_pay_id");
@@ -200,12 +200,12 @@ public class IOSPurchasing : IStoreListener
         if (isSuccess)
         {
             var buyid = product.definition.id;
-            LorvaLor.ShopModel.PayBack(new LorvaLor.PayData { isOK = true, buyid = buyid });
+            ShopModel.PayBack(new PayData { isOK = true, buyid = buyid });
 
         }
         else
         {
-            LorvaLor.AlterManager.GetInstence().Alter ("Purchase failed");
+            AlterManager.GetInstence().Alter ("Purchase failed");
         }
     }
 }

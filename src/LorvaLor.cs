@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Game;
+using static Game;
 
 public class LorvaLor
 {

@@ -690,7 +690,7 @@ public void monster_Astar_check()
         {
             monster_Astar_check_rd.R[monster_Astar_check_obj.y, monster_Astar_check_obj.x] = 0;
         }
-        else if (monster_Astar_check_obj.type == LorvaLor.Layer.terrain && !Game.GetInstence().GetCanWalkSpace(monster_Astar_check_obj.x, monster_Astar_check_obj.y))
+        else if (monster_Astar_check_obj.type == LorvaLor.Layer.back && !Game.GetInstence().GetCanWalkSpace(monster_Astar_check_obj.x, monster_Astar_check_obj.y))
         {
             monster_Astar_check_rd.R[monster_Astar_check_obj.y, monster_Astar_check_obj.x] = 0;
         }
@@ -1005,7 +1005,7 @@ void monster_run_status_comp()
             {
                 rd.R[obj.y, obj.x] = 0;
             }
-            else if (obj.type == LorvaLor.Layer.terrain && !Game.GetInstence().GetCanWalkSpace(obj.x, obj.y))
+            else if (obj.type == LorvaLor.Layer.back && !Game.GetInstence().GetCanWalkSpace(obj.x, obj.y))
             {
                 rd.R[obj.y, obj.x] = 0;
             }
@@ -1345,7 +1345,7 @@ public int NumCrossWall()
 
     Game.RoadFind rd = LorvaLor.GetInstence().FindWay(delegate (SceneObject obj)
     {
-        if (obj.type == LorvaLor.Layer.terrain && !Game.GetInstence().GetCanWalkSpace(obj.x, obj.y)) { return true; }
+        if (obj.type == LorvaLor.Layer.back && !Game.GetInstence().GetCanWalkSpace(obj.x, obj.y)) { return true; }
         return false;
     });
 
@@ -1423,7 +1423,7 @@ void CrossWall()
 
     Game.RoadFind rd = LorvaLor.GetInstence().FindWay(delegate (SceneObject obj)
     {
-        return (obj.type == LorvaLor.Layer.terrain && !Game.GetInstence().GetCanWalkSpace(obj.x, obj.y));
+        return (obj.type == LorvaLor.Layer.back && !Game.GetInstence().GetCanWalkSpace(obj.x, obj.y));
     });
 
 

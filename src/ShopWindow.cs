@@ -275,7 +275,7 @@ public class ShopWindow : UIWindowBase
                 AD.CanPlayInfo info = AD.GetInstence().ADCanPlayInfo(shopsd.GetInt("ad"));
                 if (info != null)
                 {
-                    if (info.ADCanNotPlayType == AD.ADCanNotPlayType.WebNotLink)
+                    if (info.ADCanNotPlayType == AD.ADCanNotPlayType.Count)
                     {
                         AlterManager.GetInstence().Alter(CfgData.GetLanString("9").Replace("[time]", info.Count.ToString()));
                     }
