@@ -87,6 +87,8 @@ public static class Program
                 break;
             case "text":
                 GameObject go = Find(c[1]);
+                List<UIWindowBase> open = UIManager.GetOpenWindows();
+                if (go == null && open.Count > 0) go = open[open.Count - 1].GetText(c[1]).gameObject;
                 if (go == null) { Report(false, c[1]); break; }
                 string value = c.Length > 2 ? string.Join(" ", c, 2, c.Length - 2) : "";
                 InputField input = go.GetComponent<InputField>();

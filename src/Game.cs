@@ -1624,6 +1624,8 @@ public partial class Game
         Timer.DestroyTimer("game_time");
         Timer.DestroyTimer("game_time2");
         Timer.DestroyTimer("player_sound");
+        GlobalEvent.RemoveEvent(LorvaLor.Event4Game.hit, BoxHit);
+        GlobalEvent.RemoveEvent(LorvaLor.Event4Game.hitmove, MonsterHitOK);
         LvInfo = null;
         tg = null;
         GameEnd = true;

@@ -614,6 +614,8 @@ public class LorvaLor
             allobject.Add(obj.id, obj);
 
             allids.Add(obj.id);
+            allscobjs = null;
+            allcheckhits = null;
             //导入状态的属性
             if (obj.type == Layer.monster || obj.type == Layer.player)
             {

@@ -1,0 +1,369 @@
+// Stand-in for the framework's resources: placeholder sprites (ResourceManager), the object pool (GameObjectManager) and the prefab description Resources/Prefabs.txt.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+
+public static class ResourceManager
+{
+    // A blank placeholder of that name (Sprite; other types give null).
+    public static T Load<T>(string name) where T : UnityEngine.Object
+    {
+        return Resources.Load(name, typeof(T)) as T;
+    }
+}
+
+public static class GameObjectManager
+{
+    private static readonly Dictionary<string, List<GameObject>> s_pool = new Dictionary<string, List<GameObject>>();
+    private static readonly Dictionary<GameObject, string> s_names = new Dictionary<GameObject, string>();
+    private static readonly Dictionary<GameObject, int> s_uses = new Dictionary<GameObject, int>();
+    private static List<Action> s_pending = new List<Action>();
+
+    // An object named `name` (reused from the pool or made from its description) under parent (null = world root).
+    public static GameObject CreateGameObjectByPool(string name, GameObject parent = null, bool isSetActive = true)
+    {
+        GameObject go = TakeFromPool(name);
+        if (go == null)
+        {
+            go = Prefabs.NewObject(name, null, parent != null && parent.transform is RectTransform);
+            Prefabs.Build(go, name);
+            s_names[go] = name;
+        }
+        else if (parent != null && parent.transform is RectTransform && !(go.transform is RectTransform))
+        {
+            go.AddComponent<RectTransform>();
+        }
+        int uses;
+        s_uses.TryGetValue(go, out uses);
+        s_uses[go] = uses + 1;
+        go.transform.parent = parent != null ? parent.transform : null;
+        if (parent != null)
+        {
+            go.transform.localPosition = Vector3.zero;
+            go.transform.localEulerAngles = Vector3.zero;
+            go.transform.localScale = Vector3.one;
+        }
+        go.SetActive(isSetActive);
+        return go;
+    }
+
+    // Calls back with the object on a later frame.
+    public static void CreateGameObjectByPoolAsync(string name, Action<GameObject> callBack, GameObject parent = null, bool isSetActive = true)
+    {
+        FrameworkDriver.Ensure();
+        s_pending.Add(() =>
+        {
+            GameObject go = CreateGameObjectByPool(name, parent, isSetActive);
+            if (callBack != null)
+            {
+                callBack(go);
+            }
+        });
+    }
+
+    // Puts the object back into the pool (deactivated unless isSetInactive is false); it lives on for reuse.
+    public static void DestroyGameObjectByPool(GameObject go, bool isSetInactive = true)
+    {
+        if (go == null)
+        {
+            return;
+        }
+        string name;
+        if (!s_names.TryGetValue(go, out name))
+        {
+            name = go.name;
+            s_names[go] = name;
+        }
+        List<GameObject> list;
+        if (!s_pool.TryGetValue(name, out list))
+        {
+            list = new List<GameObject>();
+            s_pool[name] = list;
+        }
+        if (list.Contains(go))
+        {
+            return;
+        }
+        if (isSetInactive)
+        {
+            go.SetActive(false);
+        }
+        list.Add(go);
+    }
+
+    // Puts the object back into the pool after `time` seconds (unless it was reused or pooled meanwhile).
+    public static void DestroyGameObjectByPool(GameObject go, float time)
+    {
+        if (go == null)
+        {
+            return;
+        }
+        int uses;
+        s_uses.TryGetValue(go, out uses);
+        Timer.DelayCallBack(time, delegate (object[] args)
+        {
+            int now;
+            s_uses.TryGetValue(go, out now);
+            if (go != null && now == uses)
+            {
+                DestroyGameObjectByPool(go);
+            }
+        });
+    }
+
+    // Destroys every pooled (unused) instance.
+    public static void CleanPool()
+    {
+        foreach (string name in new List<string>(s_pool.Keys))
+        {
+            CleanPoolByName(name);
+        }
+    }
+
+    public static void CleanPoolByName(string name)
+    {
+        List<GameObject> list;
+        if (!s_pool.TryGetValue(name, out list))
+        {
+            return;
+        }
+        s_pool.Remove(name);
+        foreach (GameObject go in list)
+        {
+            s_names.Remove(go);
+            s_uses.Remove(go);
+            if (go != null)
+            {
+                UnityEngine.Object.Destroy(go);
+            }
+        }
+    }
+
+    private static GameObject TakeFromPool(string name)
+    {
+        List<GameObject> list;
+        if (!s_pool.TryGetValue(name, out list))
+        {
+            return null;
+        }
+        while (list.Count > 0)
+        {
+            GameObject go = list[list.Count - 1];
+            list.RemoveAt(list.Count - 1);
+            if (go != null)
+            {
+                return go;
+            }
+            s_names.Remove(go);
+            s_uses.Remove(go);
+        }
+        return null;
+    }
+
+    // One frame: the asynchronous creations asked for before it.
+    internal static void Tick()
+    {
+        List<Action> pending = s_pending;
+        s_pending = new List<Action>();
+        foreach (Action action in pending)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError("CreateGameObjectByPoolAsync: " + e);
+            }
+        }
+    }
+}
+
+// The prefab description Resources/Prefabs.txt: lines "Path Component1 Component2 ...", Path = Name, Name/child or Name/child/grandchild.
+// Listed children are made when Name is instantiated; components are found by simple type name (game assembly first, then UnityEngine).
+internal static class Prefabs
+{
+    private class Entry
+    {
+        public string[] path;
+        public string[] components;
+    }
+
+    private static Dictionary<string, List<Entry>> s_entries;
+    private static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
+    private static readonly HashSet<string> s_reported = new HashSet<string>();
+
+    private static void Load()
+    {
+        s_entries = new Dictionary<string, List<Entry>>();
+        string file = Path.Combine(DataParse.ResourcesDir, "Prefabs.txt");
+        if (!File.Exists(file))
+        {
+            Debug.LogError("Prefabs: no " + file);
+            return;
+        }
+        foreach (string raw in File.ReadAllLines(file, Encoding.UTF8))
+        {
+            string line = raw.Trim();
+            if (line.Length == 0 || line.StartsWith("#"))
+            {
+                continue;
+            }
+            string[] parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] path = parts[0].Split('/');
+            Entry entry = new Entry();
+            entry.path = new string[path.Length - 1];
+            Array.Copy(path, 1, entry.path, 0, entry.path.Length);
+            entry.components = new string[parts.Length - 1];
+            Array.Copy(parts, 1, entry.components, 0, entry.components.Length);
+            List<Entry> list;
+            if (!s_entries.TryGetValue(path[0], out list))
+            {
+                list = new List<Entry>();
+                s_entries[path[0]] = list;
+            }
+            list.Add(entry);
+        }
+    }
+
+    // A new GameObject (UI: with a RectTransform) under parent, at its local origin.
+    internal static GameObject NewObject(string name, Transform parent, bool ui)
+    {
+        GameObject go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.parent = parent;
+            go.transform.localPosition = Vector3.zero;
+            go.transform.localEulerAngles = Vector3.zero;
+            go.transform.localScale = Vector3.one;
+        }
+        return go;
+    }
+
+    // Gives root the children and components its description lists.
+    internal static void Build(GameObject root, string name)
+    {
+        if (s_entries == null)
+        {
+            Load();
+        }
+        List<Entry> entries;
+        if (!s_entries.TryGetValue(name, out entries))
+        {
+            return;
+        }
+        bool ui = root.transform is RectTransform;
+        foreach (Entry entry in entries)
+        {
+            Transform target = root.transform;
+            foreach (string part in entry.path)
+            {
+                Transform child = null;
+                for (int i = 0; i < target.childCount; i++)
+                {
+                    if (target.GetChild(i).gameObject.name == part)
+                    {
+                        child = target.GetChild(i);
+                        break;
+                    }
+                }
+                target = child != null ? child : NewObject(part, target, ui).transform;
+            }
+            foreach (string component in entry.components)
+            {
+                Type type = FindType(component);
+                if (type == null || !typeof(Component).IsAssignableFrom(type))
+                {
+                    if (s_reported.Add(component))
+                    {
+                        Debug.Log("Prefabs.txt: unknown component " + component + " (skipped)");
+                    }
+                    continue;
+                }
+                if (GetComponent(target.gameObject, type) == null)
+                {
+                    AddComponent(target.gameObject, type);
+                }
+            }
+        }
+    }
+
+    internal static Component GetComponent(GameObject go, Type type)
+    {
+        return go.GetComponent(type);
+    }
+
+    internal static Component AddComponent(GameObject go, Type type)
+    {
+        return go.AddComponent(type);
+    }
+
+    // The type of that simple name: game assembly first, then other assemblies, then UnityEngine, then this one.
+    internal static Type FindType(string simpleName)
+    {
+        Type found;
+        if (s_types.TryGetValue(simpleName, out found))
+        {
+            return found;
+        }
+        Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
+        for (int rank = 0; rank < 4 && found == null; rank++)
+        {
+            foreach (Assembly assembly in assemblies)
+            {
+                if (Rank(assembly) != rank)
+                {
+                    continue;
+                }
+                Type[] types;
+                try
+                {
+                    types = assembly.GetTypes();
+                }
+                catch (ReflectionTypeLoadException e)
+                {
+                    types = e.Types;
+                }
+                foreach (Type type in types)
+                {
+                    if (type != null && type.Name == simpleName && !type.IsNested)
+                    {
+                        found = type;
+                        break;
+                    }
+                }
+                if (found != null)
+                {
+                    break;
+                }
+            }
+        }
+        s_types[simpleName] = found;
+        return found;
+    }
+
+    private static int Rank(Assembly assembly)
+    {
+        string name = assembly.GetName().Name;
+        if (name == "Game")
+        {
+            return 0;
+        }
+        if (name == "UnityEngine")
+        {
+            return 2;
+        }
+        if (name == "Framework")
+        {
+            return 3;
+        }
+        if (name.StartsWith("System") || name.StartsWith("Microsoft") || name == "netstandard" || name == "mscorlib")
+        {
+            return 4;
+        }
+        return 1;
+    }
+}

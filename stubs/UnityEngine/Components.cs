@@ -1,0 +1,135 @@
+// Stand-in for Unity's scene components: Camera (Camera.main lookup, trivial projections), Animator
+// (records the last state asked for in `lastState`, a stand-in addition for tests), Rigidbody, colliders,
+// renderers (SpriteRenderer for the framework) and TextMesh. They only hold values; no rendering,
+// animation or physics runs.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Camera : Behaviour
+    {
+        static readonly List<Camera> s_cameras = new List<Camera>();
+
+        public Camera()
+        {
+            if (m_gameObject != null)
+                s_cameras.Add(this);
+        }
+
+        // The first enabled, active Camera on a GameObject named "Main Camera", else the first enabled
+        // active Camera, else the first live Camera; null when there is none.
+        public static Camera main
+        {
+            get
+            {
+                Camera firstActive = null, firstAlive = null;
+                foreach (var c in s_cameras)
+                {
+                    if (!c.m_alive)
+                        continue;
+                    if (firstAlive == null)
+                        firstAlive = c;
+                    if (!c.enabled || !c.m_gameObject.activeInHierarchy)
+                        continue;
+                    if (c.m_gameObject.m_name == "Main Camera")
+                        return c;
+                    if (firstActive == null)
+                        firstActive = c;
+                }
+                return firstActive ?? firstAlive;
+            }
+        }
+
+        // Nothing is projected: the screen point is the world point.
+        public Vector3 WorldToScreenPoint(Vector3 position)
+        {
+            return position;
+        }
+
+        public Ray ScreenPointToRay(Vector3 pos)
+        {
+            return new Ray(transform.position, transform.forward);
+        }
+    }
+
+    public class Animator : Behaviour
+    {
+        public float speed { get; set; } = 1f;
+
+        // Stand-in addition: the state last passed to Play or CrossFade (null before any).
+        public string lastState { get; private set; }
+
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1,
+            float normalizedTimeOffset = float.NegativeInfinity)
+        {
+            lastState = stateName;
+        }
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            lastState = stateName;
+        }
+    }
+
+    [System.Flags]
+    public enum RigidbodyConstraints
+    {
+        FreezePositionX = 2,
+        FreezePositionZ = 8,
+        FreezeRotation = 112,
+    }
+
+    public class Rigidbody : Component
+    {
+        public RigidbodyConstraints constraints { get; set; }
+        public bool useGravity { get; set; } = true;
+        public float drag { get; set; }
+    }
+
+    public class Collider : Component
+    {
+        public bool enabled { get; set; } = true;
+    }
+
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public float radius { get; set; } = 0.5f;
+    }
+
+    public class BoxCollider : Collider
+    {
+        public Vector3 center { get; set; }
+        public Vector3 size { get; set; } = new Vector3(1f, 1f, 1f);
+    }
+
+    public class BoxCollider2D : Behaviour
+    {
+        public Vector2 size { get; set; } = new Vector2(1f, 1f);
+    }
+
+    public class CharacterController : Collider
+    {
+    }
+
+    public class Renderer : Component
+    {
+        public Material[] materials { get; set; } = new Material[0];
+    }
+
+    public class SkinnedMeshRenderer : Renderer
+    {
+    }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+    }
+
+    public class TextMesh : Component
+    {
+        public string text { get; set; } = "";
+        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+    }
+}
