@@ -102,6 +102,7 @@ public class Level_InfoWindow : UIWindowBase
         shopbar.Init();
 
         UpdateItems();
+        PlayerModel.GetInstence().SetWithLevelItem(useitem);
 
         model_go = PlayerModel.GetInstence().SetUIModel(PlayerModel.GetInstence().hero.cfgid, GetGameObject("lay_model"), 20, 180, 0, 400, false,-20,0,8);
         model_go.PlayAction(SceneObject.Actions.ide, 9999);

@@ -856,6 +856,10 @@ public class PlayerModel
         {
             return 9999;
         }
+        if (item_id == ((int)MoneyType.Energy).ToString())
+        {
+            return this.hero.healthpower;
+        }
         if (this.hero.item.ContainsKey(item_id))
         {
             return this.hero.item[item_id];

@@ -1,0 +1,311 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+// The session and menu jobs: boot, login, debug start windows, loading, level map, level info and boosters, level
+// start, currency bar, language, guide and popups. Each test plays the host from the start.
+public class MetaTests
+{
+    // The level map with the new player's guide already done (its record points past the last step).
+    private const string NoGuide = "step";
+    private const string ToInfo1 = Host.ToLevelMap + "click btn_item_00\nwait 1\n";
+
+    private static Host NewHost(bool guideDone = true)
+    {
+        var host = new Host();
+        if (guideDone) host.Save("GuideRecord", NoGuide, "4");
+        return host;
+    }
+
+    // The output of the n-th `show` (1-based), up to the next command.
+    private static string Show(Host host, int n)
+    {
+        string[] parts = host.Output.Split("> show");
+        string part = parts[n];
+        int end = part.IndexOf("\n> ", StringComparison.Ordinal);
+        return end < 0 ? part : part.Substring(0, end + 1);
+    }
+
+    private static string Today()
+    {
+        return DateTime.Now.ToString("d", CultureInfo.InvariantCulture);
+    }
+
+    private static int TimeStamp()
+    {
+        return (int)(DateTime.Now - new DateTime(2017, 6, 1).ToLocalTime()).TotalSeconds;
+    }
+
+    // Job 1: the player model is read from the records before the first window.
+    [Fact]
+    public void BootReadsTheSavedHeroStarsItemsAndRegainsOfflineStamina()
+    {
+        var host = NewHost();
+        host.Save("CustonInfo", "fight_id", "101", "unlock_101", "1", "PlayerGrowUp_gain_gold101", "2");
+        host.Save("stage_star", "1", "2");
+        host.Save("player_item", "3599", "50");
+        host.Save("PlayerInfo", "ClearStage", "1", "HealthPower", "10", "HealthTime", (TimeStamp() - 650).ToString());
+        host.Run(ToInfo1 + "show\n");
+        string info = host.After("show");
+        Assert.Contains("txt_power_num: 12", info);
+        Assert.Contains("txt_gold_num: 50", info);
+        Assert.Contains("img_lock_01 (hidden)", info);
+        Assert.Contains("img_start_02\n", info);
+        Assert.Contains("img_start_03 (hidden)", info);
+        Assert.Contains("txt_num_gold: 10 %", info);
+        Assert.Contains("MOD_role_101", info);
+        Assert.Equal("12", host.Record("PlayerInfo")["HealthPower"]);
+        Assert.Equal("5", host.Record("PlayerInfo")["ADDayTime"]);
+        Assert.Equal("1", host.Record("CustonInfo")["unlock_100"]);
+    }
+
+    // Job 2.
+    [Fact]
+    public void LoginShowsItsButtonAfterGameCenterAnswersAndEntersTheLevelMap()
+    {
+        var host = NewHost();
+        host.Run("show\nwait 1\nshow\nclick btn_login\nwait 1\nshow\n");
+        Assert.Contains("lay_btn (hidden)", Show(host, 1));
+        Assert.Contains("lay_btn\n", Show(host, 2));
+        Assert.Contains("== NewLevelWindow", Show(host, 3));
+        Assert.DoesNotContain("== LoginWindow", Show(host, 3));
+        Assert.Equal("com.lorvalor.boxpuzzle", host.Record("CustonInfo")["MID"]);
+    }
+
+    // Job 3: the debug menu starts the typed level, level 1 when empty (without the stamina gate), or opens the map.
+    [Fact]
+    public void DebugMenuStartsTheTypedLevelOrLevelOneOrOpensTheMap()
+    {
+        var typed = NewHost();
+        typed.Run("wait 1\ntext txt_lv 2\nclick btn_start_game\nwait 1\nmap\n", "MainMenuWindow");
+        Assert.Contains("map level 2", typed.After("map"));
+
+        var empty = NewHost();
+        empty.Save("PlayerInfo", "HealthPower", "0");
+        empty.Run("wait 1\nclick btn_start_game\nwait 1\nmap\n", "MainMenuWindow");
+        Assert.Contains("map level 1", empty.After("map"));
+        Assert.Equal("0", empty.Record("PlayerInfo")["HealthPower"]);
+
+        var map = NewHost();
+        map.Run("wait 1\nclick btn_tst\nwait 1\nshow\n", "MainMenuWindow");
+        Assert.Contains("== NewLevelWindow", map.After("show"));
+    }
+
+    // Job 4.
+    [Fact]
+    public void TestWindowIgnoresAnEmptyLevelAndStartsTheTypedOne()
+    {
+        var host = NewHost();
+        host.Run("wait 1\nclick btn_test\nwait 1\nshow\ntext txt_test_level 3\nclick btn_test\nwait 1\nmap\n", "TestWindow");
+        Assert.Contains("== TestWindow", Show(host, 1));
+        Assert.DoesNotContain("== LoadingWindow", Show(host, 1));
+        Assert.Contains("map level 3", host.After("map"));
+    }
+
+    // Job 5: one effect loads each frame; at the end the window closes and the level starts.
+    [Fact]
+    public void LoadingScreenCountsUpThenClosesAndStartsTheLevel()
+    {
+        var host = NewHost();
+        host.Run("wait 1\nclick btn_start_game\nshow\nwait 0.02\nshow\nwait 0.04\nshow\nwait 0.02\nshow\nmap\n", "MainMenuWindow");
+        Assert.Contains("txt_loading: Loading 20 %", Show(host, 1));
+        Assert.Contains("txt_version: Version:1.0.0", Show(host, 1));
+        Assert.Contains("txt_loading: Loading 40 %", Show(host, 2));
+        Assert.Contains("txt_loading: Loading 80 %", Show(host, 3));
+        Assert.DoesNotContain("== LoadingWindow", Show(host, 4));
+        Assert.Contains("== GameingWindow", Show(host, 4));
+        Assert.Contains("map level 1", host.After("map"));
+    }
+
+    // Job 6: a locked level cannot be clicked.
+    [Fact]
+    public void LockedLevelClickOpensNothing()
+    {
+        var host = NewHost();
+        host.Run(Host.ToLevelMap + "click btn_item_01\nwait 0.2\nshow\n");
+        Assert.Contains("no clickable element btn_item_01", host.Output);
+        Assert.Contains("img_lock_01\n", host.After("show"));
+        Assert.DoesNotContain("== Level_InfoWindow", host.After("show"));
+    }
+
+    // Job 6: level 9 is on the second page; a second click within 0.5 s is ignored, a later one is taken.
+    [Fact]
+    public void SecondPageOpensLevelNineAndAQuickSecondClickIsIgnored()
+    {
+        var host = NewHost();
+        host.Save("PlayerInfo", "ClearStage", "8");
+        host.Run(Host.ToLevelMap + "click btn_item_00#2\nclick btn_item_01\nwait 0.2\nshow\n"
+            + "click btn_return\nwait 0.6\nclick btn_item_01\nwait 0.2\nshow\n");
+        Assert.Contains("txt_lv_num_00: 9", Show(host, 1));
+        Assert.Contains("txt_start_lv_num: Level 9", Show(host, 1));
+        Assert.DoesNotContain("Level 2", Show(host, 1));
+        Assert.Contains("txt_start_lv_num: Level 2", Show(host, 2));
+        Assert.DoesNotContain("Level 9", Show(host, 2));
+    }
+
+    // Job 7: the sign-in badge while today's sign-in is due; the bag badge once an upgrade is affordable.
+    [Fact]
+    public void RedPointsFollowSignInAndAffordableUpgrades()
+    {
+        var fresh = NewHost();
+        fresh.Run(Host.ToLevelMap + "show\n");
+        Assert.Matches(@"lay_news_fx\n\s+EFX_ui_news\n", fresh.After("show"));
+        Assert.DoesNotContain("EFX_ui_head_worlds", fresh.After("show"));
+
+        var rich = NewHost();
+        rich.Save("PlayerInfo", "last_signday_string", Today());
+        rich.Save("player_item", "3596", "1000");
+        rich.Run(Host.ToLevelMap + "show\n");
+        Assert.DoesNotContain("EFX_ui_news", rich.After("show"));
+        Assert.Matches(@"lay_storage_fx\n\s+EFX_ui_head_worlds\n\s+txt_ad_num: Level up!", rich.After("show"));
+    }
+
+    // Job 8 (+ job 27's reward popup): the reward comes after the ad; during the ad's cool-down a click does nothing.
+    [Fact]
+    public void StageBoardVideoPaysAfterTheAdAndNothingDuringItsCooldown()
+    {
+        var host = NewHost();
+        host.Run(Host.ToLevelMap + "click img_video_00\nshow\nwait 0.5\nshow\nclick btn_img_bg\nclick img_video_00\nwait 0.5\nshow\n");
+        Assert.DoesNotContain("== AlterAwardWindow", Show(host, 1));
+        Assert.Contains("txt_gold_num: 0", Show(host, 1));
+        Assert.Matches(@"== AlterAwardWindow\n(.*\n)*\s+item_award_goods\n\s+img_icon\n\s+txt_num: 200", Show(host, 2));
+        Assert.Contains("txt_gold_num: 200", Show(host, 2));
+        Assert.DoesNotContain("== AlterAwardWindow", Show(host, 3));
+        Assert.Equal("200", host.Record("player_item")["3599"]);
+        Assert.Equal("102", host.Record("CustonInfo")["AD_SIGN_DAY_STAGE_BOARD"]);
+    }
+
+    // Job 9 (+ job 11: the bar follows the spent gold).
+    [Fact]
+    public void BoostersSelectDeselectAndBuyWithOrWithoutEnoughMoney()
+    {
+        var host = NewHost();
+        host.Save("player_item", "3505", "2", "3599", "300");
+        host.Run(ToInfo1 + "click btn_use_00\nshow\nclick btn_buyok_00\nshow\n"
+            + "click btn_buy_02\nclick btn_ok\nshow\nclick btn_buy_01\nclick btn_ok\nshow\n");
+        Assert.Contains("btn_use_00 (hidden)", Show(host, 1));
+        Assert.Contains("btn_buyok_00\n", Show(host, 1));
+        Assert.Contains("btn_use_00\n", Show(host, 2));
+        Assert.Contains("btn_buyok_00 (hidden)", Show(host, 2));
+        Assert.Contains("btn_buyok_02\n", Show(host, 3));
+        Assert.Contains("txt_item_num_02: 1", Show(host, 3));
+        Assert.Contains("txt_gold_num: 100", Show(host, 3));
+        Assert.Contains("txt_content: Not enough diamonds.", Show(host, 4));
+        Assert.Contains("btn_buy_01\n", Show(host, 4));
+        Assert.Equal("100", host.Record("player_item")["3599"]);
+        Assert.Equal("1", host.Record("player_item")["3501"]);
+    }
+
+    // Job 10: one stamina spent, the chosen boosters used up and dropped on the map, the intro shown.
+    [Fact]
+    public void StartingALevelSpendsStaminaAndDropsTheChosenBoosters()
+    {
+        var host = NewHost();
+        host.Save("player_item", "3505", "2", "3501", "1");
+        host.Run(ToInfo1 + "click btn_use_00\nclick btn_use_02\nclick btn_go\nwait 2\nshow\nwait 4\nmap\n");
+        Assert.Contains("== StageGoWindow", host.After("show"));
+        Assert.Contains("map level 1", host.After("map"));
+        Assert.Equal(2, host.After("map").Count(c => c == '*'));
+        Assert.Equal("29", host.Record("PlayerInfo")["HealthPower"]);
+        Assert.Equal("1", host.Record("player_item")["3505"]);
+        Assert.Equal("0", host.Record("player_item")["3501"]);
+    }
+
+    // Job 10: a booster chosen on an info screen that was closed is not spent by the next start (the reopened
+    // screen shows it unchosen).
+    [Fact]
+    public void BoosterChosenOnAClosedInfoScreenIsNotSpent()
+    {
+        var host = NewHost();
+        host.Save("player_item", "3505", "2");
+        host.Run(ToInfo1 + "click btn_use_00\nclick btn_return\nwait 1\nclick btn_item_00\nwait 1\nshow\nclick btn_go\nwait 6\nmap\n");
+        Assert.Contains("btn_use_00\n", host.After("show"));
+        Assert.DoesNotContain("*", host.After("map"));
+        Assert.Equal("2", host.Record("player_item")["3505"]);
+    }
+
+    // Job 10's gate (+ job 27: the alert closes itself after 2 s).
+    [Fact]
+    public void NoStaminaAlertsInsteadOfStartingAndTheAlertClosesItself()
+    {
+        var host = NewHost();
+        host.Save("PlayerInfo", "HealthPower", "0");
+        host.Run(ToInfo1 + "click btn_go\nwait 1.9\nshow\nwait 0.2\nshow\n");
+        Assert.Contains("txt_content: Not enough energy.", Show(host, 1));
+        Assert.Contains("== Level_InfoWindow", Show(host, 1));
+        Assert.DoesNotContain("== LoadingWindow", host.Output);
+        Assert.DoesNotContain("== AlterWindow", Show(host, 2));
+        Assert.Equal("0", host.Record("PlayerInfo")["HealthPower"]);
+    }
+
+    // Job 11: the bar shows player_item; each add button opens the shop on its tab.
+    [Fact]
+    public void CurrencyBarShowsTheItemsAndOpensTheShopOnTheRightTab()
+    {
+        var host = NewHost();
+        host.Save("player_item", "3599", "50", "3597", "100", "3596", "7");
+        host.Run(Host.ToLevelMap + "show\n"
+            + "click btn_add_gold\nwait 0.5\nshow\nclick btn_return\nwait 0.5\n"
+            + "click btn_add_diamo\nwait 0.5\nshow\nclick btn_return\nwait 0.5\n"
+            + "click btn_add_power\nwait 0.5\nshow\nclick btn_return\nwait 0.5\n"
+            + "click btn_add_cookies\nwait 0.5\nshow\n");
+        Assert.Contains("txt_gold_num: 50", Show(host, 1));
+        Assert.Contains("txt_diamo_num: 100", Show(host, 1));
+        Assert.Contains("txt_power_num: 30", Show(host, 1));
+        Assert.Contains("txt_cookies_num: 7", Show(host, 1));
+        string[] tabs = { "Gold", "Diamonds", "Energy", "Energy" };
+        for (int i = 0; i < tabs.Length; i++)
+        {
+            string shop = Show(host, i + 2);
+            Assert.Matches(@"txt_idx: " + tabs[i] + @"\n\s+lay_ani\n\s+img_btn_idx_down\n", shop);
+            Assert.Single(Regex.Matches(shop, @"img_btn_idx_down\n"));
+        }
+    }
+
+    // Job 25: texts come from TipsData's English column (LanguageSet).
+    [Fact]
+    public void TextsComeFromTheEnglishColumn()
+    {
+        var host = NewHost();
+        host.Run(ToInfo1 + "show\n");
+        Assert.Contains("txt_ad_num: Free Gift", host.After("show"));
+        Assert.Contains("txt_start_lv_num: Level 1", host.After("show"));
+        Assert.Contains("txt_free_00: Free", host.After("show"));
+        Assert.Contains("txt_skill_add_title: Bonus", host.After("show"));
+    }
+
+    // Job 26: the guide points at level 1 and GO, then at the d-pad in level 1; d-pad presses finish it and the
+    // level is still won.
+    [Fact]
+    public void NewPlayersGuideRunsFromTheMapIntoLevelOneAndFinishes()
+    {
+        var host = NewHost(false);
+        host.Run(Host.ToLevelMap + "show\n" + "click btn_item_00\nwait 1\nclick btn_go\nwait 6\nshow\n"
+            + "press real_ctrl\nrelease real_ctrl\npress real_ctrl\nrelease real_ctrl\nwait 0.5\nshow\nkey J 0.1\nwait 5\nshow\n");
+        Assert.Matches(@"== GuideWindow\n(.*\n)*\s+mask\n\s+finger\n", Show(host, 1));
+        Assert.Contains("== GuideWindow", Show(host, 2));
+        Assert.Contains("== PlayerControlWindow", Show(host, 2));
+        Assert.DoesNotContain("== GuideWindow", Show(host, 3));
+        Assert.Contains("== WinWindow", Show(host, 4));
+        Assert.Equal("4", host.Record("GuideRecord")["step"]);
+        Assert.Equal("1", host.Record("PlayerInfo")["ClearStage"]);
+    }
+
+    // Job 27: the purchase confirmation closes on cancel without buying; the goods popup closes on its background.
+    [Fact]
+    public void ConfirmCancelBuysNothingAndTheGoodsPopupClosesOnItsBackground()
+    {
+        var host = NewHost();
+        host.Save("player_item", "3597", "100");
+        host.Run(ToInfo1 + "click btn_buy_01\nclick btn_cancel\nshow\nclick btn_return\nwait 0.5\n"
+            + "click btn_add_gold\nwait 0.5\nclick btn_shop\nclick btn_ok\nshow\nclick btn_img_bg\nshow\n");
+        Assert.DoesNotContain("== ConfirmAlterWindow", Show(host, 1));
+        Assert.Contains("btn_buy_01\n", Show(host, 1));
+        Assert.Matches(@"== GoodsAlterWindow\n(.*\n)*\s+item_goods\n\s+txt_num: 1000", Show(host, 2));
+        Assert.DoesNotContain("== GoodsAlterWindow", Show(host, 3));
+        Assert.Equal("90", host.Record("player_item")["3597"]);
+        Assert.Equal("1000", host.Record("player_item")["3599"]);
+    }
+}
