@@ -63,10 +63,12 @@ public static class Program
                 PlayerLoop.Tick(Step);
                 break;
             case "press":
+                if (c.Length > 3) Input.SetTouches(new[] { new Touch { position = new Vector2(float.Parse(c[2]), float.Parse(c[3])) } });
                 Report(UIManager.FireLongPress(Name(c[1]), InputUIEventType.PressDown, null, Index(c[1])), c[1]);
                 PlayerLoop.Tick(Step);
                 break;
             case "release":
+                Input.SetTouches(new Touch[0]);
                 Report(UIManager.FireLongPress(Name(c[1]), InputUIEventType.PressUp, null, Index(c[1])), c[1]);
                 PlayerLoop.Tick(Step);
                 break;

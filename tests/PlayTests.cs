@@ -118,6 +118,15 @@ public class PlayTests
         Assert.Equal('P', Cell(Maps(host.Output)[0], 2, 0));
     }
 
+    // Job 31: a finger on the d-pad (`real_ctrl`) walks the hero toward the nearest of its points until a blocker.
+    [Fact]
+    public void DpadWalksTheHeroTowardTheTouchedPoint()
+    {
+        var host = Player();
+        host.Run(ToLevel(1) + "press real_ctrl -90 10\nwait 1\nrelease real_ctrl\nmap\n");
+        Assert.Equal('P', Cell(Maps(host.Output)[0], 0, 0));
+    }
+
     // Job 32: the joystick walks the hero in the nearest of four directions and stops him when let go.
     [Fact]
     public void JoystickWalksTheHeroAndStopsWhenLetGo()

@@ -1,6 +1,7 @@
 // Stand-in for the framework's resources: placeholder sprites (ResourceManager), the object pool (GameObjectManager) and the prefab description Resources/Prefabs.txt.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
@@ -182,7 +183,8 @@ public static class GameObjectManager
     }
 }
 
-// The prefab description Resources/Prefabs.txt: lines "Path Component1 Component2 ...", Path = Name, Name/child or Name/child/grandchild.
+// The prefab description Resources/Prefabs.txt: lines "Path Component1 Component2 ...", Path = Name, Name/child or Name/child/grandchild;
+// a token "@x,y" instead of a component places that object at local position (x, y).
 // Listed children are made when Name is instantiated; components are found by simple type name (game assembly first, then UnityEngine).
 internal static class Prefabs
 {
@@ -274,6 +276,12 @@ internal static class Prefabs
             }
             foreach (string component in entry.components)
             {
+                if (component.StartsWith("@"))
+                {
+                    string[] xy = component.Substring(1).Split(',');
+                    target.localPosition = new Vector3(float.Parse(xy[0], CultureInfo.InvariantCulture), float.Parse(xy[1], CultureInfo.InvariantCulture), 0);
+                    continue;
+                }
                 Type type = FindType(component);
                 if (type == null || !typeof(Component).IsAssignableFrom(type))
                 {
