@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -28,6 +27,13 @@ public class StageTests
     private static string Walk(int dx, int dz, string seconds)
     {
         return "drag JoyClick " + dx + " " + dz + "\nwait " + seconds + "\nenddrag JoyClick\n";
+    }
+
+    // Runs the commands; nothing may have thrown on the way (exceptions are logged as "ERROR: ...").
+    private static void Play(Host host, string commands)
+    {
+        host.Run(commands);
+        Assert.DoesNotContain("ERROR", host.Output);
     }
 
     private static string Repeat(string commands, int times)
@@ -62,7 +68,7 @@ public class StageTests
     public void SecondWaveLandsAfterSurplusTime()
     {
         var host = Player();
-        host.Run(Level(5) + "wait 18\nmap\nwait 10\nmap\n");
+        Play(host, Level(5) + "wait 18\nmap\nwait 10\nmap\n");
         var maps = Maps(host.Output);
         Assert.Equal(2, Count(maps[0].Rows, 'M'));
         Assert.Equal(4, Count(maps[1].Rows, 'M'));
@@ -72,7 +78,7 @@ public class StageTests
     public void CrateKillLeavesOneMonsterAndTheSecondWaveLands()
     {
         var host = Player();
-        host.Run(Level(2) + "wait 2\n" + Walk(1, 0, "1") + Walk(0, 1, "1") + "map\nkey J 0.1\nwait 3.5\nmap\nshow\n");
+        Play(host, Level(2) + "wait 2\n" + Walk(1, 0, "1") + Walk(0, 1, "1") + "map\nkey J 0.1\nwait 3.5\nmap\nshow\n");
         var maps = Maps(host.Output);
         Assert.Equal(2, Count(maps[0].Rows, 'M'));
         Assert.Equal('B', Cell(maps[1].Rows, 5, 7));
@@ -86,7 +92,7 @@ public class StageTests
     public void PatrolMonsterWalksItsRing()
     {
         var host = Player();
-        host.Run(Level(6) + "wait 2.5\nmap\nwait 2\nmap\nwait 1.5\nmap\nwait 1\nmap\nwait 1\nmap\n");
+        Play(host, Level(6) + "wait 2.5\nmap\nwait 2\nmap\nwait 1.5\nmap\nwait 1\nmap\nwait 1\nmap\n");
         var maps = Maps(host.Output);
         // Ring steps 13, 15, 0, 1, 2 of level 6's patrol route.
         Assert.Equal('M', Cell(maps[0].Rows, 1, 5));
@@ -102,7 +108,8 @@ public class StageTests
     public void EachHitTakesOneLifeThenInvincibilityThenLifeLoseOffersRevive()
     {
         var host = Player();
-        host.Run(Level(2) + Repeat("wait 0.5\nmap\n", 26) + "show\n");
+        // The hero stands still at the start; a monster wandering within 2 tiles gets angry, chases and bites.
+        Play(host, Level(2) + Repeat("wait 0.5\nmap\n", 26) + "show\n");
         var hp = Maps(host.Output).Select(m => m.Hp).ToList();
         Assert.Equal(new[] { 3, 2, 1, 0 }, hp.Distinct());
         Assert.True(hp.Count(h => h == 2) >= 4 && hp.Count(h => h == 1) >= 4);   // 2 s of invincibility after a hit
@@ -120,7 +127,7 @@ public class StageTests
     {
         var host = Player();
         // Between the crates (2,3) and (4,3); the charger comes along row 3.
-        host.Run(Level(7) + Walk(1, 0, "1") + Walk(0, 1, "1") + "map\nwait 32\nmap\n");
+        Play(host, Level(7) + Walk(1, 0, "1") + Walk(0, 1, "1") + "map\nwait 32\nmap\n");
         var maps = Maps(host.Output);
         Assert.Equal("..BPB..", maps[0].Rows[5]);
         Assert.Contains("sound Snd_charge", host.Output);
@@ -131,21 +138,33 @@ public class StageTests
     // --- 43 kills with boxes and combos, 44 skill objects ---
 
     [Fact]
+    public void CrateHittingTheTwoLifeChargerBreaksAndLeavesItAlive()
+    {
+        var host = Player();
+        Play(host, Level(7) + Walk(1, 0, "1") + Walk(0, 1, "1") + "wait 21.4\nmap\n" + Walk(-1, 0, "0.05") + "key J 0.1\nwait 1\nmap\n");
+        var maps = Maps(host.Output);
+        Assert.Equal(".MBPB..", maps[0].Rows[5]);                                       // the charger (hp 2) beyond crate (2,3)
+        Assert.Equal("M..PB..", maps[1].Rows[5]);                                       // crate broken on it, the charger lives
+        Assert.DoesNotContain("Snd_monster_die", host.Output);
+    }
+
+    [Fact]
     public void BombBlastKillsTwoMonstersForAComboWithLoot()
     {
         var host = Player();
         // Under the bomb (1,5); pushed up it slides against the stone (1,7) and blows up (skill 521, 3x3 around it).
-        host.Run(Level(5) + Walk(1, 0, "0.3") + Walk(0, 1, "1.3") + "wait 21.5\nmap\nkey J 0.1\nwait 1\nmap\nshow\nkey G 0.1\nwait 5\nshow\n");
+        Play(host, Level(5) + Walk(1, 0, "0.3") + Walk(0, 1, "1.3") + "wait 21.5\nmap\nkey J 0.1\nwait 1\nmap\nshow\n"
+            + "key G 0.1\nwait 5\nshow\n");
         var maps = Maps(host.Output);
         Assert.Equal('B', Cell(maps[0].Rows, 1, 5));
         Assert.Equal('M', Cell(maps[0].Rows, 0, 6));
         Assert.Equal('.', Cell(maps[1].Rows, 1, 5));
         Assert.Equal('.', Cell(maps[1].Rows, 1, 6));
         Assert.Equal(0, Count(maps[1].Rows, 'M'));
-        Assert.Equal(1, Count(maps[1].Rows, '*'));                      // combo loot (KillScoreData 2)
+        Assert.Equal(1, Count(maps[1].Rows, '*'));                                      // combo loot (KillScoreData 2)
         string[] shows = Regex.Split(host.Output, "> show");
         Assert.Contains("txt_num: X2", shows[1]);
-        Assert.Contains("txt_score: Score:  250", shows[2]);   // 100 + 100 + combo 50
+        Assert.Contains("txt_score: Score:  250", shows[2]);                           // 100 + 100 + combo 50
     }
 
     // --- 45 score and stars, 46 win by collecting ---
@@ -154,15 +173,15 @@ public class StageTests
     public void CollectingSuppliesWinsAndStarsFollowTheScoreThresholds()
     {
         var host = Player();
-        const string up = "drag JoyClick 0 1\nwait 0.3\nenddrag JoyClick\n";
-        host.Run(Host.ToLevelMap + "click btn_item_02\nwait 1\nclick btn_go\nwait 6\n"
-            + Walk(1, 0, "0.64") + up + "key J 0.1\nwait 1\n" + up + "wait 1\nshow\n"           // supply 1: 50
-            + Walk(1, 0, "0.33") + Walk(0, 1, "0.64") + Walk(1, 0, "0.1") + "key J 0.1\nwait 1\nshow\n"   // crate kills: 150
-            + Walk(1, 0, "0.3") + "key J 0.1\nwait 1\ndrag JoyClick 1 0\nwait 5.3\nshow\n");  // supply 2: 200
+        // Goal crates break against the water (2,3) and against the right edge; a slid crate kills the monster on the way.
+        Play(host, Level(3) + "wait 3\n"
+            + Walk(1, 0, "0.64") + Walk(0, 1, "0.3") + "key J 0.1\nwait 1\n" + Walk(0, 1, "0.3") + "wait 1\nshow\n"
+            + Walk(1, 0, "0.33") + Walk(0, 1, "0.64") + Walk(1, 0, "0.1") + "key J 0.1\nwait 1\nshow\n"
+            + Walk(1, 0, "0.3") + "key J 0.1\nwait 1\ndrag JoyClick 1 0\nwait 5.3\nshow\n");
         string[] hud = Regex.Split(host.Output, "> show");
-        Assert.Contains("img_info_star_00\n  img_info_star_01 (hidden)", hud[1]);      // 50 of 50/100/200
-        Assert.Contains("img_info_star_01\n  img_info_star_02 (hidden)", hud[2]);      // 150
-        Assert.Contains("txt_score: Score:  200", hud[3]);
+        Assert.Contains("img_info_star_00\n  img_info_star_01 (hidden)", hud[1]);      // supply: 50 of 50/100/200
+        Assert.Contains("img_info_star_01\n  img_info_star_02 (hidden)", hud[2]);      // + monster: 150
+        Assert.Contains("txt_score: Score:  200", hud[3]);                              // + supply: 200
         Assert.Contains("img_start_03\n", hud[3]);
         Assert.Equal("3", host.Record("stage_star")["3"]);
         Assert.Equal("5", host.Record("player_item")["3597"]);                          // award_star3
@@ -173,7 +192,7 @@ public class StageTests
     {
         var host = Player();
         host.Save("stage_star", "1", "3");
-        host.Run(Level(1) + KillLevel1Monster + "click btn_continue\nwait 1\nshow\n");
+        Play(host, Level(1) + KillLevel1Monster + "click btn_continue\nwait 1\nshow\n");
         Assert.Equal("3", host.Record("stage_star")["1"]);
         Assert.Equal("100", host.Record("player_item")["3599"]);
         Assert.False(host.Record("player_item").ContainsKey("3597"));
@@ -187,7 +206,7 @@ public class StageTests
     public void DestroyingThreeGlassBlocksWins()
     {
         var host = Player();
-        host.Run(Level(4)
+        Play(host, Level(4)
             + Walk(0, 1, "0.64") + Walk(1, 0, "0.05") + "key J 0.1\nwait 1\nshow\n"       // glass slides into glass
             + Walk(0, 1, "0.64") + "key J 0.1\nwait 1\n"                                  // crate into glass (1,7)
             + Walk(0, -1, "1") + Walk(1, 0, "1.3") + Walk(0, 1, "1") + "key J 0.1\nwait 5\nshow\n");
@@ -203,7 +222,7 @@ public class StageTests
     public void TimeRunsOutThenCountdownEndsAndAgainReopensTheLevel()
     {
         var host = Player();
-        host.Run(Level(1) + "wait 91\nshow\nwait 14\nshow\nclick btn_again\nwait 1\nshow\n");
+        Play(host, Level(1) + "wait 91\nshow\nwait 14\nshow\nclick btn_again\nwait 1\nshow\n");
         string[] shows = Regex.Split(host.Output, "> show");
         Assert.Contains("txt_info_time: 00:00", shows[1]);
         Assert.Contains("  img_get_icon\n", shows[1]);
@@ -219,8 +238,9 @@ public class StageTests
     {
         var host = Player();
         // Hero 100's skill turns level 1's crate into a fragile one; slid to the edge and pushed again, it breaks.
-        host.Run(Level(1) + "press skill\nrelease skill\nwait 1.5\n" + Walk(-1, 0, "0.33") + Walk(0, 1, "0.33") + Walk(1, 0, "0.05")
-            + "key J 0.1\nwait 1\n" + Walk(1, 0, "0.6") + "key J 0.1\nwait 1\nmap\nshow\nclick btn_continue\nwait 3\nclick btn_return\nwait 1\nshow\n");
+        Play(host, Level(1) + "press skill\nrelease skill\nwait 1.5\n" + Walk(-1, 0, "0.33") + Walk(0, 1, "0.33") + Walk(1, 0, "0.05")
+            + "key J 0.1\nwait 1\n" + Walk(1, 0, "0.6") + "key J 0.1\nwait 1\nmap\nshow\n"
+            + "click btn_continue\nwait 3\nclick btn_return\nwait 1\nshow\n");
         Assert.Equal(0, Count(Maps(host.Output)[0].Rows, 'B'));
         string[] shows = Regex.Split(host.Output, "> show");
         Assert.Contains("  lay_gettime (hidden)", shows[1]);
@@ -236,7 +256,7 @@ public class StageTests
     public void PauseStopsTheClockContinueResumesExitGoesToTheMap()
     {
         var host = Player();
-        host.Run(Level(1) + "wait 3\nclick btn_return\nwait 1\nshow\nwait 20\nmap\nshow\nclick btn_continue\nwait 2\nshow\n"
+        Play(host, Level(1) + "wait 3\nclick btn_return\nwait 1\nshow\nwait 20\nshow\nclick btn_continue\nwait 2\nshow\n"
             + "click btn_return\nwait 1\nclick btn_exit\nwait 1\nshow\n");
         string[] shows = Regex.Split(host.Output, "> show");
         Assert.Contains("txt_gettime_title: Level 1", shows[1]);
@@ -255,9 +275,12 @@ public class StageTests
     public void WinScreenGrantsTheRewardsDoublesThemOnceAndAgainReopensTheLevel()
     {
         var host = Player();
-        host.Run(Level(1) + KillLevel1Monster + "show\nclick btn_bouns\nwait 2\nshow\nclick btn_again\nwait 1\nshow\n");
+        host.Save("CustonInfo", "PlayerGrowUp_gain_score100", "2", "PlayerGrowUp_gain_gold100", "3");   // +10 %, +15 %
+        Play(host, Level(1) + KillLevel1Monster + "show\nclick btn_bouns\nwait 2\nshow\nclick btn_again\nwait 1\nshow\n");
         string[] shows = Regex.Split(host.Output, "> show");
-        Assert.Contains("txt_score: Score:  100", shows[1]);
+        Assert.Contains("txt_score: Score:  110", shows[1]);
+        Assert.Contains("txt_num_power: 10", shows[1]);
+        Assert.Contains("txt_num_gold: 15", shows[1]);                                  // shown, not granted
         Assert.Contains("img_start_01\n  img_start_02\n  img_start_03\n", shows[1]);
         Assert.Contains("txt_num_0: 100", shows[1]);
         Assert.Contains("  btn_gray_bouns (hidden)", shows[1]);
@@ -275,7 +298,7 @@ public class StageTests
     {
         var host = Player();
         host.Save("player_item", "3597", "100");
-        host.Run(Level(1) + "wait 91\nclick btn_continue\nwait 0.5\nshow\n");
+        Play(host, Level(1) + "wait 91\nclick btn_continue\nwait 0.5\nshow\n");
         Assert.Contains("txt_info_time: 00:29", host.After("show"));
         Assert.DoesNotContain("LoseWindow", host.After("show"));
         Assert.Equal("90", host.Record("player_item")["3597"]);
@@ -286,7 +309,7 @@ public class StageTests
     {
         var host = Player();
         host.Save("player_item", "3597", "9");
-        host.Run(Level(1) + "wait 91\nclick btn_continue\nwait 0.1\nshow\n");
+        Play(host, Level(1) + "wait 91\nclick btn_continue\nwait 0.1\nshow\n");
         string lose = host.After("show");
         Assert.Contains("txt_content: Not enough diamonds.", lose);
         Assert.Contains("  lay_gettime (hidden)", lose);
@@ -299,7 +322,7 @@ public class StageTests
     {
         var host = Player();
         host.Save("player_item", "3597", "100");
-        host.Run(Level(1) + "wait 91\nclick btn_free\nwait 0.5\nshow\n");
+        Play(host, Level(1) + "wait 91\nclick btn_free\nwait 0.5\nshow\n");
         Assert.Contains("[TGSDK] ShowAd revive", host.Output);
         Assert.Contains("txt_info_time: 00:29", host.After("show"));
         Assert.Equal("90", host.Record("player_item")["3597"]);
@@ -311,7 +334,7 @@ public class StageTests
     {
         var host = Player();
         host.Save("player_item", "3597", "100");
-        host.Run(Level(2) + "wait 12\nmap\nclick btn_continue\nwait 0.5\nmap\nwait 10\nmap\nshow\n");
+        Play(host, Level(2) + "wait 12\nmap\nclick btn_continue\nwait 0.5\nmap\nwait 10\nmap\nshow\n");
         var maps = Maps(host.Output);
         Assert.Equal(new[] { 0, 1, 0 }, maps.Select(m => m.Hp));
         Assert.Contains("== LoseWindow", host.After("show"));
@@ -325,7 +348,7 @@ public class StageTests
     {
         var host = Player(1);
         host.Save("stage_star", "2", "2");
-        host.Run(Level(2) + "key G 0.1\nwait 5\nshow\n");
+        Play(host, Level(2) + "key G 0.1\nwait 5\nshow\n");
         string win = host.After("show");
         Assert.Contains("== WinWindow", win);
         Assert.Contains("  lay_score (hidden)", win);

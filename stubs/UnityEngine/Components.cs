@@ -1,7 +1,6 @@
-// Stand-in for Unity's scene components: Camera (Camera.main lookup, trivial projections), Animator
-// (records the last state asked for in `lastState`, a stand-in addition for tests), Rigidbody, colliders,
-// renderers (SpriteRenderer for the framework) and TextMesh. They only hold values; no rendering,
-// animation or physics runs.
+// Stand-in for Unity's scene components: Camera (Camera.main lookup, trivial projections), Animator,
+// Rigidbody, colliders, renderers (SpriteRenderer for the framework) and TextMesh. They only hold values; no
+// rendering or animation runs (contacts of Rigidbody spheres: see Physics in Services.cs).
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -56,18 +55,13 @@ namespace UnityEngine
     {
         public float speed { get; set; } = 1f;
 
-        // Stand-in addition: the state last passed to Play or CrossFade (null before any).
-        public string lastState { get; private set; }
-
         public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1,
             float normalizedTimeOffset = float.NegativeInfinity)
         {
-            lastState = stateName;
         }
 
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
         {
-            lastState = stateName;
         }
     }
 
