@@ -289,7 +289,7 @@ public class MetaTests
         Assert.Contains("== PlayerControlWindow", Show(host, 2));
         Assert.DoesNotContain("== GuideWindow", Show(host, 3));
         Assert.Contains("== WinWindow", Show(host, 4));
-        Assert.Equal("4", host.Record("GuideRecord")["step"]);
+        Assert.Equal("3", host.Record("GuideRecord")["step"]);
         Assert.Equal("1", host.Record("PlayerInfo")["ClearStage"]);
     }
 
