@@ -411,10 +411,10 @@ public class EconomyTests
     [Fact]
     public void StaminaTimerRegeneratesWhileTheGameRuns()
     {
-        int since = TimeStamp() - 296;
+        int since = TimeStamp() - 294;
         var host = new Host();
         host.Save("PlayerInfo", "HealthPower", "10", "HealthTime", since.ToString());
-        RunWithPause(host, Map + "show\n", 5, "wait 1.1\nclick btn_shop\nwait 0.5\nshow\n");
+        RunWithPause(host, Map + "show\n", 7, "wait 1.1\nclick btn_shop\nwait 0.5\nshow\n");
         Assert.Contains("txt_power_num: 10", Show(host, 1));
         Assert.Contains("txt_power_num: 11", Window(Show(host, 2), "ShopWindow"));
         Assert.Equal("11", host.Record("PlayerInfo")["HealthPower"]);
