@@ -71,7 +71,7 @@ public class MetaTests
         Assert.Contains("lay_btn\n", Show(host, 2));
         Assert.Contains("== NewLevelWindow", Show(host, 3));
         Assert.DoesNotContain("== LoginWindow", Show(host, 3));
-        Assert.Equal("com.lorvalor.boxpuzzle", host.Record("CustonInfo")["MID"]);
+        Assert.Equal("com.example.boxpuzzle", host.Record("CustonInfo")["MID"]);
     }
 
     // Job 3: the debug menu starts the typed level, level 1 when empty (without the stamina gate), or opens the map.

@@ -285,7 +285,7 @@ public static class SystemInfoTool
         switch (infoName)
         {
             case SystemInfoNames.bundleidentifier:
-                return "com.lorvalor.boxpuzzle";
+                return "com.example.boxpuzzle";
             case SystemInfoNames.version:
                 return "1.0.0";
         }
