@@ -12,6 +12,9 @@ public class GameStart : MonoBehaviour
     void Start()
     {
         PlayerModel.GetInstence().InitPlayerModel();
+        //存档里的声音和震动设置
+        PlayerModel.SetMusic(PlayerModel.GetMusic());
+        PlayerModel.SetVibrate(PlayerModel.GetVibrate());
         IOSPurchasing.GetInstence().Init();
         UIManager.OpenUIWindow(firstWindow);
         //登录结果：0 已登录，1 未登录

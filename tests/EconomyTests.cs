@@ -457,6 +457,17 @@ public class EconomyTests
         Assert.Contains("SataticVibration.Stop()", host.After("vibrate-stop"));
     }
 
+    // Job 24: the saved settings hold from the start: with vibration and music off nothing vibrates or sounds.
+    [Fact]
+    public void SavedSettingsOffHoldFromTheStart()
+    {
+        var host = new Host();
+        host.Save("PlayerInfo", "Vibrate", "0", "Music", "0");
+        host.Run(Host.ToLevel1 + "vibrate 50\n");
+        Assert.DoesNotContain("AndroidJavaClass", host.Output);
+        Assert.Matches(@"\[Audio\] music \w+ volume 0 loop", host.Output);
+    }
+
     // Job 54: the start signs in to Game Center; "not logged in" hides the login button, the answer shows it.
     [Fact]
     public void GameCenterAnswerShowsTheLoginButton()
