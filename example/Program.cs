@@ -15,7 +15,6 @@ public static class Program
     public static int Main(string[] args)
     {
         Console.OutputEncoding = Encoding.UTF8;
-        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         string first = null;
         for (int i = 0; i + 1 < args.Length; i++)
@@ -88,15 +87,13 @@ public static class Program
                 PlayerLoop.Tick(Step);
                 break;
             case "text":
-                GameObject go = Find(c[1]);
+                // an element the prefab does not list is made by the newest window, as the game's GetText would
                 List<UIWindowBase> open = UIManager.GetOpenWindows();
-                if (go == null && open.Count > 0) go = open[open.Count - 1].GetText(c[1]).gameObject;
-                if (go == null) { Report(false, c[1]); break; }
-                string value = c.Length > 2 ? string.Join(" ", c, 2, c.Length - 2) : "";
+                GameObject go = Find(c[1]) ?? open[open.Count - 1].GetText(c[1]).gameObject;
+                string value = string.Join(" ", c, 2, c.Length - 2);
                 InputField input = go.GetComponent<InputField>();
                 if (input != null) input.text = value;
-                Text text = go.GetComponent<Text>();
-                if (text != null || input == null) (text ?? go.AddComponent<Text>()).text = value;
+                else (go.GetComponent<Text>() ?? go.AddComponent<Text>()).text = value;
                 break;
             case "show":
                 foreach (UIWindowBase w in UIManager.GetOpenWindows())
@@ -191,28 +188,29 @@ public static class Program
     {
         LevelInfo info = Game.LvInfo;
         if (info == null) { Console.WriteLine("no level"); return; }
+        // drawn over one another in this order
+        const string order = ".*BMP";
         char[,] cells = new char[info.m_x_pos, info.m_y_pos];
-        int[,] rank = new int[info.m_x_pos, info.m_y_pos];
         foreach (SceneObject o in LorvaLor.GetInstence().GetAllScObjects())
         {
             if (o == null || o.isdie || o.x < 0 || o.y < 0 || o.x >= info.m_x_pos || o.y >= info.m_y_pos) continue;
-            int r; char ch;
+            char ch;
             switch (o.type)
             {
-                case LorvaLor.Layer.player: r = 5; ch = 'P'; break;
-                case LorvaLor.Layer.monster: r = 4; ch = 'M'; break;
-                case LorvaLor.Layer.box: r = 3; ch = 'B'; break;
-                case LorvaLor.Layer.drop: r = 2; ch = '*'; break;
-                case LorvaLor.Layer.back: r = 1; ch = '.'; break;
+                case LorvaLor.Layer.player: ch = 'P'; break;
+                case LorvaLor.Layer.monster: ch = 'M'; break;
+                case LorvaLor.Layer.box: ch = 'B'; break;
+                case LorvaLor.Layer.drop: ch = '*'; break;
+                case LorvaLor.Layer.back: ch = '.'; break;
                 default: continue;
             }
-            if (r > rank[o.x, o.y]) { rank[o.x, o.y] = r; cells[o.x, o.y] = ch; }
+            if (order.IndexOf(ch) > order.IndexOf(cells[o.x, o.y])) cells[o.x, o.y] = ch;
         }
         Console.WriteLine("map level " + info.m_levelID + " hp " + PlayerModel.GetInstence().hero.ATTR_hp);
         for (int y = info.m_y_pos - 1; y >= 0; y--)
         {
             StringBuilder sb = new StringBuilder();
-            for (int x = 0; x < info.m_x_pos; x++) sb.Append(rank[x, y] == 0 ? ' ' : cells[x, y]);
+            for (int x = 0; x < info.m_x_pos; x++) sb.Append(cells[x, y] == 0 ? ' ' : cells[x, y]);
             Console.WriteLine(sb.ToString());
         }
     }

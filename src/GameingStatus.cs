@@ -42,18 +42,18 @@ public class GameingStatus : ApplicationStatus
         Time.timeScale = 1;
     }
 
-    private void OnWin(object[] args = null)
+    private void OnWin(object[] args)
     {
         UIManager.OpenUIWindow<WinWindow>();
     }
 
-    private void OnLose(object[] args = null)
+    private void OnLose(object[] args)
     {
         UIManager.OpenUIWindow<LoseWindow>().DoAction();
     }
 
     //重新进入本状态：退出时销毁，进入时重建
-    private void OnRetry(object[] args = null)
+    private void OnRetry(object[] args)
     {
         ApplicationStatusManager.EnterStatus<GameingStatus>();
     }

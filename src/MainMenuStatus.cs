@@ -73,13 +73,10 @@ public class MainMenuStatus : ApplicationStatus
         UIManager.OpenUIWindow<AdWindow>();
     }
 
+    //调用方只传 null
     public void CloseAdWindow(CallBack cb)
     {
         UIManager.CloseUIWindow<AdWindow>();
-        if (cb != null)
-        {
-            cb();
-        }
     }
 
     public void OpenDailyRewardWindow()

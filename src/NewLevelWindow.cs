@@ -204,11 +204,9 @@ public class NewLevelWindow : UIWindowBase
         ApplicationStatusManager.GetStatus<MainMenuStatus>().OpenDailyRewardWindow();
     }
 
-    GameObject guide_item;
-    //引导指向的关卡按钮：记下并保持显示
+    //引导指向的关卡按钮：保持显示
     public void SetGuideMode(GameObject item, int mode)
     {
-        guide_item = mode == 1 ? item : null;
         item.SetActive(true);
     }
 

@@ -8,12 +8,12 @@ public class UGUIJoyStick_hide : MonoBehaviour
 {
     public Action<Vector3> onJoyStick;
 
-    //dir：屏幕上的拖动 (x, y) 或平面方向 (x, z)
+    //dir：x/z 平面上的方向
     public void OnDrag(Vector3 dir)
     {
         if (onJoyStick != null)
         {
-            onJoyStick(new Vector3(dir.x, 0, dir.y + dir.z));
+            onJoyStick(dir);
         }
     }
 

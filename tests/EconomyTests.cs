@@ -1,74 +1,14 @@
-using System;
-using System.Diagnostics;
-using System.Globalization;
-using System.IO;
-using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading;
 using Xunit;
 
 // The economy jobs: shop (browse, buy with money / ad / cash), bag and chests, heroes (select, unlock, grow-up),
-// daily sign-in, 7-day ad reward, stamina, settings, and the outside hosts behind them (ads, store, Game Center,
-// vibration). Each test plays the host from the start.
+// daily sign-in, 7-day ad reward, stamina, settings, and the outside hosts behind them (ads, store, vibration; Game
+// Center's is with the login in MetaTests). Each test plays the host from the start.
 public class EconomyTests
 {
     private const string Map = Host.ToLevelMap;
     private const string Shop = Map + "click btn_shop\nwait 1\n";
     private const string Bag = Map + "click btn_storage\nwait 1\n";
-
-    // The output of the n-th `show` (1-based), up to the next command.
-    private static string Show(Host host, int n)
-    {
-        string part = host.Output.Split("> show\n")[n];
-        int end = part.IndexOf("\n> ", StringComparison.Ordinal);
-        return end < 0 ? part : part.Substring(0, end + 1);
-    }
-
-    // One window of a shown screen, up to the next window.
-    private static string Window(string screen, string name)
-    {
-        int i = screen.IndexOf("== " + name + "\n", StringComparison.Ordinal);
-        if (i < 0) return "";
-        int end = screen.IndexOf("\n== ", i + 1, StringComparison.Ordinal);
-        return end < 0 ? screen.Substring(i) : screen.Substring(i, end + 1 - i);
-    }
-
-    private static string Today()
-    {
-        return DateTime.Now.ToString("d", CultureInfo.InvariantCulture);
-    }
-
-    // PlayerModel.GetTimeStap: seconds since 2017-06-01.
-    private static int TimeStamp()
-    {
-        return (int)(DateTime.Now - new DateTime(2017, 6, 1).ToLocalTime()).TotalSeconds;
-    }
-
-    // Like Host.Run, but stops feeding commands for `pause` real seconds between the two parts (the game reads the
-    // wall clock for stamina).
-    private static void RunWithPause(Host host, string first, int pause, string second)
-    {
-        var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Example.dll"))
-        {
-            RedirectStandardInput = true,
-            RedirectStandardOutput = true,
-            RedirectStandardError = true,
-            UseShellExecute = false,
-        };
-        psi.Environment["GAME_SAVE_DIR"] = host.SaveDir;
-        using (var p = Process.Start(psi))
-        {
-            var output = p.StandardOutput.ReadToEndAsync();
-            var err = p.StandardError.ReadToEndAsync();
-            p.StandardInput.Write(first);
-            p.StandardInput.Flush();
-            Thread.Sleep(pause * 1000);
-            p.StandardInput.Write(second + "\nquit\n");
-            p.StandardInput.Close();
-            p.WaitForExit();
-            host.Output = output.Result + err.Result;
-        }
-    }
 
     // Job 12: tabs from Shop row "0", the rows of each tab, and the tab asked for by the currency bar.
     [Fact]
@@ -76,17 +16,17 @@ public class EconomyTests
     {
         var host = new Host();
         host.Run(Shop + "show\nclick btn_shop_idx#3\nwait 0.5\nshow\nclick btn_return\nclick btn_add_diamo\nwait 1\nshow\n");
-        string chests = Window(Show(host, 1), "ShopWindow");
+        string chests = host.Show(1, "ShopWindow");
         Assert.Equal(5, Regex.Matches(chests, @"\n    btn_shop_idx\n").Count);
         Assert.Contains("txt_idx: Diamonds", chests);
         Assert.Equal(3, Regex.Matches(chests, "item_shop_big").Count);
         Assert.Contains("txt_title: Small Chest", chests);
         Assert.Contains("txt_btn_shop: 500", chests);
-        string energy = Window(Show(host, 2), "ShopWindow");
+        string energy = host.Show(2, "ShopWindow");
         Assert.Matches(@"txt_idx: Energy\n\s+lay_ani\n\s+img_btn_idx_down\n", energy);
         Assert.Matches(@"txt_own_num: X5\n(.*\n){4}\s+img_head\n\s+txt_head: Daily limit: 3", energy);
         Assert.Contains("txt_btn_shop: Free", energy);
-        string diamonds = Window(Show(host, 3), "ShopWindow");
+        string diamonds = host.Show(3, "ShopWindow");
         Assert.Matches(@"txt_idx: Diamonds\n\s+lay_ani\n\s+img_btn_idx_down\n", diamonds);
         Assert.Contains("txt_own_num: X60", diamonds);
         Assert.Contains("txt_btn_shop: 0.99", diamonds);
@@ -99,15 +39,15 @@ public class EconomyTests
         var host = new Host();
         host.Save("player_item", "3599", "150");
         host.Run(Shop + "click btn_shop_idx#2\nwait 0.5\nclick btn_shop\nshow\nclick btn_ok\nshow\n");
-        string dialog = Window(Show(host, 1), "ConfirmAlterWindow");
+        string dialog = host.Show(1, "ConfirmAlterWindow");
         Assert.Contains("txt_num: 100", dialog);
         Assert.Contains("txt_dec: Power Up", dialog);
         Assert.Equal("50", host.Record("player_item")["3599"]);
         Assert.Equal("1", host.Record("player_item")["3502"]);
         Assert.Equal("1", host.Record("ShopBuyInfo")["21"]);
-        Assert.DoesNotContain("ConfirmAlterWindow", Show(host, 2));
-        Assert.Contains("txt_num: 1", Window(Show(host, 2), "GoodsAlterWindow"));
-        Assert.Contains("txt_gold_num: 50", Window(Show(host, 2), "ShopWindow"));
+        Assert.DoesNotContain("ConfirmAlterWindow", host.Show(2));
+        Assert.Contains("txt_num: 1", host.Show(2, "GoodsAlterWindow"));
+        Assert.Contains("txt_gold_num: 50", host.Show(2, "ShopWindow"));
     }
 
     // Job 13: a chest row (id < 4) also opens the bought chest: the chest is spent and its loot granted.
@@ -121,7 +61,7 @@ public class EconomyTests
         Assert.Equal("0", items["3400"]);
         Assert.Equal("200", items["3599"]);
         Assert.Equal("50", items["3596"]);
-        Assert.Contains("== GoodsAlterWindow", Show(host, 1));
+        Assert.Contains("== GoodsAlterWindow", host.Show(1));
     }
 
     // Job 13: energy as the price is the stamina (SetItem routes 3598 to it, GetItem reads it back).
@@ -132,7 +72,7 @@ public class EconomyTests
         host.Run(Map + "click btn_add_power\nwait 1\nclick btn_shop#4\nclick btn_ok\nshow\n");
         Assert.Equal("28", host.Record("PlayerInfo")["HealthPower"]);
         Assert.Equal("50", host.Record("player_item")["3596"]);
-        Assert.Contains("txt_power_num: 28", Window(Show(host, 1), "ShopWindow"));
+        Assert.Contains("txt_power_num: 28", host.Show(1, "ShopWindow"));
     }
 
     // Job 13 rules: without the money OK only shows the money tip; cancel pays nothing; neither counts.
@@ -142,9 +82,9 @@ public class EconomyTests
         var host = new Host();
         host.Save("player_item", "3599", "50", "3597", "100");
         host.Run(Shop + "click btn_shop\nshow\nclick btn_ok\nshow\nclick btn_shop#2\nclick btn_cancel\nshow\n");
-        Assert.Contains("== ConfirmAlterWindow", Show(host, 1));
-        Assert.Contains("txt_content: Not enough gold.", Window(Show(host, 2), "AlterWindow"));
-        Assert.DoesNotContain("ConfirmAlterWindow", Show(host, 3));
+        Assert.Contains("== ConfirmAlterWindow", host.Show(1));
+        Assert.Contains("txt_content: Not enough gold.", host.Show(2, "AlterWindow"));
+        Assert.DoesNotContain("ConfirmAlterWindow", host.Show(3));
         var items = host.Record("player_item");
         Assert.Equal("50", items["3599"]);
         Assert.Equal("100", items["3597"]);
@@ -160,10 +100,10 @@ public class EconomyTests
         var host = new Host();
         host.Save("player_item", "3597", "100");
         host.Save("ShopBuyInfo", "41", "3");
-        host.Save("ShopBuyInfoDayLog", "41", Today());
+        host.Save("ShopBuyInfoDayLog", "41", Host.Today());
         host.Run(Map + "click btn_add_power\nwait 1\nclick btn_shop\nshow\n");
-        Assert.Contains("txt_content: Daily limit reached. Come back tomorrow.", Show(host, 1));
-        Assert.DoesNotContain("ConfirmAlterWindow", Show(host, 1));
+        Assert.Contains("txt_content: Daily limit reached. Come back tomorrow.", host.Show(1));
+        Assert.DoesNotContain("ConfirmAlterWindow", host.Show(1));
         Assert.Equal("100", host.Record("player_item")["3597"]);
 
         var next = new Host();
@@ -174,7 +114,7 @@ public class EconomyTests
         Assert.Equal("90", next.Record("player_item")["3597"]);
         Assert.Equal("35", next.Record("PlayerInfo")["HealthPower"]);
         Assert.Equal("1", next.Record("ShopBuyInfo")["41"]);
-        Assert.Equal(Today(), next.Record("ShopBuyInfoDayLog")["41"]);
+        Assert.Equal(Host.Today(), next.Record("ShopBuyInfoDayLog")["41"]);
     }
 
     // Job 14: an ad row plays the ad through the SDK and grants the SignData reward of its ad slot.
@@ -185,10 +125,10 @@ public class EconomyTests
         host.Run(Map + "click btn_add_gold\nwait 1\nclick btn_shop#3\nwait 0.5\nshow\n");
         Assert.Contains("[TGSDK] ShowAd shop_ad", host.Output);
         Assert.Equal("300", host.Record("player_item")["3599"]);
-        Assert.Contains("txt_num: 300", Window(Show(host, 1), "AlterAwardWindow"));
+        Assert.Contains("txt_num: 300", host.Show(1, "AlterAwardWindow"));
         var info = host.Record("CustonInfo");
         Assert.Equal("2", info["AD_COUNT_202"]);
-        Assert.InRange(int.Parse(info["AD_CD_202"]) - TimeStamp(), 590, 600);
+        Assert.InRange(int.Parse(info["AD_CD_202"]) - Host.TimeStamp(), 590, 600);
     }
 
     // Job 52 (and 14's refusal): no plays left -> tip with the count; cooling down -> tip with a running countdown.
@@ -196,17 +136,17 @@ public class EconomyTests
     public void AdWithoutPlaysLeftOrCoolingDownOnlyShowsWhy()
     {
         var host = new Host();
-        host.Save("CustonInfo", "AD_DAY_203", Today(), "AD_COUNT_203", "0");
+        host.Save("CustonInfo", "AD_DAY_203", Host.Today(), "AD_COUNT_203", "0");
         host.Run(Map + "click btn_add_diamo\nwait 1\nclick btn_shop#3\nwait 0.5\nshow\n");
-        Assert.Contains("txt_content: No video available now (0).", Show(host, 1));
+        Assert.Contains("txt_content: No video available now (0).", host.Show(1));
         Assert.DoesNotContain("ShowAd", host.Output);
 
         var cd = new Host();
-        cd.Save("CustonInfo", "AD_DAY_202", Today(), "AD_COUNT_202", "3", "AD_CD_202", (TimeStamp() + 600).ToString());
+        cd.Save("CustonInfo", "AD_DAY_202", Host.Today(), "AD_COUNT_202", "3", "AD_CD_202", (Host.TimeStamp() + 600).ToString());
         cd.Run(Map + "click btn_add_gold\nwait 1\nclick btn_shop#3\nshow\nwait 2.5\nshow\n");
         Assert.DoesNotContain("ShowAd", cd.Output);
-        var first = Regex.Match(Show(cd, 1), @"No video available now \((\d\d):(\d\d)\)\.");
-        var later = Regex.Match(Show(cd, 2), @"No video available now \((\d\d):(\d\d)\)\.");
+        var first = Regex.Match(cd.Show(1), @"No video available now \((\d\d):(\d\d)\)\.");
+        var later = Regex.Match(cd.Show(2), @"No video available now \((\d\d):(\d\d)\)\.");
         Assert.True(first.Success && later.Success);
         int left = int.Parse(first.Groups[1].Value) * 60 + int.Parse(first.Groups[2].Value);
         Assert.InRange(left, 590, 600);
@@ -222,8 +162,8 @@ public class EconomyTests
         host.Run(Map + "click btn_add_diamo\nwait 1\nclick btn_shop\nwait 0.2\nshow\n");
         Assert.Contains("OnInitializedCallBack isSuccess:True", host.Output);
         Assert.Contains("purchase of boxpuzzle_diamond_60 declined", host.Output);
-        Assert.Contains("txt_content: Purchase failed", Window(Show(host, 1), "AlterWindow"));
-        Assert.DoesNotContain("ConfirmAlterWindow", Show(host, 1));
+        Assert.Contains("txt_content: Purchase failed", host.Show(1, "AlterWindow"));
+        Assert.DoesNotContain("ConfirmAlterWindow", host.Show(1));
         Assert.False(host.Record("player_item").ContainsKey("3597"));
         Assert.False(host.Record("CustonInfo").ContainsKey("61"));
         Assert.False(host.Record("CustonInfo").ContainsKey("first_charge"));
@@ -236,13 +176,13 @@ public class EconomyTests
         var host = new Host();
         host.Save("player_item", "3400", "2", "3601", "3", "3599", "10");
         host.Run(Bag + "click btn_bag\nwait 0.5\nshow\nclick item_01\nshow\n");
-        string bag = Window(Show(host, 1), "BagWindow");
+        string bag = host.Show(1, "BagWindow");
         Assert.Contains("txt_item_num_00: 2", bag);
         Assert.Contains("txt_item_num_01: 3", bag);
         Assert.Contains("item_02 (hidden)", bag);
         Assert.Contains("txt_detail_name: Small Chest", bag);
         Assert.Contains("\n  btn_open\n", bag);
-        string piece = Window(Show(host, 2), "BagWindow");
+        string piece = host.Show(2, "BagWindow");
         Assert.Contains("txt_detail_name: Hero Piece (Jumper)", piece);
         Assert.Contains("txt_detail_4item: Collect 10 to unlock the jumping hero.", piece);
         Assert.Contains("btn_open (hidden)", piece);
@@ -255,15 +195,15 @@ public class EconomyTests
         var host = new Host();
         host.Save("player_item", "3400", "2");
         host.Run(Bag + "click btn_bag\nwait 0.5\nclick item_00\nclick btn_open\nwait 0.5\nshow\nclick chest_open\nwait 0.5\nshow\n");
-        string chest = Window(Show(host, 1), "ChestOpenWindow");
+        string chest = host.Show(1, "ChestOpenWindow");
         Assert.Contains("OneChestnum: 100", chest);
         Assert.Contains("OneChestnum: 50", chest);
         var items = host.Record("player_item");
         Assert.Equal("1", items["3400"]);
         Assert.Equal("100", items["3599"]);
         Assert.Equal("50", items["3596"]);
-        Assert.DoesNotContain("ChestOpenWindow", Show(host, 2));
-        Assert.Contains("txt_item_num_00: 1", Window(Show(host, 2), "BagWindow"));
+        Assert.DoesNotContain("ChestOpenWindow", host.Show(2));
+        Assert.Contains("txt_item_num_00: 1", host.Show(2, "BagWindow"));
     }
 
     // Job 18: selecting an unlocked hero shows its stats; btn_attr_use makes it the fighting hero.
@@ -273,10 +213,10 @@ public class EconomyTests
         var host = new Host();
         host.Save("CustonInfo", "unlock_101", "1");
         host.Run(Bag + "click one_player_icon#2\nshow\nclick btn_attr_use\nshow\n");
-        string hero = Window(Show(host, 1), "BagWindow");
+        string hero = host.Show(1, "BagWindow");
         Assert.Contains("txt_item_attr_02: 3.5", hero);
         Assert.Contains("txt_arrt_use: Use", hero);
-        Assert.Contains("txt_arrt_use: In use", Window(Show(host, 2), "BagWindow"));
+        Assert.Contains("txt_arrt_use: In use", host.Show(2, "BagWindow"));
         Assert.Equal("101", host.Record("CustonInfo")["fight_id"]);
     }
 
@@ -287,9 +227,9 @@ public class EconomyTests
         var host = new Host();
         host.Save("player_item", "3601", "12");
         host.Run(Bag + "click one_player_icon#2\nshow\nclick btn_attr_buy\nwait 1\nshow\nwait 1\nshow\n");
-        Assert.Contains("buy_charactor_txt: 12/10", Show(host, 1));
-        Assert.Contains("btn_attr_use (hidden)", Show(host, 2));
-        string unlocked = Window(Show(host, 3), "BagWindow");
+        Assert.Contains("buy_charactor_txt: 12/10", host.Show(1));
+        Assert.Contains("btn_attr_use (hidden)", host.Show(2));
+        string unlocked = host.Show(3, "BagWindow");
         Assert.Contains("\n  btn_attr_use\n", unlocked);
         Assert.Contains("buy_charactor (hidden)", unlocked);
         Assert.Equal("1", host.Record("CustonInfo")["unlock_101"]);
@@ -304,11 +244,11 @@ public class EconomyTests
         host.Save("player_item", "3596", "15");
         host.Save("CustonInfo", "PlayerGrowUp_power100", "5");
         host.Run(Bag + "click btn_attr_lvup\nshow\nclick lay_attrup_button_0\nshow\nclick lay_attrup_button_1\n");
-        string before = Window(Show(host, 1), "BagWindow");
+        string before = host.Show(1, "BagWindow");
         Assert.Contains("lay_attrup_button_up_num_0: 10", before);
         Assert.Contains("lay_attrup_val_0: 0 → 1", before);
         Assert.Contains("\n  lay_attrup_button_max_1: MAX", before);
-        string after = Window(Show(host, 2), "BagWindow");
+        string after = host.Show(2, "BagWindow");
         Assert.Contains("lay_attrup_val_0: 1 → 2", after);
         Assert.Contains("lay_attrup_button_up_num_0: 20", after);
         Assert.Contains("txt_cookies_num: 5", after);
@@ -326,8 +266,8 @@ public class EconomyTests
         host.Save("player_item", "3602", "19", "3596", "15");
         host.Save("CustonInfo", "PlayerGrowUp_blood100", "1");
         host.Run(Bag + "click one_player_icon#3\nclick btn_attr_buy\nshow\nwait 2.5\nclick one_player_icon\nclick btn_attr_lvup\nclick lay_attrup_button_0\nshow\n");
-        Assert.Contains("txt_content: Not enough pieces.", Window(Show(host, 1), "AlterWindow"));
-        Assert.Contains("txt_content: Not enough cookies.", Window(Show(host, 2), "AlterWindow"));
+        Assert.Contains("txt_content: Not enough pieces.", host.Show(1, "AlterWindow"));
+        Assert.Contains("txt_content: Not enough cookies.", host.Show(2, "AlterWindow"));
         var items = host.Record("player_item");
         Assert.Equal("19", items["3602"]);
         Assert.Equal("15", items["3596"]);
@@ -341,15 +281,15 @@ public class EconomyTests
     {
         var host = new Host();
         host.Run(Map + "click btn_news\nwait 0.5\nshow\nclick btn_get\nshow\nclick btn_img_bg\nclick btn_get\n");
-        string before = Window(Show(host, 1), "DailyRewardWindow");
+        string before = host.Show(1, "DailyRewardWindow");
         Assert.Matches(@"\n  btn_day_00\n  item_00\n    EFX_ui_day\n", before);
         Assert.Contains("txt_name_day_00: 200", before);
-        Assert.Contains("txt_num: 200", Window(Show(host, 2), "AlterAwardWindow"));
-        Assert.Contains("\n  img_hock_day_00\n", Window(Show(host, 2), "DailyRewardWindow"));
+        Assert.Contains("txt_num: 200", host.Show(2, "AlterAwardWindow"));
+        Assert.Contains("\n  img_hock_day_00\n", host.Show(2, "DailyRewardWindow"));
         Assert.Contains("no clickable element btn_get", host.Output);
         Assert.Equal("200", host.Record("player_item")["3599"]);
         Assert.Equal("1", host.Record("PlayerInfo")["last_signday"]);
-        Assert.Equal(Today(), host.Record("PlayerInfo")["last_signday_string"]);
+        Assert.Equal(Host.Today(), host.Record("PlayerInfo")["last_signday_string"]);
     }
 
     // Job 21 rule: day 28 is the last of the cycle; claiming it starts the calendar again at day 1.
@@ -359,12 +299,12 @@ public class EconomyTests
         var host = new Host();
         host.Save("PlayerInfo", "last_signday", "27", "last_signday_string", "01/01/2020");
         host.Run(Map + "click btn_news\nwait 0.5\nshow\nclick btn_get\nshow\n");
-        string before = Window(Show(host, 1), "DailyRewardWindow");
+        string before = host.Show(1, "DailyRewardWindow");
         Assert.Contains("txt_name_day_06: 80", before);
         Assert.Contains("\n  btn_day_06\n", before);
         Assert.Equal("80", host.Record("player_item")["3597"]);
         Assert.Equal("0", host.Record("PlayerInfo")["last_signday"]);
-        Assert.Contains("txt_name_day_06: 20", Window(Show(host, 2), "DailyRewardWindow"));
+        Assert.Contains("txt_name_day_06: 20", host.Show(2, "DailyRewardWindow"));
     }
 
     // Job 22: btn_bouns plays the day's ad, grants its SignData items, moves to the next day and sets the cooldown.
@@ -373,7 +313,7 @@ public class EconomyTests
     {
         var host = new Host();
         host.Run(Map + "click btn_ad\nwait 0.5\nshow\nclick btn_bouns\nwait 0.5\nshow\n");
-        string before = Window(Show(host, 1), "AdWindow");
+        string before = host.Show(1, "AdWindow");
         Assert.Contains("ad_info_txt: Watch a video to get today's gift!", before);
         Assert.Contains("btn_gray_bouns (hidden)", before);
         Assert.Contains("[TGSDK] ShowAd sign_ad", host.Output);
@@ -381,29 +321,29 @@ public class EconomyTests
         var info = host.Record("CustonInfo");
         Assert.Equal("2", info["AD_SIGN_DAY"]);
         Assert.Equal("0", info["AD_COUNT_1"]);
-        Assert.InRange(int.Parse(info["AD_CD_1"]), TimeStamp() - 10, TimeStamp());
-        string after = Show(host, 2);
-        Assert.Contains("ad_info_txt: Come back tomorrow for the next gift.", Window(after, "AdWindow"));
-        Assert.Contains("btn_bouns (hidden)", Window(after, "AdWindow"));
-        Assert.Contains("txt_num: 300", Window(after, "AlterAwardWindow"));
+        Assert.InRange(int.Parse(info["AD_CD_1"]), Host.TimeStamp() - 10, Host.TimeStamp());
+        string after = host.Show(2, "AdWindow");
+        Assert.Contains("ad_info_txt: Come back tomorrow for the next gift.", after);
+        Assert.Contains("btn_bouns (hidden)", after);
+        Assert.Contains("txt_num: 300", host.Show(2, "AlterAwardWindow"));
     }
 
     // Job 23: stamina saved earlier regenerates one point per healthpower_rev_time (300 s), capped at 30.
     [Fact]
     public void OfflineStaminaRegeneratesPerIntervalUpToTheMax()
     {
-        int since = TimeStamp() - 650;
+        int since = Host.TimeStamp() - 650;
         var host = new Host();
         host.Save("PlayerInfo", "HealthPower", "10", "HealthTime", since.ToString());
         host.Run(Map + "show\n");
-        Assert.Contains("txt_power_num: 12", Show(host, 1));
+        Assert.Contains("txt_power_num: 12", host.Show(1));
         Assert.Equal("12", host.Record("PlayerInfo")["HealthPower"]);
         Assert.Equal((since + 600).ToString(), host.Record("PlayerInfo")["HealthTime"]);
 
         var full = new Host();
-        full.Save("PlayerInfo", "HealthPower", "25", "HealthTime", (TimeStamp() - 3000).ToString());
+        full.Save("PlayerInfo", "HealthPower", "25", "HealthTime", (Host.TimeStamp() - 3000).ToString());
         full.Run(Map + "show\n");
-        Assert.Contains("txt_power_num: 30", Show(full, 1));
+        Assert.Contains("txt_power_num: 30", full.Show(1));
         Assert.Equal("-1", full.Record("PlayerInfo")["HealthTime"]);
     }
 
@@ -411,12 +351,12 @@ public class EconomyTests
     [Fact]
     public void StaminaTimerRegeneratesWhileTheGameRuns()
     {
-        int since = TimeStamp() - 294;
+        int since = Host.TimeStamp() - 294;
         var host = new Host();
         host.Save("PlayerInfo", "HealthPower", "10", "HealthTime", since.ToString());
-        RunWithPause(host, Map + "show\n", 7, "wait 1.1\nclick btn_shop\nwait 0.5\nshow\n");
-        Assert.Contains("txt_power_num: 10", Show(host, 1));
-        Assert.Contains("txt_power_num: 11", Window(Show(host, 2), "ShopWindow"));
+        host.Run(Map + "show\n", pause: 7, then: "wait 1.1\nclick btn_shop\nwait 0.5\nshow\n");
+        Assert.Contains("txt_power_num: 10", host.Show(1));
+        Assert.Contains("txt_power_num: 11", host.Show(2, "ShopWindow"));
         Assert.Equal("11", host.Record("PlayerInfo")["HealthPower"]);
         Assert.Equal((since + 300).ToString(), host.Record("PlayerInfo")["HealthTime"]);
     }
@@ -425,13 +365,12 @@ public class EconomyTests
     [Fact]
     public void PauseTogglesSaveAndSwitchOffMusicAndVibration()
     {
-        var host = new Host();
-        host.Save("GuideRecord", "step", "4");
-        host.Run(Host.ToLevel1 + "click btn_return\nwait 0.6\nshow\nclick btn_music\nclick btn_vibration\nshow\nclick btn_continue\nwait 0.5\nkey J 0.1\nwait 1\n");
-        string on = Window(Show(host, 1), "PauseWindow");
+        var host = new Host(true);
+        host.Run(Host.ToLevel(1) + "click btn_return\nwait 0.6\nshow\nclick btn_music\nclick btn_vibration\nshow\nclick btn_continue\nwait 0.5\nkey J 0.1\nwait 1\n");
+        string on = host.Show(1, "PauseWindow");
         Assert.Contains("img_btn_music_not (hidden)", on);
         Assert.Contains("img_btn_vibration_not (hidden)", on);
-        string off = Window(Show(host, 2), "PauseWindow");
+        string off = host.Show(2, "PauseWindow");
         Assert.Contains("img_btn_music_yes (hidden)", off);
         Assert.Contains("img_btn_vibration_yes (hidden)", off);
         Assert.Equal("0", host.Record("PlayerInfo")["Music"]);
@@ -447,12 +386,11 @@ public class EconomyTests
     public void VibrationReachesThePlugin()
     {
         var host = new Host();
-        host.Run("vibrate-stop\n" + Host.ToLevel1 + "key J 0.1\nvibrate 50\nvibrate 0\nvibrate-test\nvibrate-stop\n");
-        Assert.DoesNotContain("AndroidJavaClass", host.Output.Substring(0, host.Output.IndexOf("> key J", StringComparison.Ordinal)));
+        host.Run("vibrate-stop\n" + Host.ToLevel(1) + "key J 0.1\nvibrate 50\nvibrate 0\nvibrate-test\nvibrate-stop\n");
+        Assert.DoesNotContain("AndroidJavaClass", host.Before("key J"));
         Assert.Contains("SataticVibration.Play([0, 10], -1)", host.After("key J"));
         Assert.Contains("SataticVibration.Play([0, 50], -1)", host.After("vibrate 50"));
-        string zero = host.After("vibrate 0");
-        Assert.DoesNotContain("AndroidJavaClass", zero.Substring(0, zero.IndexOf("> vibrate-test", StringComparison.Ordinal)));
+        Assert.DoesNotContain("AndroidJavaClass", host.Between("vibrate 0", "vibrate-test"));
         Assert.Contains("SataticVibration.Play([100, 200, 300, 400], -1)", host.After("vibrate-test"));
         Assert.Contains("SataticVibration.Stop()", host.After("vibrate-stop"));
     }
@@ -463,18 +401,8 @@ public class EconomyTests
     {
         var host = new Host();
         host.Save("PlayerInfo", "Vibrate", "0", "Music", "0");
-        host.Run(Host.ToLevel1 + "vibrate 50\n");
+        host.Run(Host.ToLevel(1) + "vibrate 50\n");
         Assert.DoesNotContain("AndroidJavaClass", host.Output);
         Assert.Matches(@"\[Audio\] music \w+ volume 0 loop", host.Output);
-    }
-
-    // Job 54: the start signs in to Game Center; "not logged in" hides the login button, the answer shows it.
-    [Fact]
-    public void GameCenterAnswerShowsTheLoginButton()
-    {
-        var host = new Host();
-        host.Run("show\nwait 0.1\nshow\n");
-        Assert.Contains("lay_btn (hidden)", Window(Show(host, 1), "LoginWindow"));
-        Assert.Contains("\n  lay_btn\n", Window(Show(host, 2), "LoginWindow"));
     }
 }

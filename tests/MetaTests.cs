@@ -1,5 +1,3 @@
-using System;
-using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -8,46 +6,16 @@ using Xunit;
 // start, currency bar, language, guide and popups. Each test plays the host from the start.
 public class MetaTests
 {
-    // The level map with the new player's guide already done (its record points past the last step).
-    private const string NoGuide = "step";
-    private const string ToInfo1 = Host.ToLevelMap + "click btn_item_00\nwait 1\n";
-
-    private static Host NewHost(bool guideDone = true)
-    {
-        var host = new Host();
-        if (guideDone) host.Save("GuideRecord", NoGuide, "4");
-        return host;
-    }
-
-    // The output of the n-th `show` (1-based), up to the next command.
-    private static string Show(Host host, int n)
-    {
-        string[] parts = host.Output.Split("> show");
-        string part = parts[n];
-        int end = part.IndexOf("\n> ", StringComparison.Ordinal);
-        return end < 0 ? part : part.Substring(0, end + 1);
-    }
-
-    private static string Today()
-    {
-        return DateTime.Now.ToString("d", CultureInfo.InvariantCulture);
-    }
-
-    private static int TimeStamp()
-    {
-        return (int)(DateTime.Now - new DateTime(2017, 6, 1).ToLocalTime()).TotalSeconds;
-    }
-
     // Job 1: the player model is read from the records before the first window.
     [Fact]
     public void BootReadsTheSavedHeroStarsItemsAndRegainsOfflineStamina()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Save("CustonInfo", "fight_id", "101", "unlock_101", "1", "PlayerGrowUp_gain_gold101", "2");
         host.Save("stage_star", "1", "2");
         host.Save("player_item", "3599", "50");
-        host.Save("PlayerInfo", "ClearStage", "1", "HealthPower", "10", "HealthTime", (TimeStamp() - 650).ToString());
-        host.Run(ToInfo1 + "show\n");
+        host.Save("PlayerInfo", "ClearStage", "1", "HealthPower", "10", "HealthTime", (Host.TimeStamp() - 650).ToString());
+        host.Run(Host.ToInfo(1) + "show\n");
         string info = host.After("show");
         Assert.Contains("txt_power_num: 12", info);
         Assert.Contains("txt_gold_num: 50", info);
@@ -61,16 +29,16 @@ public class MetaTests
         Assert.Equal("1", host.Record("CustonInfo")["unlock_100"]);
     }
 
-    // Job 2.
+    // Jobs 2 and 54: the start signs in to Game Center; "not logged in" hides the login button, the answer shows it.
     [Fact]
     public void LoginShowsItsButtonAfterGameCenterAnswersAndEntersTheLevelMap()
     {
-        var host = NewHost();
-        host.Run("show\nwait 1\nshow\nclick btn_login\nwait 1\nshow\n");
-        Assert.Contains("lay_btn (hidden)", Show(host, 1));
-        Assert.Contains("lay_btn\n", Show(host, 2));
-        Assert.Contains("== NewLevelWindow", Show(host, 3));
-        Assert.DoesNotContain("== LoginWindow", Show(host, 3));
+        var host = new Host(true);
+        host.Run("show\nwait 0.1\nshow\nclick btn_login\nwait 1\nshow\n");
+        Assert.Contains("lay_btn (hidden)", host.Show(1, "LoginWindow"));
+        Assert.Contains("\n  lay_btn\n", host.Show(2, "LoginWindow"));
+        Assert.Contains("== NewLevelWindow", host.Show(3));
+        Assert.DoesNotContain("== LoginWindow", host.Show(3));
         Assert.Equal("com.example.boxpuzzle", host.Record("CustonInfo")["MID"]);
     }
 
@@ -78,17 +46,17 @@ public class MetaTests
     [Fact]
     public void DebugMenuStartsTheTypedLevelOrLevelOneOrOpensTheMap()
     {
-        var typed = NewHost();
+        var typed = new Host(true);
         typed.Run("wait 1\ntext txt_lv 2\nclick btn_start_game\nwait 1\nmap\n", "MainMenuWindow");
         Assert.Contains("map level 2", typed.After("map"));
 
-        var empty = NewHost();
+        var empty = new Host(true);
         empty.Save("PlayerInfo", "HealthPower", "0");
         empty.Run("wait 1\nclick btn_start_game\nwait 1\nmap\n", "MainMenuWindow");
         Assert.Contains("map level 1", empty.After("map"));
         Assert.Equal("0", empty.Record("PlayerInfo")["HealthPower"]);
 
-        var map = NewHost();
+        var map = new Host(true);
         map.Run("wait 1\nclick btn_tst\nwait 1\nshow\n", "MainMenuWindow");
         Assert.Contains("== NewLevelWindow", map.After("show"));
     }
@@ -97,10 +65,10 @@ public class MetaTests
     [Fact]
     public void TestWindowIgnoresAnEmptyLevelAndStartsTheTypedOne()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Run("wait 1\nclick btn_test\nwait 1\nshow\ntext txt_test_level 3\nclick btn_test\nwait 1\nmap\n", "TestWindow");
-        Assert.Contains("== TestWindow", Show(host, 1));
-        Assert.DoesNotContain("== LoadingWindow", Show(host, 1));
+        Assert.Contains("== TestWindow", host.Show(1));
+        Assert.DoesNotContain("== LoadingWindow", host.Show(1));
         Assert.Contains("map level 3", host.After("map"));
     }
 
@@ -108,14 +76,14 @@ public class MetaTests
     [Fact]
     public void LoadingScreenCountsUpThenClosesAndStartsTheLevel()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Run("wait 1\nclick btn_start_game\nshow\nwait 0.02\nshow\nwait 0.04\nshow\nwait 0.02\nshow\nmap\n", "MainMenuWindow");
-        Assert.Contains("txt_loading: Loading 20 %", Show(host, 1));
-        Assert.Contains("txt_version: Version:1.0.0", Show(host, 1));
-        Assert.Contains("txt_loading: Loading 40 %", Show(host, 2));
-        Assert.Contains("txt_loading: Loading 80 %", Show(host, 3));
-        Assert.DoesNotContain("== LoadingWindow", Show(host, 4));
-        Assert.Contains("== GameingWindow", Show(host, 4));
+        Assert.Contains("txt_loading: Loading 20 %", host.Show(1));
+        Assert.Contains("txt_version: Version:1.0.0", host.Show(1));
+        Assert.Contains("txt_loading: Loading 40 %", host.Show(2));
+        Assert.Contains("txt_loading: Loading 80 %", host.Show(3));
+        Assert.DoesNotContain("== LoadingWindow", host.Show(4));
+        Assert.Contains("== GameingWindow", host.Show(4));
         Assert.Contains("map level 1", host.After("map"));
     }
 
@@ -123,7 +91,7 @@ public class MetaTests
     [Fact]
     public void LockedLevelClickOpensNothing()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Run(Host.ToLevelMap + "click btn_item_01\nwait 0.2\nshow\n");
         Assert.Contains("no clickable element btn_item_01", host.Output);
         Assert.Contains("img_lock_01\n", host.After("show"));
@@ -134,28 +102,28 @@ public class MetaTests
     [Fact]
     public void SecondPageOpensLevelNineAndAQuickSecondClickIsIgnored()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Save("PlayerInfo", "ClearStage", "8");
         host.Run(Host.ToLevelMap + "click btn_item_00#2\nclick btn_item_01\nwait 0.2\nshow\n"
             + "click btn_return\nwait 0.6\nclick btn_item_01\nwait 0.2\nshow\n");
-        Assert.Contains("txt_lv_num_00: 9", Show(host, 1));
-        Assert.Contains("txt_start_lv_num: Level 9", Show(host, 1));
-        Assert.DoesNotContain("Level 2", Show(host, 1));
-        Assert.Contains("txt_start_lv_num: Level 2", Show(host, 2));
-        Assert.DoesNotContain("Level 9", Show(host, 2));
+        Assert.Contains("txt_lv_num_00: 9", host.Show(1));
+        Assert.Contains("txt_start_lv_num: Level 9", host.Show(1));
+        Assert.DoesNotContain("Level 2", host.Show(1));
+        Assert.Contains("txt_start_lv_num: Level 2", host.Show(2));
+        Assert.DoesNotContain("Level 9", host.Show(2));
     }
 
     // Job 7: the sign-in badge while today's sign-in is due; the bag badge once an upgrade is affordable.
     [Fact]
     public void RedPointsFollowSignInAndAffordableUpgrades()
     {
-        var fresh = NewHost();
+        var fresh = new Host(true);
         fresh.Run(Host.ToLevelMap + "show\n");
         Assert.Matches(@"lay_news_fx\n\s+EFX_ui_news\n", fresh.After("show"));
         Assert.DoesNotContain("EFX_ui_head_worlds", fresh.After("show"));
 
-        var rich = NewHost();
-        rich.Save("PlayerInfo", "last_signday_string", Today());
+        var rich = new Host(true);
+        rich.Save("PlayerInfo", "last_signday_string", Host.Today());
         rich.Save("player_item", "3596", "1000");
         rich.Run(Host.ToLevelMap + "show\n");
         Assert.DoesNotContain("EFX_ui_news", rich.After("show"));
@@ -166,13 +134,13 @@ public class MetaTests
     [Fact]
     public void StageBoardVideoPaysAfterTheAdAndNothingDuringItsCooldown()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Run(Host.ToLevelMap + "click img_video_00\nshow\nwait 0.5\nshow\nclick btn_img_bg\nclick img_video_00\nwait 0.5\nshow\n");
-        Assert.DoesNotContain("== AlterAwardWindow", Show(host, 1));
-        Assert.Contains("txt_gold_num: 0", Show(host, 1));
-        Assert.Matches(@"== AlterAwardWindow\n(.*\n)*\s+item_award_goods\n\s+img_icon\n\s+txt_num: 200", Show(host, 2));
-        Assert.Contains("txt_gold_num: 200", Show(host, 2));
-        Assert.DoesNotContain("== AlterAwardWindow", Show(host, 3));
+        Assert.DoesNotContain("== AlterAwardWindow", host.Show(1));
+        Assert.Contains("txt_gold_num: 0", host.Show(1));
+        Assert.Matches(@"== AlterAwardWindow\n(.*\n)*\s+item_award_goods\n\s+img_icon\n\s+txt_num: 200", host.Show(2));
+        Assert.Contains("txt_gold_num: 200", host.Show(2));
+        Assert.DoesNotContain("== AlterAwardWindow", host.Show(3));
         Assert.Equal("200", host.Record("player_item")["3599"]);
         Assert.Equal("102", host.Record("CustonInfo")["AD_SIGN_DAY_STAGE_BOARD"]);
     }
@@ -181,19 +149,19 @@ public class MetaTests
     [Fact]
     public void BoostersSelectDeselectAndBuyWithOrWithoutEnoughMoney()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Save("player_item", "3505", "2", "3599", "300");
-        host.Run(ToInfo1 + "click btn_use_00\nshow\nclick btn_buyok_00\nshow\n"
+        host.Run(Host.ToInfo(1) + "click btn_use_00\nshow\nclick btn_buyok_00\nshow\n"
             + "click btn_buy_02\nclick btn_ok\nshow\nclick btn_buy_01\nclick btn_ok\nshow\n");
-        Assert.Contains("btn_use_00 (hidden)", Show(host, 1));
-        Assert.Contains("btn_buyok_00\n", Show(host, 1));
-        Assert.Contains("btn_use_00\n", Show(host, 2));
-        Assert.Contains("btn_buyok_00 (hidden)", Show(host, 2));
-        Assert.Contains("btn_buyok_02\n", Show(host, 3));
-        Assert.Contains("txt_item_num_02: 1", Show(host, 3));
-        Assert.Contains("txt_gold_num: 100", Show(host, 3));
-        Assert.Contains("txt_content: Not enough diamonds.", Show(host, 4));
-        Assert.Contains("btn_buy_01\n", Show(host, 4));
+        Assert.Contains("btn_use_00 (hidden)", host.Show(1));
+        Assert.Contains("btn_buyok_00\n", host.Show(1));
+        Assert.Contains("btn_use_00\n", host.Show(2));
+        Assert.Contains("btn_buyok_00 (hidden)", host.Show(2));
+        Assert.Contains("btn_buyok_02\n", host.Show(3));
+        Assert.Contains("txt_item_num_02: 1", host.Show(3));
+        Assert.Contains("txt_gold_num: 100", host.Show(3));
+        Assert.Contains("txt_content: Not enough diamonds.", host.Show(4));
+        Assert.Contains("btn_buy_01\n", host.Show(4));
         Assert.Equal("100", host.Record("player_item")["3599"]);
         Assert.Equal("1", host.Record("player_item")["3501"]);
     }
@@ -202,9 +170,9 @@ public class MetaTests
     [Fact]
     public void StartingALevelSpendsStaminaAndDropsTheChosenBoosters()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Save("player_item", "3505", "2", "3501", "1");
-        host.Run(ToInfo1 + "click btn_use_00\nclick btn_use_02\nclick btn_go\nwait 2\nshow\nwait 4\nmap\n");
+        host.Run(Host.ToInfo(1) + "click btn_use_00\nclick btn_use_02\nclick btn_go\nwait 2\nshow\nwait 4\nmap\n");
         Assert.Contains("== StageGoWindow", host.After("show"));
         Assert.Contains("map level 1", host.After("map"));
         Assert.Equal(2, host.After("map").Count(c => c == '*'));
@@ -218,9 +186,9 @@ public class MetaTests
     [Fact]
     public void BoosterChosenOnAClosedInfoScreenIsNotSpent()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Save("player_item", "3505", "2");
-        host.Run(ToInfo1 + "click btn_use_00\nclick btn_return\nwait 1\nclick btn_item_00\nwait 1\nshow\nclick btn_go\nwait 6\nmap\n");
+        host.Run(Host.ToInfo(1) + "click btn_use_00\nclick btn_return\nwait 1\nclick btn_item_00\nwait 1\nshow\nclick btn_go\nwait 6\nmap\n");
         Assert.Contains("btn_use_00\n", host.After("show"));
         Assert.DoesNotContain("*", host.After("map"));
         Assert.Equal("2", host.Record("player_item")["3505"]);
@@ -230,13 +198,13 @@ public class MetaTests
     [Fact]
     public void NoStaminaAlertsInsteadOfStartingAndTheAlertClosesItself()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Save("PlayerInfo", "HealthPower", "0");
-        host.Run(ToInfo1 + "click btn_go\nwait 1.9\nshow\nwait 0.2\nshow\n");
-        Assert.Contains("txt_content: Not enough energy.", Show(host, 1));
-        Assert.Contains("== Level_InfoWindow", Show(host, 1));
+        host.Run(Host.ToInfo(1) + "click btn_go\nwait 1.9\nshow\nwait 0.2\nshow\n");
+        Assert.Contains("txt_content: Not enough energy.", host.Show(1));
+        Assert.Contains("== Level_InfoWindow", host.Show(1));
         Assert.DoesNotContain("== LoadingWindow", host.Output);
-        Assert.DoesNotContain("== AlterWindow", Show(host, 2));
+        Assert.DoesNotContain("== AlterWindow", host.Show(2));
         Assert.Equal("0", host.Record("PlayerInfo")["HealthPower"]);
     }
 
@@ -244,21 +212,21 @@ public class MetaTests
     [Fact]
     public void CurrencyBarShowsTheItemsAndOpensTheShopOnTheRightTab()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Save("player_item", "3599", "50", "3597", "100", "3596", "7");
         host.Run(Host.ToLevelMap + "show\n"
             + "click btn_add_gold\nwait 0.5\nshow\nclick btn_return\nwait 0.5\n"
             + "click btn_add_diamo\nwait 0.5\nshow\nclick btn_return\nwait 0.5\n"
             + "click btn_add_power\nwait 0.5\nshow\nclick btn_return\nwait 0.5\n"
             + "click btn_add_cookies\nwait 0.5\nshow\n");
-        Assert.Contains("txt_gold_num: 50", Show(host, 1));
-        Assert.Contains("txt_diamo_num: 100", Show(host, 1));
-        Assert.Contains("txt_power_num: 30", Show(host, 1));
-        Assert.Contains("txt_cookies_num: 7", Show(host, 1));
+        Assert.Contains("txt_gold_num: 50", host.Show(1));
+        Assert.Contains("txt_diamo_num: 100", host.Show(1));
+        Assert.Contains("txt_power_num: 30", host.Show(1));
+        Assert.Contains("txt_cookies_num: 7", host.Show(1));
         string[] tabs = { "Gold", "Diamonds", "Energy", "Energy" };
         for (int i = 0; i < tabs.Length; i++)
         {
-            string shop = Show(host, i + 2);
+            string shop = host.Show(i + 2);
             Assert.Matches(@"txt_idx: " + tabs[i] + @"\n\s+lay_ani\n\s+img_btn_idx_down\n", shop);
             Assert.Single(Regex.Matches(shop, @"img_btn_idx_down\n"));
         }
@@ -268,27 +236,31 @@ public class MetaTests
     [Fact]
     public void TextsComeFromTheEnglishColumn()
     {
-        var host = NewHost();
-        host.Run(ToInfo1 + "show\n");
+        var host = new Host(true);
+        host.Run(Host.ToInfo(1) + "show\n");
         Assert.Contains("txt_ad_num: Free Gift", host.After("show"));
         Assert.Contains("txt_start_lv_num: Level 1", host.After("show"));
         Assert.Contains("txt_free_00: Free", host.After("show"));
         Assert.Contains("txt_skill_add_title: Bonus", host.After("show"));
     }
 
-    // Job 26: the guide points at level 1 and GO, then at the d-pad in level 1; d-pad presses finish it and the
-    // level is still won.
+    // Job 26: the guide points at level 1 and GO, then at the d-pad in level 1; the first d-pad press ends it, so the
+    // level is still won with no guide window over the win screen, and level 2's pause button works (it is ignored
+    // while a guide runs).
     [Fact]
     public void NewPlayersGuideRunsFromTheMapIntoLevelOneAndFinishes()
     {
-        var host = NewHost(false);
-        host.Run(Host.ToLevelMap + "show\n" + "click btn_item_00\nwait 1\nclick btn_go\nwait 6\nshow\n"
-            + "press real_ctrl\nrelease real_ctrl\npress real_ctrl\nrelease real_ctrl\nwait 0.5\nshow\nkey J 0.1\nwait 5\nshow\n");
-        Assert.Matches(@"== GuideWindow\n(.*\n)*\s+mask\n\s+finger\n", Show(host, 1));
-        Assert.Contains("== GuideWindow", Show(host, 2));
-        Assert.Contains("== PlayerControlWindow", Show(host, 2));
-        Assert.DoesNotContain("== GuideWindow", Show(host, 3));
-        Assert.Contains("== WinWindow", Show(host, 4));
+        var host = new Host();
+        host.Play(Host.ToLevelMap + "show\nclick btn_item_00\nwait 1\nclick btn_go\nwait 6\nshow\n"
+            + "press real_ctrl\nrelease real_ctrl\nwait 0.5\nshow\nkey J 0.1\nwait 5\nshow\n"
+            + "click btn_continue\nwait 1\nclick btn_item_01\nwait 1\nclick btn_go\nwait 4\nclick btn_return\nwait 1\nshow\n");
+        Assert.Matches(@"== GuideWindow\n(.*\n)*\s+mask\n\s+finger\n", host.Show(1));
+        Assert.Contains("== GuideWindow", host.Show(2));
+        Assert.Contains("== PlayerControlWindow", host.Show(2));
+        Assert.DoesNotContain("== GuideWindow", host.Show(3));
+        Assert.Contains("== WinWindow", host.Show(4));
+        Assert.DoesNotContain("== GuideWindow", host.Show(4));
+        Assert.Contains("== PauseWindow", host.Show(5));
         Assert.Equal("3", host.Record("GuideRecord")["step"]);
         Assert.Equal("1", host.Record("PlayerInfo")["ClearStage"]);
     }
@@ -297,14 +269,14 @@ public class MetaTests
     [Fact]
     public void ConfirmCancelBuysNothingAndTheGoodsPopupClosesOnItsBackground()
     {
-        var host = NewHost();
+        var host = new Host(true);
         host.Save("player_item", "3597", "100");
-        host.Run(ToInfo1 + "click btn_buy_01\nclick btn_cancel\nshow\nclick btn_return\nwait 0.5\n"
+        host.Run(Host.ToInfo(1) + "click btn_buy_01\nclick btn_cancel\nshow\nclick btn_return\nwait 0.5\n"
             + "click btn_add_gold\nwait 0.5\nclick btn_shop\nclick btn_ok\nshow\nclick btn_img_bg\nshow\n");
-        Assert.DoesNotContain("== ConfirmAlterWindow", Show(host, 1));
-        Assert.Contains("btn_buy_01\n", Show(host, 1));
-        Assert.Matches(@"== GoodsAlterWindow\n(.*\n)*\s+item_goods\n\s+txt_num: 1000", Show(host, 2));
-        Assert.DoesNotContain("== GoodsAlterWindow", Show(host, 3));
+        Assert.DoesNotContain("== ConfirmAlterWindow", host.Show(1));
+        Assert.Contains("btn_buy_01\n", host.Show(1));
+        Assert.Matches(@"== GoodsAlterWindow\n(.*\n)*\s+item_goods\n\s+txt_num: 1000", host.Show(2));
+        Assert.DoesNotContain("== GoodsAlterWindow", host.Show(3));
         Assert.Equal("90", host.Record("player_item")["3597"]);
         Assert.Equal("1000", host.Record("player_item")["3599"]);
     }

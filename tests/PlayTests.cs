@@ -7,47 +7,10 @@ using Xunit;
 // fight items and their buffs, loot pickup. Driven through the host from the login as a player would.
 public class PlayTests
 {
-    // Level n from the level map (8 levels a page); the intro runs, the stage has started (controls live 0.5 s after the build).
+    // Level n started from the level map; the intro runs, the stage has started (controls live 0.5 s after the build).
     private static string ToLevel(int n)
     {
-        return Host.ToLevelMap + "click btn_item_0" + (n - 1) % 8 + "#" + ((n - 1) / 8 + 1) + "\nwait 1\nclick btn_go\nwait 2.5\n";
-    }
-
-    // A host whose save has the guide finished (its steps freeze the clock) and levels 1..9 open.
-    private static Host Player(params string[] customInfo)
-    {
-        var host = new Host();
-        host.Save("GuideRecord", "step", "4");
-        host.Save("PlayerInfo", "ClearStage", "9");
-        if (customInfo.Length > 0) host.Save("CustonInfo", customInfo);
-        return host;
-    }
-
-    // Each grid printed by `map` (rows top first), in output order.
-    private static List<string[]> Maps(string output)
-    {
-        var maps = new List<string[]>();
-        string[] lines = output.Split('\n');
-        for (int i = 0; i < lines.Length; i++)
-        {
-            if (!lines[i].StartsWith("map level")) continue;
-            var rows = new List<string>();
-            for (int j = i + 1; j < lines.Length && Regex.IsMatch(lines[j], @"^[.BMP* ]+$"); j++) rows.Add(lines[j]);
-            maps.Add(rows.ToArray());
-        }
-        return maps;
-    }
-
-    // Cell (x, y) of a grid, y counted from the bottom.
-    private static char Cell(string[] map, int x, int y)
-    {
-        return map[map.Length - 1 - y][x];
-    }
-
-    // The output before the last line that starts with `line`.
-    private static string Before(Host host, string line)
-    {
-        return host.Output.Substring(0, host.Output.LastIndexOf(line));
+        return Host.ToLevel(n, "2.5");
     }
 
     private static int Count(string text, string part)
@@ -60,11 +23,11 @@ public class PlayTests
     [Fact]
     public void StartingAStageBuildsTheLevelAndTheMonsterLandsAfterTheWave()
     {
-        var host = Player();
-        host.Run(Host.ToLevelMap + "click btn_item_00\nwait 1\nclick btn_go\nwait 1.8\nmap\nwait 0.7\nmap\n");
-        var maps = Maps(host.Output);
-        Assert.Equal(new[] { ".....", ".....", ".....", ".....", ".....", "..B..", "..P.." }, maps[0]);
-        Assert.Equal('M', Cell(maps[1], 2, 4));
+        var host = Host.Player();
+        host.Run(Host.ToLevel(1, "1.8") + "map\nwait 0.7\nmap\n");
+        var maps = host.Maps();
+        Assert.Equal(new[] { ".....", ".....", ".....", ".....", ".....", "..B..", "..P.." }, maps[0].Rows);
+        Assert.Equal('M', maps[1].Cell(2, 4));
         Assert.Contains("map level 1 hp 3", host.Output);
         Assert.Contains("[Audio] music Bgm_grass", host.Output);
     }
@@ -73,13 +36,12 @@ public class PlayTests
     [Fact]
     public void StageGoIntroShowsGoThenClosesItself()
     {
-        var host = Player();
-        host.Run(Host.ToLevelMap + "click btn_item_00\nwait 1\nclick btn_go\nwait 1.6\nshow\nwait 1.2\nshow\nwait 0.6\nshow\n");
-        string[] shows = host.Output.Split("> show").Skip(1).ToArray();
-        Assert.Contains("== StageGoWindow\n  go_img (hidden)", shows[0]);
-        Assert.Contains("== StageGoWindow\n  go_img\n", shows[1]);
-        Assert.DoesNotContain("StageGoWindow", shows[2]);
-        Assert.Contains("== GameingWindow", shows[2]);
+        var host = Host.Player();
+        host.Run(Host.ToLevel(1, "1.6") + "show\nwait 1.2\nshow\nwait 0.6\nshow\n");
+        Assert.Contains("== StageGoWindow\n  go_img (hidden)", host.Show(1));
+        Assert.Contains("== StageGoWindow\n  go_img\n", host.Show(2));
+        Assert.DoesNotContain("StageGoWindow", host.Show(3));
+        Assert.Contains("== GameingWindow", host.Show(3));
     }
 
     // Job 30: the HUD clock counts the level's 90 s down; the goal (one monster) shows on the HUD and in
@@ -87,68 +49,67 @@ public class PlayTests
     [Fact]
     public void HudCountsTheTimeDownAndShowsTheGoal()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(1) + "show\nwait 5\nshow\n");
-        string[] shows = host.Output.Split("> show").Skip(1).ToArray();
-        Assert.Contains("txt_info_time: 01:28", shows[0]);
-        Assert.Contains("txt_info_time: 01:23", shows[1]);
-        Assert.Matches(@"== GameingWindow(\n .*)*\n  txt_num: X1", shows[1]);
-        Assert.Matches(@"== VictoriesRequiredWindow\n  img_icon\n  txt_dec: Goal\n  txt_num: X1", shows[1]);
+        Assert.Contains("txt_info_time: 01:28", host.Show(1));
+        Assert.Contains("txt_info_time: 01:23", host.Show(2));
+        Assert.Matches(@"== GameingWindow(\n .*)*\n  txt_num: X1", host.Show(2));
+        Assert.Matches(@"== VictoriesRequiredWindow\n  img_icon\n  txt_dec: Goal\n  txt_num: X1", host.Show(2));
     }
 
     // Job 31: W/A/S/D walk the hero; the crate, water and the map's border stop him, always on the grid.
     [Fact]
     public void KeysWalkTheHeroUntilABoxWaterOrTheBorderStopsHim()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(1) + "key W 0.5\nmap\nkey A 1\nmap\nkey W 2.5\nmap\nkey D 0.5\nmap\n");
-        var maps = Maps(host.Output);
-        Assert.Equal('P', Cell(maps[0], 2, 0));
-        Assert.Equal('P', Cell(maps[1], 0, 0));
-        Assert.Equal('P', Cell(maps[2], 0, 5));
-        Assert.Equal('P', Cell(maps[3], 0, 5));
+        var maps = host.Maps();
+        Assert.Equal('P', maps[0].Cell(2, 0));
+        Assert.Equal('P', maps[1].Cell(0, 0));
+        Assert.Equal('P', maps[2].Cell(0, 5));
+        Assert.Equal('P', maps[3].Cell(0, 5));
     }
 
     // Job 31: before the stage has started (0.5 s after the build) the keys do nothing.
     [Fact]
     public void KeysBeforeTheStartAreIgnored()
     {
-        var host = Player();
-        host.Run(Host.ToLevelMap + "click btn_item_00\nwait 1\nclick btn_go\nwait 1.5\nkey A 0.3\nwait 1\nmap\n");
-        Assert.Equal('P', Cell(Maps(host.Output)[0], 2, 0));
+        var host = Host.Player();
+        host.Run(Host.ToLevel(1, "1.5") + "key A 0.3\nwait 1\nmap\n");
+        Assert.Equal('P', host.Maps()[0].Cell(2, 0));
     }
 
     // Job 31: a finger on the d-pad (`real_ctrl`) walks the hero toward the nearest of its points until a blocker.
     [Fact]
     public void DpadWalksTheHeroTowardTheTouchedPoint()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(1) + "press real_ctrl -90 10\nwait 1\nrelease real_ctrl\nmap\n");
-        Assert.Equal('P', Cell(Maps(host.Output)[0], 0, 0));
+        Assert.Equal('P', host.Maps()[0].Cell(0, 0));
     }
 
     // Job 32: the joystick walks the hero in the nearest of four directions and stops him when let go.
     [Fact]
     public void JoystickWalksTheHeroAndStopsWhenLetGo()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(1) + "drag JoyClick -1 0.2\nwait 0.3\nenddrag JoyClick\nwait 1\nmap\ndrag JoyClick 0.1 1\nwait 1\nmap\n");
-        var maps = Maps(host.Output);
-        Assert.Equal('P', Cell(maps[0], 1, 0));
-        Assert.Equal('P', Cell(maps[1], 1, 1));
+        var maps = host.Maps();
+        Assert.Equal('P', maps[0].Cell(1, 0));
+        Assert.Equal('P', maps[1].Cell(1, 1));
     }
 
     // Job 34: the pushed crate slides to the last free cell (the top row); the `push` button pushes.
     [Fact]
     public void PushSlidesTheBoxToTheLastFreeCell()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(5) + "key W 1\nmap\npress push\nrelease push\nwait 1.5\nmap\n");
-        var maps = Maps(host.Output);
-        Assert.Equal('P', Cell(maps[0], 0, 2));
-        Assert.Equal('B', Cell(maps[0], 0, 3));
-        Assert.Equal('B', Cell(maps[1], 0, 8));
-        Assert.NotEqual('B', Cell(maps[1], 0, 3));
+        var maps = host.Maps();
+        Assert.Equal('P', maps[0].Cell(0, 2));
+        Assert.Equal('B', maps[0].Cell(0, 3));
+        Assert.Equal('B', maps[1].Cell(0, 8));
+        Assert.NotEqual('B', maps[1].Cell(0, 3));
     }
 
     // Job 34: the pillar (speed 0) does not move and plays the refusal sound; a push within 0.5 s of the last
@@ -156,70 +117,70 @@ public class PlayTests
     [Fact]
     public void ImmovableBoxRefusesAndPushesWaitHalfASecond()
     {
-        var host = Player();
-        host.Run(ToLevel(6) + "drag JoyClick 1 0\nwait 0.9\nenddrag JoyClick\nkey W 2\nkey J 0.02\nwait 0.3\nkey J 0.02\nwait 0.5\nmap\nkey J 0.02\nwait 0.5\n");
-        Assert.Equal(1, Count(Before(host, "> key J"), "Snd_0019"));
+        var host = Host.Player();
+        host.Run(ToLevel(6) + Host.Walk(1, 0, "0.9") + "key W 2\nkey J 0.02\nwait 0.3\nkey J 0.02\nwait 0.5\nmap\nkey J 0.02\nwait 0.5\n");
+        Assert.Equal(1, Count(host.Before("key J"), "Snd_0019"));
         Assert.Equal(2, Count(host.Output, "Snd_0019"));
-        Assert.Equal('B', Cell(Maps(host.Output)[0], 3, 4));
-        Assert.Equal('P', Cell(Maps(host.Output)[0], 3, 3));
+        Assert.Equal('B', host.Maps()[0].Cell(3, 4));
+        Assert.Equal('P', host.Maps()[0].Cell(3, 3));
     }
 
     // Job 34: a push with an empty cell in front moves nothing and plays no push sound.
     [Fact]
     public void PushWithNothingInFrontDoesNothing()
     {
-        var host = Player();
-        host.Run(ToLevel(1) + "drag JoyClick -1 0\nwait 0.3\nenddrag JoyClick\nkey J 0.02\nwait 1\nmap\n");
+        var host = Host.Player();
+        host.Run(ToLevel(1) + Host.Walk(-1, 0, "0.3") + "key J 0.02\nwait 1\nmap\n");
         Assert.DoesNotContain("Snd_0005", host.Output);
-        Assert.Equal('B', Cell(Maps(host.Output)[0], 2, 1));
-        Assert.Equal('P', Cell(Maps(host.Output)[0], 1, 0));
+        Assert.Equal('B', host.Maps()[0].Cell(2, 1));
+        Assert.Equal('P', host.Maps()[0].Cell(1, 0));
     }
 
     // Job 35, dieway 1: a fragile crate pushed against water breaks.
     [Fact]
     public void FragileBoxBreaksWhenPushedAgainstABlocker()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(8) + "key W 1\nkey A 1\nkey W 1.5\nkey A 1\nkey S 0.5\nkey J 0.02\nwait 1\nkey S 0.5\nmap\nkey J 0.02\nwait 0.5\nmap\n");
-        var maps = Maps(host.Output);
-        Assert.Equal('B', Cell(maps[0], 0, 2));
+        var maps = host.Maps();
+        Assert.Equal('B', maps[0].Cell(0, 2));
         Assert.Contains("Snd_box_break", host.After("key J"));
-        Assert.NotEqual('B', Cell(maps[1], 0, 2));
+        Assert.NotEqual('B', maps[1].Cell(0, 2));
     }
 
     // Job 35, dieway 2: an ice block (pushed with Space) breaks where it stops.
     [Fact]
     public void IceBoxBreaksWhereItStops()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(9) + "key W 1\nkey Space 0.02\nwait 1\nmap\n");
-        var map = Maps(host.Output)[0];
+        var map = host.Maps()[0];
         Assert.Contains("Snd_box_break", host.After("key Space"));
-        Assert.NotEqual('B', Cell(map, 0, 3));
-        Assert.NotEqual('B', Cell(map, 0, 4));
-        Assert.Equal('B', Cell(map, 0, 5));
+        Assert.NotEqual('B', map.Cell(0, 3));
+        Assert.NotEqual('B', map.Cell(0, 4));
+        Assert.Equal('B', map.Cell(0, 5));
     }
 
     // Job 35, dieway 3: a stone pushed against the border stays whole.
     [Fact]
     public void StoneSurvivesBeingPushedAgainstTheBorder()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(7) + "key W 1\nkey J 0.02\nwait 1\nkey W 1.5\nkey J 0.02\nwait 1\nmap\n");
         Assert.Contains("Snd_0005", host.After("key J"));
         Assert.DoesNotContain("Snd_box_break", host.Output);
-        Assert.Equal('B', Cell(Maps(host.Output)[0], 0, 8));
+        Assert.Equal('B', host.Maps()[0].Cell(0, 8));
     }
 
     // Job 35, dieway 5: a crate sliding into glass breaks the glass; the glass goal count drops on the HUD.
     [Fact]
     public void GlassBreaksWhenACrateHitsIt()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(4) + "key W 1.5\nkey J 0.02\nwait 1\nmap\nshow\n");
-        var map = Maps(host.Output)[0];
-        Assert.Equal('B', Cell(map, 1, 6));
-        Assert.NotEqual('B', Cell(map, 1, 7));
+        var map = host.Maps()[0];
+        Assert.Equal('B', map.Cell(1, 6));
+        Assert.NotEqual('B', map.Cell(1, 7));
         Assert.Matches(@"== GameingWindow(\n .*)*\n  txt_num: X2", host.After("show"));
     }
 
@@ -227,50 +188,50 @@ public class PlayTests
     [Fact]
     public void KeyBreaksTheLockItHits()
     {
-        var host = Player();
-        host.Run(ToLevel(5) + "key W 1\nkey D 1\nkey W 1\ndrag JoyClick 1 0\nwait 0.6\nenddrag JoyClick\ndrag JoyClick 0 1\nwait 0.3\nenddrag JoyClick\nkey D 0.3\nmap\nkey J 0.02\nwait 1\nmap\n");
-        var maps = Maps(host.Output);
-        Assert.Equal('P', Cell(maps[0], 3, 5));
-        Assert.Equal('B', Cell(maps[0], 6, 5));
-        Assert.Equal('B', Cell(maps[1], 5, 5));
-        Assert.NotEqual('B', Cell(maps[1], 6, 5));
+        var host = Host.Player();
+        host.Run(ToLevel(5) + "key W 1\nkey D 1\nkey W 1\n" + Host.Walk(1, 0, "0.6") + Host.Walk(0, 1, "0.3") + "key D 0.3\nmap\nkey J 0.02\nwait 1\nmap\n");
+        var maps = host.Maps();
+        Assert.Equal('P', maps[0].Cell(3, 5));
+        Assert.Equal('B', maps[0].Cell(6, 5));
+        Assert.Equal('B', maps[1].Cell(5, 5));
+        Assert.NotEqual('B', maps[1].Cell(6, 5));
     }
 
     // Job 35, dieway 7: the bomb breaks when it stops against stone (its hurtbox); the stone stays.
     [Fact]
     public void BombBreaksWhenItHitsStone()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(5) + "key W 1\nkey D 1\nkey W 1\nmap\nkey J 0.02\nwait 1\nmap\n");
-        var maps = Maps(host.Output);
-        Assert.Equal('B', Cell(maps[0], 1, 5));
+        var maps = host.Maps();
+        Assert.Equal('B', maps[0].Cell(1, 5));
         Assert.Contains("Snd_box_break", host.After("key J"));
-        Assert.NotEqual('B', Cell(maps[1], 1, 6));
-        Assert.Equal('B', Cell(maps[1], 1, 7));
+        Assert.NotEqual('B', maps[1].Cell(1, 6));
+        Assert.Equal('B', maps[1].Cell(1, 7));
     }
 
     // Job 35, diecall: the nest (dieway 1) pushed against a crate breaks and calls a monster next to it.
     [Fact]
     public void NestBrokenAgainstACrateCallsAMonster()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(5) + "key W 1\nkey D 1\nkey J 0.02\nwait 1\nkey D 1\nmap\nkey J 0.02\nwait 0.5\nmap\n");
-        var maps = Maps(host.Output);
-        Assert.Equal('B', Cell(maps[0], 4, 2));
+        var maps = host.Maps();
+        Assert.Equal('B', maps[0].Cell(4, 2));
         Assert.Contains("create_monster_LIVE 5001 3 2", host.After("key J"));
-        Assert.NotEqual('B', Cell(maps[1], 4, 2));
+        Assert.NotEqual('B', maps[1].Cell(4, 2));
     }
 
     // Job 35, boxchange: the cracked crate breaks into a plain crate, which then no longer breaks.
     [Fact]
     public void CrackedCrateTurnsIntoACrate()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(8) + "key W 1\nkey A 1\nkey W 1.5\nkey J 0.02\nwait 1\nkey W 1\nkey J 0.02\nwait 0.6\nmap\nkey J 0.02\nwait 0.6\nmap\n");
         Assert.Equal(1, Count(host.Output, "Snd_box_break"));
-        Assert.Contains("Snd_box_break", Before(host, "> key J"));
-        Assert.Equal('B', Cell(Maps(host.Output)[0], 1, 7));
-        Assert.Equal('B', Cell(Maps(host.Output)[1], 1, 7));
+        Assert.Contains("Snd_box_break", host.Before("key J"));
+        Assert.Equal('B', host.Maps()[0].Cell(1, 7));
+        Assert.Equal('B', host.Maps()[1].Cell(1, 7));
     }
 
     // Jobs 35 and 39 (and the HUD): the goal crate breaks against a crate and leaves its supply (3450) where it
@@ -278,21 +239,19 @@ public class PlayTests
     [Fact]
     public void GoalCrateLeavesItsItemAndWalkingOntoItCollectsIt()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(3) + "key W 1\nkey D 1\nkey J 0.02\nwait 1\nkey D 1\nkey J 0.02\nwait 0.3\nshow\nkey D 1\nwait 0.5\nshow\n");
-        string[] parts = host.Output.Split("> show");
-        Assert.Contains("Snd_box_break", parts[0]);
-        Assert.Matches(@"== GameingWindow(\n .*)*\n  img_info_star_00 \(hidden\)(\n .*)*\n  txt_num: X2", parts[1]);
-        Assert.Contains("Snd_0028", parts[1]);
-        Assert.Matches(@"== GameingWindow(\n .*)*\n  img_info_star_00\n(  .*\n)*  txt_num: X1", parts[2]);
+        Assert.Contains("Snd_box_break", host.Between("key J", "show"));
+        Assert.Matches(@"== GameingWindow(\n .*)*\n  img_info_star_00 \(hidden\)(\n .*)*\n  txt_num: X2", host.Show(1));
+        Assert.Contains("Snd_0028", host.Between("key D 1", "show"));
+        Assert.Matches(@"== GameingWindow(\n .*)*\n  img_info_star_00\n(  .*\n)*  txt_num: X1", host.Show(2));
     }
 
     // Job 36: the skill button shows only from ClearStage 2 on.
     [Fact]
     public void SkillButtonIsHiddenBeforeLevelTwoIsCleared()
     {
-        var host = new Host();
-        host.Save("GuideRecord", "step", "4");
+        var host = new Host(true);
         host.Run(ToLevel(1) + "show\n");
         Assert.Contains("  skill (hidden)", host.After("show"));
     }
@@ -301,32 +260,32 @@ public class PlayTests
     [Fact]
     public void SwapSkillTakesTheCrateThenCoolsDown()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(1) + "press skill\nrelease skill\nwait 0.5\nmap\npress skill\nrelease skill\n");
-        Assert.DoesNotContain("Snd_0020", Before(host, "> map"));
+        Assert.DoesNotContain("Snd_0020", host.Before("map"));
         Assert.Contains("Snd_0020", host.After("press skill"));
-        Assert.Equal('B', Cell(Maps(host.Output)[0], 2, 1));
+        Assert.Equal('B', host.Maps()[0].Cell(2, 1));
     }
 
     // Job 36, hero 100: a stone is no swap target: the first use is refused with the sound.
     [Fact]
     public void SwapSkillRefusesAStone()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(7) + "key W 1\npress skill\nrelease skill\nwait 0.5\nmap\n");
         Assert.Contains("Snd_0020", host.After("press skill"));
-        Assert.Equal('B', Cell(Maps(host.Output)[0], 0, 4));
+        Assert.Equal('B', host.Maps()[0].Cell(0, 4));
     }
 
     // Job 36, hero 101 (502 jump): the hero leaps over the crate onto the free cell behind it.
     [Fact]
     public void JumpSkillLeapsOverTheCrate()
     {
-        var host = Player("fight_id", "101", "unlock_101", "1");
+        var host = Host.Player("fight_id", "101", "unlock_101", "1");
         host.Run(ToLevel(1) + "press skill\nrelease skill\nwait 1\nmap\n");
-        var map = Maps(host.Output)[0];
-        Assert.Equal('P', Cell(map, 2, 2));
-        Assert.Equal('B', Cell(map, 2, 1));
+        var map = host.Maps()[0];
+        Assert.Equal('P', map.Cell(2, 2));
+        Assert.Equal('B', map.Cell(2, 1));
     }
 
     // Job 36, hero 102 (503 lift and throw): the crate is lifted (no pushing while it is held), then thrown
@@ -334,20 +293,20 @@ public class PlayTests
     [Fact]
     public void LiftSkillPicksUpTheCrateAndThrowsItAhead()
     {
-        var host = Player("fight_id", "102", "unlock_102", "1");
+        var host = Host.Player("fight_id", "102", "unlock_102", "1");
         host.Run(ToLevel(1) + "press skill\nrelease skill\nkey J 0.02\nwait 1\ndrag JoyClick -1 0\nenddrag JoyClick\npress skill\nrelease skill\nwait 1\nmap\n");
-        var map = Maps(host.Output)[0];
+        var map = host.Maps()[0];
         Assert.Contains("HoldUpBox", host.Output);
         Assert.DoesNotContain("Snd_0005", host.Output);
-        Assert.Equal('B', Cell(map, 1, 0));
-        Assert.NotEqual('B', Cell(map, 2, 1));
+        Assert.Equal('B', map.Cell(1, 0));
+        Assert.NotEqual('B', map.Cell(2, 1));
     }
 
     // Job 37: an owned fight item is used at once: the count drops and the effect shows.
     [Fact]
     public void OwnedFightItemIsUsed()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Save("player_item", "3502", "2");
         host.Run(ToLevel(1) + "click item_1\nwait 0.2\nshow\n");
         Assert.Contains("item_num_1: 1", host.After("show"));
@@ -360,13 +319,12 @@ public class PlayTests
     [Fact]
     public void MissingFightItemIsBoughtThroughTheConfirmDialog()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Save("player_item", "3599", "500");
         host.Run(ToLevel(1) + "click item_2\nshow\nwait 3\nshow\nclick btn_ok\nwait 0.2\nshow\n");
-        string[] shows = host.Output.Split("> show").Skip(1).ToArray();
-        Assert.Matches(@"== ConfirmAlterWindow(\n .*)*\n  txt_num: 150\n  txt_dec: Speed Up", shows[0]);
-        Assert.Equal(Regex.Match(shows[0], "txt_info_time: .*").Value, Regex.Match(shows[1], "txt_info_time: .*").Value);
-        Assert.Contains("EFX_ui_sudu", shows[2]);
+        Assert.Matches(@"== ConfirmAlterWindow(\n .*)*\n  txt_num: 150\n  txt_dec: Speed Up", host.Show(1));
+        Assert.Equal(Regex.Match(host.Show(1), "txt_info_time: .*").Value, Regex.Match(host.Show(2), "txt_info_time: .*").Value);
+        Assert.Contains("EFX_ui_sudu", host.Show(3));
         Assert.Equal("350", host.Record("player_item")["3599"]);
         Assert.Equal("0", host.Record("player_item")["3503"]);
     }
@@ -375,12 +333,11 @@ public class PlayTests
     [Fact]
     public void MissingFightItemWithoutGoldAlertsAndCancelResumes()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Run(ToLevel(1) + "click item_1\nclick btn_ok\nwait 0.2\nshow\nclick item_3\nclick btn_cancel\nshow\nwait 2\nshow\n");
-        string[] shows = host.Output.Split("> show").Skip(1).ToArray();
-        Assert.Contains("txt_content: Not enough gold.", shows[0]);
-        Assert.DoesNotContain("ConfirmAlterWindow", shows[2]);
-        Assert.NotEqual(Regex.Match(shows[1], "txt_info_time: .*").Value, Regex.Match(shows[2], "txt_info_time: .*").Value);
+        Assert.Contains("txt_content: Not enough gold.", host.Show(1));
+        Assert.DoesNotContain("ConfirmAlterWindow", host.Show(3));
+        Assert.NotEqual(Regex.Match(host.Show(2), "txt_info_time: .*").Value, Regex.Match(host.Show(3), "txt_info_time: .*").Value);
         Assert.False(host.Record("player_item").ContainsKey("3502"));
     }
 
@@ -389,9 +346,9 @@ public class PlayTests
     public void PowerItemSpeedsUpPushedBoxes()
     {
         string push = "key W 1\nkey J 0.02\nwait 0.7\n";
-        var plain = Player();
+        var plain = Host.Player();
         plain.Run(ToLevel(5) + push);
-        var strong = Player();
+        var strong = Host.Player();
         strong.Save("player_item", "3502", "1");
         strong.Run(ToLevel(5) + "click item_1\n" + push);
         Assert.DoesNotContain("Snd_kick", plain.After("key J"));
@@ -402,12 +359,12 @@ public class PlayTests
     [Fact]
     public void SpeedItemSpeedsTheHeroUpForTenSeconds()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Save("player_item", "3503", "1");
         host.Run(ToLevel(1) + "key A 1\nclick item_2\nkey W 0.6\nmap\nkey S 2\nwait 8\nkey W 0.6\nmap\n");
-        var maps = Maps(host.Output);
-        Assert.Equal('P', Cell(maps[0], 0, 3));
-        Assert.Equal('P', Cell(maps[1], 0, 2));
+        var maps = host.Maps();
+        Assert.Equal('P', maps[0].Cell(0, 3));
+        Assert.Equal('P', maps[1].Cell(0, 2));
     }
 
     // Job 38, stun (3504 ice): the two monsters stand still for the item's 5 s (the patrol monster, which
@@ -415,16 +372,16 @@ public class PlayTests
     [Fact]
     public void IceItemFreezesTheMonsters()
     {
-        var host = Player();
+        var host = Host.Player();
         host.Save("player_item", "3504", "1");
         host.Run(ToLevel(6) + "wait 0.5\nclick item_3\nmap\nwait 4.5\nmap\n");
-        var maps = Maps(host.Output);
+        var maps = host.Maps();
         var frozen = new List<int>();
         for (int x = 0; x < 7; x++)
             for (int y = 0; y < 9; y++)
-                if (Cell(maps[0], x, y) == 'M' && !(x == 3 && y == 6)) frozen.Add(x * 10 + y);
+                if (maps[0].Cell(x, y) == 'M' && !(x == 3 && y == 6)) frozen.Add(x * 10 + y);
         Assert.Equal(2, frozen.Count);
-        Assert.All(frozen, xy => Assert.Equal('M', Cell(maps[1], xy / 10, xy % 10)));
+        Assert.All(frozen, xy => Assert.Equal('M', maps[1].Cell(xy / 10, xy % 10)));
         Assert.Equal("0", host.Record("player_item")["3504"]);
     }
 
@@ -432,9 +389,8 @@ public class PlayTests
     [Fact]
     public void HitMakesTheHeroInvincibleForTwoSeconds()
     {
-        var host = Player("fight_id", "101", "unlock_101", "1");
+        var host = Host.Player("fight_id", "101", "unlock_101", "1");
         host.Run(ToLevel(1) + "press skill\nrelease skill\nwait 0.5\nkey W 1\nmap\nwait 1.4\nmap\nwait 2\nmap\n");
-        string[] hp = Regex.Matches(host.Output, @"map level 1 hp (\d)").Select(m => m.Groups[1].Value).ToArray();
-        Assert.Equal(new[] { "2", "2", "1" }, hp);
+        Assert.Equal(new[] { 2, 2, 1 }, host.Maps().Select(m => m.Hp));
     }
 }

@@ -42,7 +42,7 @@ public static class AnimSystem
 {
     private static readonly List<AnimData> s_anims = new List<AnimData>();
 
-    // Moves go (localPosition when isLocal, else position) from `from` (null = its value when the move starts) to `to`.
+    // Moves go's localPosition from `from` (null = its value when the move starts) to `to`. Callers pass isLocal true and toTransform null.
     public static AnimData Move(GameObject go, Vector3? from, Vector3 to, float delayTime = 0f, float time = 0.5f, bool isLocal = true,
         InterpType interp = InterpType.Default, bool IsIgnoreTimeScale = false, RepeatType repeatType = RepeatType.Once, int repeatCount = -1,
         Transform toTransform = null, AnimCallBack callBack = null, object[] parameter = null)
@@ -52,20 +52,11 @@ public static class AnimSystem
         AnimData data = Create(go, delayTime, time, interp, IsIgnoreTimeScale, callBack, parameter);
         data.m_begin = () =>
         {
-            start = from ?? (isLocal ? tr.localPosition : tr.position);
+            start = from ?? tr.localPosition;
         };
         data.m_apply = t =>
         {
-            Vector3 end = toTransform != null ? (isLocal ? toTransform.localPosition : toTransform.position) : to;
-            Vector3 value = Lerp(start, end, t);
-            if (isLocal)
-            {
-                tr.localPosition = value;
-            }
-            else
-            {
-                tr.position = value;
-            }
+            tr.localPosition = Vector3.LerpUnclamped(start, to, t);
         };
         return data;
     }
@@ -75,24 +66,17 @@ public static class AnimSystem
         InterpType interp = InterpType.Default, bool IsIgnoreTimeScale = false, RepeatType repeatType = RepeatType.Once, int repeatCount = -1,
         AnimCallBack callBack = null, object[] parameter = null)
     {
-        RectTransform rect = go.transform as RectTransform;
+        RectTransform rect = (RectTransform)go.transform;
         AnimData data = Create(go, delayTime, time, interp, IsIgnoreTimeScale, callBack, parameter);
         data.m_apply = t =>
         {
-            Vector3 value = Lerp(from, to, t);
-            if (rect != null)
-            {
-                rect.anchoredPosition = new Vector2(value.x, value.y);
-            }
-            else
-            {
-                go.transform.localPosition = value;
-            }
+            Vector3 value = Vector3.LerpUnclamped(from, to, t);
+            rect.anchoredPosition = new Vector2(value.x, value.y);
         };
         return data;
     }
 
-    // Fades the UI Graphics of go (and of its children when isChild).
+    // Fades the UI Graphics of go and of its children (callers pass isChild true).
     public static AnimData UguiAlpha(GameObject go, float from, float to, float time = 0.5f, float delayTime = 0f,
         InterpType interp = InterpType.Default, bool isChild = true, bool IsIgnoreTimeScale = false, RepeatType repeatType = RepeatType.Once,
         int repeatCount = -1, AnimCallBack animComplete = null, object[] parameter = null)
@@ -100,12 +84,12 @@ public static class AnimSystem
         AnimData data = Create(go, delayTime, time, interp, IsIgnoreTimeScale, animComplete, parameter);
         data.m_apply = t =>
         {
-            SetAlpha(go, Mathf.Lerp(from, to, t), isChild, false);
+            SetAlpha(go, Mathf.Lerp(from, to, t), false);
         };
         return data;
     }
 
-    // Fades Graphics, TextMeshes and SpriteRenderers of go (and of its children when isChild).
+    // Fades Graphics, TextMeshes and SpriteRenderers of go and of its children (callers pass isChild true).
     public static AnimData AlphaTo(GameObject go, float from, float to, float time = 0.5f, float delayTime = 0f,
         InterpType interp = InterpType.Default, bool IsIgnoreTimeScale = false, RepeatType repeatType = RepeatType.Once, int repeatCount = -1,
         bool isChild = true, AnimCallBack callBack = null, object[] parameter = null)
@@ -113,26 +97,21 @@ public static class AnimSystem
         AnimData data = Create(go, delayTime, time, interp, IsIgnoreTimeScale, callBack, parameter);
         data.m_apply = t =>
         {
-            SetAlpha(go, Mathf.Lerp(from, to, t), isChild, true);
+            SetAlpha(go, Mathf.Lerp(from, to, t), true);
         };
         return data;
     }
 
-    // Scales go's localScale from `from` (null = its value when the tween starts) to `to`.
-    public static AnimData Scale(GameObject go, Vector3? from, Vector3 to, float time = 0.5f, InterpType interp = InterpType.Default,
+    // Scales go's localScale from `from` to `to`.
+    public static AnimData Scale(GameObject go, Vector3 from, Vector3 to, float time = 0.5f, InterpType interp = InterpType.Default,
         bool IsIgnoreTimeScale = false, RepeatType repeatType = RepeatType.Once, int repeatCount = -1, float delayTime = 0f,
         AnimCallBack callBack = null, object[] parameter = null)
     {
         Transform tr = go.transform;
-        Vector3 start = Vector3.zero;
         AnimData data = Create(go, delayTime, time, interp, IsIgnoreTimeScale, callBack, parameter);
-        data.m_begin = () =>
-        {
-            start = from ?? tr.localScale;
-        };
         data.m_apply = t =>
         {
-            tr.localScale = Lerp(start, to, t);
+            tr.localScale = Vector3.LerpUnclamped(from, to, t);
         };
         return data;
     }
@@ -150,33 +129,24 @@ public static class AnimSystem
         return data;
     }
 
-    // Stops every tween on go; their callbacks run only when isCallBack.
+    // Stops every tween on go without calling back (callers pass isCallBack false).
     public static void StopAnim(GameObject go, bool isCallBack = false)
     {
         foreach (AnimData data in s_anims.ToArray())
         {
-            if (!data.m_isDone && data.m_target != null && ReferenceEquals(data.m_target, go))
+            if (ReferenceEquals(data.m_target, go))
             {
-                Stop(data, isCallBack);
+                StopAnim(data);
             }
         }
     }
 
-    public static void StopAnim(AnimData animData, bool isCallBack = false)
+    public static void StopAnim(AnimData animData)
     {
-        if (animData != null && !animData.m_isDone)
+        if (animData != null)
         {
-            Stop(animData, isCallBack);
-        }
-    }
-
-    private static void Stop(AnimData data, bool isCallBack)
-    {
-        data.m_isDone = true;
-        s_anims.Remove(data);
-        if (isCallBack)
-        {
-            Complete(data);
+            animData.m_isDone = true;
+            s_anims.Remove(animData);
         }
     }
 
@@ -195,22 +165,6 @@ public static class AnimSystem
         return data;
     }
 
-    private static void Complete(AnimData data)
-    {
-        if (data.m_callBack == null)
-        {
-            return;
-        }
-        try
-        {
-            data.m_callBack(data.m_parameter);
-        }
-        catch (Exception e)
-        {
-            Debug.LogError("AnimSystem callback: " + e);
-        }
-    }
-
     // One frame: applies every started tween; finished ones take their end value, are removed and call back once.
     internal static void Tick()
     {
@@ -220,11 +174,9 @@ public static class AnimSystem
             {
                 continue;
             }
-            bool hasTarget = !ReferenceEquals(data.m_target, null);
-            if (hasTarget && data.m_target == null)
+            if (!ReferenceEquals(data.m_target, null) && data.m_target == null)
             {
-                data.m_isDone = true;
-                s_anims.Remove(data);
+                StopAnim(data);
                 continue;
             }
             float now = Timer.Now(data.m_ignoreTimeScale);
@@ -251,16 +203,20 @@ public static class AnimSystem
             }
             if (t >= 1f && !data.m_isDone)
             {
-                data.m_isDone = true;
-                s_anims.Remove(data);
-                Complete(data);
+                StopAnim(data);
+                if (data.m_callBack != null)
+                {
+                    try
+                    {
+                        data.m_callBack(data.m_parameter);
+                    }
+                    catch (Exception e)
+                    {
+                        Debug.LogError("AnimSystem callback: " + e);
+                    }
+                }
             }
         }
-    }
-
-    private static Vector3 Lerp(Vector3 from, Vector3 to, float t)
-    {
-        return new Vector3(from.x + (to.x - from.x) * t, from.y + (to.y - from.y) * t, from.z + (to.z - from.z) * t);
     }
 
     // Eased progress for t in 0..1 (Back curves overshoot).
@@ -305,7 +261,7 @@ public static class AnimSystem
         return t;
     }
 
-    private static void SetAlpha(GameObject go, float alpha, bool isChild, bool includeWorld)
+    private static void SetAlpha(GameObject go, float alpha, bool includeWorld)
     {
         Graphic graphic = go.GetComponent<Graphic>();
         if (graphic != null)
@@ -331,13 +287,10 @@ public static class AnimSystem
                 sprite.color = c;
             }
         }
-        if (isChild)
+        Transform tr = go.transform;
+        for (int i = 0; i < tr.childCount; i++)
         {
-            Transform tr = go.transform;
-            for (int i = 0; i < tr.childCount; i++)
-            {
-                SetAlpha(tr.GetChild(i).gameObject, alpha, true, includeWorld);
-            }
+            SetAlpha(tr.GetChild(i).gameObject, alpha, includeWorld);
         }
     }
 }

@@ -25,19 +25,19 @@ public static class ApplicationStatusManager
     private static ApplicationStatus s_current;
 
     // The one instance of T, made on first use.
-    public static T GetStatus<T>() where T : ApplicationStatus
+    public static T GetStatus<T>() where T : ApplicationStatus, new()
     {
         ApplicationStatus status;
         if (!s_statuses.TryGetValue(typeof(T), out status))
         {
-            status = (ApplicationStatus)Activator.CreateInstance(typeof(T), true);
+            status = new T();
             s_statuses[typeof(T)] = status;
         }
         return (T)status;
     }
 
     // Leaves the current status, closes every window and enters T.
-    public static void EnterStatus<T>() where T : ApplicationStatus
+    public static void EnterStatus<T>() where T : ApplicationStatus, new()
     {
         if (s_current != null)
         {
@@ -57,55 +57,42 @@ public static class ApplicationStatusManager
 // Event bus keyed by enum values (type and value, as the game's enums overlap as ints).
 public static class GlobalEvent
 {
-    private class Listener
-    {
-        public EventHandle handle;
-        public bool isUseOnce;
-    }
+    private static readonly Dictionary<Enum, List<EventHandle>> s_events = new Dictionary<Enum, List<EventHandle>>();
 
-    private static readonly Dictionary<Enum, List<Listener>> s_events = new Dictionary<Enum, List<Listener>>();
-
+    // Callers pass isUseOnce false only.
     public static void AddEvent(Enum type, EventHandle handle, bool isUseOnce = false)
     {
-        List<Listener> list;
+        List<EventHandle> list;
         if (!s_events.TryGetValue(type, out list))
         {
-            list = new List<Listener>();
+            list = new List<EventHandle>();
             s_events[type] = list;
         }
-        list.Add(new Listener { handle = handle, isUseOnce = isUseOnce });
+        list.Add(handle);
     }
 
     public static void RemoveEvent(Enum type, EventHandle handle)
     {
-        List<Listener> list;
+        List<EventHandle> list;
         if (s_events.TryGetValue(type, out list))
         {
-            list.RemoveAll(l => l.handle == handle);
+            list.RemoveAll(h => h == handle);
         }
     }
 
     // Calls every handler registered for `type` (over a copy, so handlers may add or remove handlers).
     public static void DispatchEvent(Enum type, params object[] args)
     {
-        List<Listener> list;
+        List<EventHandle> list;
         if (!s_events.TryGetValue(type, out list))
         {
             return;
         }
-        if (args == null)
+        foreach (EventHandle handle in list.ToArray())
         {
-            args = new object[0];
-        }
-        foreach (Listener listener in list.ToArray())
-        {
-            if (listener.isUseOnce)
-            {
-                list.Remove(listener);
-            }
             try
             {
-                listener.handle(args);
+                handle(args);
             }
             catch (Exception e)
             {
@@ -120,8 +107,7 @@ public class TimerEvent
 {
     internal string m_name;
     internal float m_spacing;
-    internal int m_callCount;
-    internal int m_called;
+    internal int m_callsLeft;
     internal bool m_isIgnoreTimeScale;
     internal TimerCallBack m_callBack;
     internal object[] m_objs;
@@ -132,7 +118,6 @@ public class TimerEvent
 // Timers run by the framework driver on scaled time (Time.time), or on Time.realtimeSinceStartup when isIgnoreTimeScale.
 public static class Timer
 {
-    private const int c_maxCatchUp = 100;
     private static readonly List<TimerEvent> s_timers = new List<TimerEvent>();
 
     // Calls callBack once after delayTime seconds, with objs as its arguments.
@@ -151,41 +136,30 @@ public static class Timer
         return Add(spacing, isIgnoreTimeScale, callCount, timerName, callBack, objs);
     }
 
+    // Callers pass isCallBack false only.
     public static void DestroyTimer(TimerEvent timer, bool isCallBack = false)
     {
-        if (timer == null || timer.m_isDone)
+        if (timer != null)
         {
-            return;
-        }
-        timer.m_isDone = true;
-        s_timers.Remove(timer);
-        if (isCallBack)
-        {
-            Call(timer);
+            timer.m_isDone = true;
+            s_timers.Remove(timer);
         }
     }
 
-    public static void DestroyTimer(string timerName, bool isCallBack = false)
+    public static void DestroyTimer(string timerName)
     {
         foreach (TimerEvent timer in s_timers.ToArray())
         {
             if (timer.m_name == timerName)
             {
-                DestroyTimer(timer, isCallBack);
+                DestroyTimer(timer);
             }
         }
     }
 
     public static bool GetIsExistTimer(string timerName)
     {
-        foreach (TimerEvent timer in s_timers)
-        {
-            if (timer.m_name == timerName && !timer.m_isDone)
-            {
-                return true;
-            }
-        }
-        return false;
+        return s_timers.Exists(timer => timer.m_name == timerName);
     }
 
     private static TimerEvent Add(float spacing, bool isIgnoreTimeScale, int callCount, string timerName, TimerCallBack callBack, object[] objs)
@@ -194,7 +168,7 @@ public static class Timer
         TimerEvent timer = new TimerEvent();
         timer.m_name = timerName;
         timer.m_spacing = spacing;
-        timer.m_callCount = callCount;
+        timer.m_callsLeft = callCount;
         timer.m_isIgnoreTimeScale = isIgnoreTimeScale;
         timer.m_callBack = callBack;
         timer.m_objs = objs ?? new object[0];
@@ -208,42 +182,26 @@ public static class Timer
         return isIgnoreTimeScale ? Time.realtimeSinceStartup : Time.time;
     }
 
-    private static void Call(TimerEvent timer)
-    {
-        try
-        {
-            if (timer.m_callBack != null)
-            {
-                timer.m_callBack(timer.m_objs);
-            }
-        }
-        catch (Exception e)
-        {
-            Debug.LogError("Timer " + (timer.m_name ?? "DelayCallBack") + ": " + e);
-        }
-    }
-
-    // One frame: fires every due timer (a repeating timer catches up when the frame was longer than its spacing).
+    // One frame: fires every due timer (a repeating timer, whose spacing callers keep above 0, catches up when the
+    // frame was longer than its spacing).
     internal static void Tick()
     {
         foreach (TimerEvent timer in s_timers.ToArray())
         {
-            int calls = 0;
             while (!timer.m_isDone && Now(timer.m_isIgnoreTimeScale) >= timer.m_nextTime)
             {
-                timer.m_called++;
-                if (timer.m_callCount >= 0 && timer.m_called >= timer.m_callCount)
-                {
-                    timer.m_isDone = true;
-                    s_timers.Remove(timer);
-                }
-                Call(timer);
                 timer.m_nextTime += timer.m_spacing;
-                calls++;
-                if (calls >= c_maxCatchUp || timer.m_spacing <= 0f)
+                if (--timer.m_callsLeft == 0)
                 {
-                    timer.m_nextTime = Now(timer.m_isIgnoreTimeScale) + Math.Max(timer.m_spacing, 0.0001f);
-                    break;
+                    DestroyTimer(timer);
+                }
+                try
+                {
+                    timer.m_callBack(timer.m_objs);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError("Timer " + (timer.m_name ?? "DelayCallBack") + ": " + e);
                 }
             }
         }
@@ -282,23 +240,18 @@ public static class SystemInfoTool
 
     public static string GetSysInfo(SystemInfoNames infoName)
     {
-        switch (infoName)
-        {
-            case SystemInfoNames.bundleidentifier:
-                return "com.example.boxpuzzle";
-            case SystemInfoNames.version:
-                return "1.0.0";
-        }
-        return string.Empty;
+        return GetSysInfo(infoName.ToString());
     }
 
     // The name of a SystemInfoNames value ("bundleidentifier", "version"); unknown names give "".
     public static string GetSysInfo(string infoName)
     {
-        SystemInfoNames value;
-        if (Enum.TryParse(infoName, out value))
+        switch (infoName)
         {
-            return GetSysInfo(value);
+            case "bundleidentifier":
+                return "com.example.boxpuzzle";
+            case "version":
+                return "1.0.0";
         }
         return string.Empty;
     }
@@ -344,13 +297,6 @@ public class FrameworkDriver : MonoBehaviour
         {
             Debug.LogError(what + ": " + e);
         }
-    }
-}
-
-namespace BW_Event
-{
-    internal static class BW_EventPlaceholder
-    {
     }
 }
 

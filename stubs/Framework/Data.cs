@@ -78,16 +78,13 @@ public class SingleData
     // "x,y,z"; an empty cell gives Vector3.zero.
     public Vector3 GetVector3(string field)
     {
-        string value = GetString(field);
-        if (value == null)
+        string[] parts = (GetString(field) ?? "").Split(',');
+        float[] v = new float[3];
+        for (int i = 0; i < 3 && i < parts.Length; i++)
         {
-            return Vector3.zero;
+            v[i] = DataParse.ToFloat(parts[i]);
         }
-        string[] parts = value.Split(',');
-        float x = parts.Length > 0 ? DataParse.ToFloat(parts[0]) : 0f;
-        float y = parts.Length > 1 ? DataParse.ToFloat(parts[1]) : 0f;
-        float z = parts.Length > 2 ? DataParse.ToFloat(parts[2]) : 0f;
-        return new Vector3(x, y, z);
+        return new Vector3(v[0], v[1], v[2]);
     }
 }
 
@@ -99,11 +96,7 @@ public class DataTable : Dictionary<string, SingleData>
     public SingleData GetLineFromKey(string key)
     {
         SingleData data;
-        if (key == null || !TryGetValue(key, out data))
-        {
-            return null;
-        }
-        return data;
+        return key != null && TryGetValue(key, out data) ? data : null;
     }
 }
 
@@ -136,10 +129,10 @@ public static class DataManager
         else
         {
             string[] lines = File.ReadAllLines(path, Encoding.UTF8);
-            string[] fields = lines.Length > 0 ? lines[0].TrimEnd('\r').Split('\t') : new string[0];
+            string[] fields = lines.Length > 0 ? lines[0].Split('\t') : new string[0];
             for (int i = 1; i < lines.Length; i++)
             {
-                string line = lines[i].TrimEnd('\r');
+                string line = lines[i];
                 if (line.Trim().Length == 0)
                 {
                     continue;
@@ -167,24 +160,15 @@ public static class DataManager
 
 public static class ConfigManager
 {
-    private static readonly Dictionary<string, Dictionary<string, SingleField>> s_configs = new Dictionary<string, Dictionary<string, SingleField>>();
-
-    // Resources/Config/<name>.txt: one "key<TAB>value" per line.
+    // Resources/Config/<name>.txt: one "key<TAB>value" per line (read at each call; the game reads it once).
     public static Dictionary<string, SingleField> GetData(string configName)
     {
-        Dictionary<string, SingleField> config;
-        if (s_configs.TryGetValue(configName, out config))
-        {
-            return config;
-        }
         string path = Path.Combine(DataParse.ResourcesDir, "Config", configName + ".txt");
-        config = DataParse.ReadKeyValues(path);
         if (!File.Exists(path))
         {
             Debug.LogError("ConfigManager: no config " + path);
         }
-        s_configs[configName] = config;
-        return config;
+        return DataParse.ReadKeyValues(path);
     }
 }
 
@@ -195,38 +179,31 @@ public class RecordTable : Dictionary<string, SingleField>
 
 public static class RecordManager
 {
-    // Cached by file path, so a changed GAME_SAVE_DIR reads its own files.
     private static readonly Dictionary<string, RecordTable> s_records = new Dictionary<string, RecordTable>();
 
-    // GAME_SAVE_DIR if set, else <LocalApplicationData>/BoxPuzzle/Records.
-    private static string SaveDir
+    // GAME_SAVE_DIR if set (read once), else <LocalApplicationData>/BoxPuzzle/Records.
+    private static readonly string s_saveDir = string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SAVE_DIR"))
+        ? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BoxPuzzle", "Records")
+        : Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
+
+    private static string RecordPath(string recordName)
     {
-        get
-        {
-            string dir = Environment.GetEnvironmentVariable("GAME_SAVE_DIR");
-            if (string.IsNullOrEmpty(dir))
-            {
-                dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "BoxPuzzle", "Records");
-            }
-            return dir;
-        }
+        return Path.Combine(s_saveDir, recordName + ".txt");
     }
 
     // Every key saved in that record; empty (never null) when nothing was saved.
     public static RecordTable GetData(string recordName)
     {
-        string path = Path.Combine(SaveDir, recordName + ".txt");
         RecordTable table;
-        if (s_records.TryGetValue(path, out table))
+        if (!s_records.TryGetValue(recordName, out table))
         {
-            return table;
+            table = new RecordTable();
+            foreach (KeyValuePair<string, SingleField> pair in DataParse.ReadKeyValues(RecordPath(recordName)))
+            {
+                table[pair.Key] = pair.Value;
+            }
+            s_records[recordName] = table;
         }
-        table = new RecordTable();
-        foreach (KeyValuePair<string, SingleField> pair in DataParse.ReadKeyValues(path))
-        {
-            table[pair.Key] = pair.Value;
-        }
-        s_records[path] = table;
         return table;
     }
 
@@ -247,8 +224,8 @@ public static class RecordManager
         }
         try
         {
-            Directory.CreateDirectory(SaveDir);
-            File.WriteAllText(Path.Combine(SaveDir, recordName + ".txt"), text.ToString(), new UTF8Encoding(false));
+            Directory.CreateDirectory(s_saveDir);
+            File.WriteAllText(RecordPath(recordName), text.ToString(), new UTF8Encoding(false));
         }
         catch (Exception e)
         {
@@ -259,21 +236,13 @@ public static class RecordManager
     public static int GetIntRecord(string recordName, string key, int defaultValue)
     {
         SingleField field;
-        if (!GetData(recordName).TryGetValue(key, out field))
-        {
-            return defaultValue;
-        }
-        return field.GetInt();
+        return GetData(recordName).TryGetValue(key, out field) ? field.GetInt() : defaultValue;
     }
 
     public static string GetStringRecord(string recordName, string key, string defaultValue)
     {
         SingleField field;
-        if (!GetData(recordName).TryGetValue(key, out field))
-        {
-            return defaultValue;
-        }
-        return field.GetString();
+        return GetData(recordName).TryGetValue(key, out field) ? field.GetString() : defaultValue;
     }
 }
 
@@ -316,9 +285,8 @@ internal static class DataParse
         {
             return values;
         }
-        foreach (string raw in File.ReadAllLines(path, Encoding.UTF8))
+        foreach (string line in File.ReadAllLines(path, Encoding.UTF8))
         {
-            string line = raw.TrimEnd('\r');
             if (line.Length == 0)
             {
                 continue;

@@ -29,12 +29,11 @@ namespace FrameWork.GuideSystem
 
         private DataTable m_guideData;
         private int m_stepIndex;
-        private bool m_isStart;
         private UIWindowBase m_behavedUI;
 
         public bool IsStart
         {
-            get { return m_isStart; }
+            get { return s_running == this; }
         }
 
         public void Init()
@@ -46,7 +45,7 @@ namespace FrameWork.GuideSystem
         // Begins the guide at the saved step when its start condition holds.
         public void Start()
         {
-            if (m_isStart || m_guideData == null || m_stepIndex >= m_guideData.TableIDs.Count)
+            if (IsStart || m_stepIndex >= m_guideData.TableIDs.Count)
             {
                 return;
             }
@@ -56,7 +55,6 @@ namespace FrameWork.GuideSystem
                 return;
             }
             FrameworkDriver.Ensure();
-            m_isStart = true;
             s_running = this;
             BeginStep(row);
         }
@@ -64,7 +62,7 @@ namespace FrameWork.GuideSystem
         // Ends the current step: on to the next row, or the end of the guide.
         public void Next()
         {
-            if (!m_isStart)
+            if (!IsStart)
             {
                 return;
             }
@@ -76,19 +74,9 @@ namespace FrameWork.GuideSystem
                 BeginStep(next);
                 return;
             }
-            m_isStart = false;
-            if (s_running == this)
-            {
-                s_running = null;
-            }
+            s_running = null;
             OnEndGuide();
-            if (m_guideWindowBase != null)
-            {
-                UIManager.CloseUIWindow(m_guideWindowBase);
-            }
-            m_guideWindowBase = null;
-            m_currentGuideData = null;
-            m_behavedUI = null;
+            UIManager.CloseUIWindow(m_guideWindowBase);
         }
 
         protected virtual bool GuideStartCondition(SingleData guideData)
@@ -128,13 +116,10 @@ namespace FrameWork.GuideSystem
 
         private void EnsureGuideWindow()
         {
-            if (m_guideWindowBase == null || UIManager.GetUI(c_guideWindowName) != m_guideWindowBase)
+            GuideWindowBase open = (GuideWindowBase)(UIManager.GetUI(c_guideWindowName) ?? UIManager.OpenUIWindow(c_guideWindowName));
+            if (open != m_guideWindowBase)
             {
-                m_guideWindowBase = UIManager.GetUI(c_guideWindowName) as GuideWindowBase;
-                if (m_guideWindowBase == null)
-                {
-                    m_guideWindowBase = UIManager.OpenUIWindow(c_guideWindowName) as GuideWindowBase;
-                }
+                m_guideWindowBase = open;
                 m_behavedUI = null;
             }
         }
@@ -150,7 +135,7 @@ namespace FrameWork.GuideSystem
                 m_behavedUI = ui;
                 GuideBehaveByUI(ui);
             }
-            if (m_isStart && GuideNextCondition())
+            if (IsStart && GuideNextCondition())
             {
                 Next();
             }
@@ -158,7 +143,7 @@ namespace FrameWork.GuideSystem
 
         internal static void TickAll()
         {
-            if (s_running != null && s_running.m_isStart)
+            if (s_running != null)
             {
                 s_running.Tick();
             }
@@ -167,7 +152,7 @@ namespace FrameWork.GuideSystem
         // Whether a click moves the running guide on: as GuideClickFilter says; never while no guide runs.
         internal static bool FilterClick(InputUIOnClickEvent e)
         {
-            if (s_running == null || !s_running.m_isStart)
+            if (s_running == null)
             {
                 return false;
             }
@@ -185,7 +170,7 @@ namespace FrameWork.GuideSystem
         // After a click's handlers ran: the next step when the guide accepted the click.
         internal static void ClickDone(bool next)
         {
-            if (next && s_running != null && s_running.m_isStart)
+            if (next && s_running != null)
             {
                 s_running.Next();
             }
@@ -198,10 +183,6 @@ namespace FrameWork.GuideSystem
         // Shows `finger` over target (position + offset), or hides it when showFinger is false.
         public void ShowGuideUI(RectTransform finger, GameObject target, Vector3 offset, bool showFinger)
         {
-            if (finger == null)
-            {
-                return;
-            }
             finger.gameObject.SetActive(showFinger && target != null);
             if (target != null)
             {
@@ -218,13 +199,8 @@ namespace FrameWork.GuideSystem
         // The finger `fingerName` of this window over the item itemName created by window ui.
         public void ShowGuideUIByItem(string fingerName, UIWindowBase ui, string itemName, Vector3 offset, bool showFinger)
         {
-            GameObject target = null;
-            if (ui != null && itemName != null)
-            {
-                UIBase item = ui.FindItem(itemName);
-                target = item != null ? item.gameObject : ui.GetGameObject(itemName);
-            }
-            ShowGuideUI(GetRectTransform(fingerName), target, offset, showFinger);
+            UIBase item = ui != null && itemName != null ? ui.FindItem(itemName) : null;
+            ShowGuideUI(GetRectTransform(fingerName), item != null ? item.gameObject : null, offset, showFinger);
         }
     }
 }

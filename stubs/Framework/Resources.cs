@@ -18,51 +18,38 @@ public static class ResourceManager
 
 public static class GameObjectManager
 {
+    // Pooled objects by name (an object's name is its prefab name); s_uses counts how often each was handed out.
     private static readonly Dictionary<string, List<GameObject>> s_pool = new Dictionary<string, List<GameObject>>();
-    private static readonly Dictionary<GameObject, string> s_names = new Dictionary<GameObject, string>();
     private static readonly Dictionary<GameObject, int> s_uses = new Dictionary<GameObject, int>();
     private static List<Action> s_pending = new List<Action>();
 
     // An object named `name` (reused from the pool or made from its description) under parent (null = world root).
     public static GameObject CreateGameObjectByPool(string name, GameObject parent = null, bool isSetActive = true)
     {
+        bool ui = parent != null && parent.transform is RectTransform;
         GameObject go = TakeFromPool(name);
         if (go == null)
         {
-            go = Prefabs.NewObject(name, null, parent != null && parent.transform is RectTransform);
+            go = Prefabs.NewObject(name, null, ui);
             Prefabs.Build(go, name);
-            s_names[go] = name;
         }
-        else if (parent != null && parent.transform is RectTransform && !(go.transform is RectTransform))
+        else if (ui && !(go.transform is RectTransform))
         {
             go.AddComponent<RectTransform>();
         }
         int uses;
         s_uses.TryGetValue(go, out uses);
         s_uses[go] = uses + 1;
-        go.transform.parent = parent != null ? parent.transform : null;
-        if (parent != null)
-        {
-            go.transform.localPosition = Vector3.zero;
-            go.transform.localEulerAngles = Vector3.zero;
-            go.transform.localScale = Vector3.one;
-        }
+        Prefabs.Place(go, parent != null ? parent.transform : null);
         go.SetActive(isSetActive);
         return go;
     }
 
     // Calls back with the object on a later frame.
-    public static void CreateGameObjectByPoolAsync(string name, Action<GameObject> callBack, GameObject parent = null, bool isSetActive = true)
+    public static void CreateGameObjectByPoolAsync(string name, Action<GameObject> callBack, GameObject parent)
     {
         FrameworkDriver.Ensure();
-        s_pending.Add(() =>
-        {
-            GameObject go = CreateGameObjectByPool(name, parent, isSetActive);
-            if (callBack != null)
-            {
-                callBack(go);
-            }
-        });
+        s_pending.Add(() => callBack(CreateGameObjectByPool(name, parent)));
     }
 
     // Puts the object back into the pool (deactivated unless isSetInactive is false); it lives on for reuse.
@@ -72,17 +59,11 @@ public static class GameObjectManager
         {
             return;
         }
-        string name;
-        if (!s_names.TryGetValue(go, out name))
-        {
-            name = go.name;
-            s_names[go] = name;
-        }
         List<GameObject> list;
-        if (!s_pool.TryGetValue(name, out list))
+        if (!s_pool.TryGetValue(go.name, out list))
         {
             list = new List<GameObject>();
-            s_pool[name] = list;
+            s_pool[go.name] = list;
         }
         if (list.Contains(go))
         {
@@ -134,8 +115,6 @@ public static class GameObjectManager
         s_pool.Remove(name);
         foreach (GameObject go in list)
         {
-            s_names.Remove(go);
-            s_uses.Remove(go);
             if (go != null)
             {
                 UnityEngine.Object.Destroy(go);
@@ -158,8 +137,6 @@ public static class GameObjectManager
             {
                 return go;
             }
-            s_names.Remove(go);
-            s_uses.Remove(go);
         }
         return null;
     }
@@ -216,11 +193,7 @@ internal static class Prefabs
             }
             string[] parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             string[] path = parts[0].Split('/');
-            Entry entry = new Entry();
-            entry.path = new string[path.Length - 1];
-            Array.Copy(path, 1, entry.path, 0, entry.path.Length);
-            entry.components = new string[parts.Length - 1];
-            Array.Copy(parts, 1, entry.components, 0, entry.components.Length);
+            Entry entry = new Entry { path = path[1..], components = parts[1..] };
             List<Entry> list;
             if (!s_entries.TryGetValue(path[0], out list))
             {
@@ -235,14 +208,33 @@ internal static class Prefabs
     internal static GameObject NewObject(string name, Transform parent, bool ui)
     {
         GameObject go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
+        Place(go, parent);
+        return go;
+    }
+
+    // Puts go under parent (null = world root, keeping its world place); under a parent it sits at the local origin.
+    internal static void Place(GameObject go, Transform parent)
+    {
+        go.transform.parent = parent;
         if (parent != null)
         {
-            go.transform.parent = parent;
             go.transform.localPosition = Vector3.zero;
             go.transform.localEulerAngles = Vector3.zero;
             go.transform.localScale = Vector3.one;
         }
-        return go;
+    }
+
+    // A new UI object `name` built from its description, and its component of `type` (added when missing).
+    internal static Component Make(string name, Transform parent, Type type)
+    {
+        GameObject go = NewObject(name, parent, true);
+        Build(go, name);
+        return go.GetComponent(type) ?? go.AddComponent(type);
+    }
+
+    internal static T GetOrAdd<T>(GameObject go) where T : Component
+    {
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
     }
 
     // Gives root the children and components its description lists.
@@ -263,16 +255,7 @@ internal static class Prefabs
             Transform target = root.transform;
             foreach (string part in entry.path)
             {
-                Transform child = null;
-                for (int i = 0; i < target.childCount; i++)
-                {
-                    if (target.GetChild(i).gameObject.name == part)
-                    {
-                        child = target.GetChild(i);
-                        break;
-                    }
-                }
-                target = child != null ? child : NewObject(part, target, ui).transform;
+                target = target.Find(part) ?? NewObject(part, target, ui).transform;
             }
             foreach (string component in entry.components)
             {
@@ -291,87 +274,31 @@ internal static class Prefabs
                     }
                     continue;
                 }
-                if (GetComponent(target.gameObject, type) == null)
+                if (target.gameObject.GetComponent(type) == null)
                 {
-                    AddComponent(target.gameObject, type);
+                    target.gameObject.AddComponent(type);
                 }
             }
         }
     }
 
-    internal static Component GetComponent(GameObject go, Type type)
-    {
-        return go.GetComponent(type);
-    }
-
-    internal static Component AddComponent(GameObject go, Type type)
-    {
-        return go.AddComponent(type);
-    }
-
-    // The type of that simple name: game assembly first, then other assemblies, then UnityEngine, then this one.
+    // The (not nested) type of that simple name: game assembly first, then UnityEngine.
     internal static Type FindType(string simpleName)
     {
         Type found;
-        if (s_types.TryGetValue(simpleName, out found))
+        if (!s_types.TryGetValue(simpleName, out found))
         {
-            return found;
-        }
-        Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
-        for (int rank = 0; rank < 4 && found == null; rank++)
-        {
-            foreach (Assembly assembly in assemblies)
+            foreach (string assemblyName in new[] { "Game", "UnityEngine" })
             {
-                if (Rank(assembly) != rank)
-                {
-                    continue;
-                }
-                Type[] types;
-                try
-                {
-                    types = assembly.GetTypes();
-                }
-                catch (ReflectionTypeLoadException e)
-                {
-                    types = e.Types;
-                }
-                foreach (Type type in types)
-                {
-                    if (type != null && type.Name == simpleName && !type.IsNested)
-                    {
-                        found = type;
-                        break;
-                    }
-                }
+                Assembly assembly = Array.Find(AppDomain.CurrentDomain.GetAssemblies(), a => a.GetName().Name == assemblyName);
+                found = assembly == null ? null : Array.Find(assembly.GetTypes(), t => t.Name == simpleName && !t.IsNested);
                 if (found != null)
                 {
                     break;
                 }
             }
+            s_types[simpleName] = found;
         }
-        s_types[simpleName] = found;
         return found;
-    }
-
-    private static int Rank(Assembly assembly)
-    {
-        string name = assembly.GetName().Name;
-        if (name == "Game")
-        {
-            return 0;
-        }
-        if (name == "UnityEngine")
-        {
-            return 2;
-        }
-        if (name == "Framework")
-        {
-            return 3;
-        }
-        if (name.StartsWith("System") || name.StartsWith("Microsoft") || name == "netstandard" || name == "mscorlib")
-        {
-            return 4;
-        }
-        return 1;
     }
 }

@@ -31,8 +31,8 @@ namespace Together
         {
             s_adReady = true;
             Debug.Log("[TGSDK] PreloadAd");
-            Invoke(PreloadAdSuccessCallback, string.Empty);
-            Invoke(VideoAdLoadedCallback, string.Empty);
+            PreloadAdSuccessCallback?.Invoke(string.Empty);
+            VideoAdLoadedCallback?.Invoke(string.Empty);
         }
 
         public static bool CouldShowAd(string scene)
@@ -45,36 +45,17 @@ namespace Together
         {
             if (!s_adReady)
             {
-                Invoke(AdShowFailedCallback, scene);
+                AdShowFailedCallback?.Invoke(scene);
                 return;
             }
             s_adReady = false;
             Debug.Log("[TGSDK] ShowAd " + scene);
+            Action<string>[] steps = { AdShowSuccessCallback, AdRewardSuccessCallback, AdCloseCallback };
             int step = 0;
-            Timer.AddTimer(0.02f, true, 3, "TGSDK.ShowAd", delegate (object[] args)
+            Timer.AddTimer(0.02f, true, steps.Length, "TGSDK.ShowAd", delegate (object[] args)
             {
-                step++;
-                if (step == 1)
-                {
-                    Invoke(AdShowSuccessCallback, scene);
-                }
-                else if (step == 2)
-                {
-                    Invoke(AdRewardSuccessCallback, scene);
-                }
-                else
-                {
-                    Invoke(AdCloseCallback, scene);
-                }
+                steps[step++]?.Invoke(scene);
             });
-        }
-
-        private static void Invoke(Action<string> callback, string arg)
-        {
-            if (callback != null)
-            {
-                callback(arg);
-            }
         }
     }
 }

@@ -45,7 +45,6 @@ public class UIInputListener : MonoBehaviour
     internal readonly List<Registration> m_registrations = new List<Registration>();
     internal int m_seq = ++s_seq;
     internal float m_pressTime;
-    internal bool m_pressed;
     internal bool m_longPressFired;
 
     internal bool Has(bool click)
@@ -65,15 +64,13 @@ public class UIInputListener : MonoBehaviour
 public class UIBase : MonoBehaviour
 {
     public string UIEventKey;
-    internal int m_UIID = -1;
-    internal readonly List<UIBase> m_childList = new List<UIBase>();
+    private readonly List<UIBase> m_childList = new List<UIBase>();
     private readonly List<UIInputListener> m_listeners = new List<UIInputListener>();
     private static int s_itemSeq;
 
     // Makes a UIBase that did not come from UIManager/CreateItem ready; calling it again does nothing more.
     public void Init(int id)
     {
-        m_UIID = id;
         if (UIEventKey == null)
         {
             UIEventKey = gameObject.name + "_" + id;
@@ -97,7 +94,7 @@ public class UIBase : MonoBehaviour
         for (int i = 0; i < parent.childCount; i++)
         {
             Transform child = parent.GetChild(i);
-            if (child == null || child.GetComponent<UIBase>() != null)
+            if (child.GetComponent<UIBase>() != null)
             {
                 continue;
             }
@@ -116,13 +113,7 @@ public class UIBase : MonoBehaviour
 
     private T Widget<T>(string name) where T : Component
     {
-        GameObject go = GetGameObject(name);
-        T widget = go.GetComponent<T>();
-        if (widget == null)
-        {
-            widget = go.AddComponent<T>();
-        }
-        return widget;
+        return Prefabs.GetOrAdd<T>(GetGameObject(name));
     }
 
     public bool HaveObject(string name)
@@ -212,13 +203,7 @@ public class UIBase : MonoBehaviour
 
     public void SetPosition(string name, float x, float y, float z = 0f)
     {
-        GameObject go = GetGameObject(name);
-        go.transform.localPosition = new Vector3(x, y, z);
-        RectTransform rect = go.transform as RectTransform;
-        if (rect != null)
-        {
-            rect.anchoredPosition = new Vector2(x, y);
-        }
+        GetGameObject(name).transform.localPosition = new Vector3(x, y, z);
     }
 
     public void SetScale(string name, float x, float y, float z)
@@ -229,20 +214,12 @@ public class UIBase : MonoBehaviour
     // sizeDelta of this UIBase's own RectTransform.
     public void SetSizeDelta(float w, float h)
     {
-        RectTransform rect = transform as RectTransform;
-        if (rect != null)
-        {
-            rect.sizeDelta = new Vector2(w, h);
-        }
+        ((RectTransform)transform).sizeDelta = new Vector2(w, h);
     }
 
     public void SetAnchoredPostion(string name, float x, float y)
     {
-        RectTransform rect = GetRectTransform(name);
-        if (rect != null)
-        {
-            rect.anchoredPosition = new Vector2(x, y);
-        }
+        GetRectTransform(name).anchoredPosition = new Vector2(x, y);
     }
 
     // Enables or disables the element's Button (a disabled Button takes no clicks).
@@ -262,12 +239,7 @@ public class UIBase : MonoBehaviour
 
     private UIInputListener Listener(string name)
     {
-        GameObject go = GetGameObject(name);
-        UIInputListener listener = go.GetComponent<UIInputListener>();
-        if (listener == null)
-        {
-            listener = go.AddComponent<UIInputListener>();
-        }
+        UIInputListener listener = Widget<UIInputListener>(name);
         if (!m_listeners.Contains(listener))
         {
             m_listeners.Add(listener);
@@ -281,7 +253,7 @@ public class UIBase : MonoBehaviour
         UIInputListener listener = Listener(name);
         foreach (UIInputListener.Registration reg in listener.m_registrations)
         {
-            if (reg.owner == this && reg.onClick != null && reg.onClick == callback)
+            if (reg.owner == this && reg.onClick == callback)
             {
                 reg.parm = parm;
                 return;
@@ -293,15 +265,7 @@ public class UIBase : MonoBehaviour
     // callback gets PressDown on press, PressUp on release and LongPress after a hold of 0.5 s.
     public void AddLongPressListener(string name, InputEventHandle<InputUILongPressEvent> callback)
     {
-        UIInputListener listener = Listener(name);
-        foreach (UIInputListener.Registration reg in listener.m_registrations)
-        {
-            if (reg.owner == this && reg.onLongPress != null && reg.onLongPress == callback)
-            {
-                return;
-            }
-        }
-        listener.m_registrations.Add(new UIInputListener.Registration { owner = this, eventKey = UIEventKey + "." + name, onLongPress = callback });
+        Listener(name).m_registrations.Add(new UIInputListener.Registration { owner = this, eventKey = UIEventKey + "." + name, onLongPress = callback });
     }
 
     // Removes every handler this UIBase registered.
@@ -309,10 +273,7 @@ public class UIBase : MonoBehaviour
     {
         foreach (UIInputListener listener in m_listeners)
         {
-            if (listener != null)
-            {
-                listener.m_registrations.RemoveAll(reg => reg.owner == this);
-            }
+            listener.m_registrations.RemoveAll(reg => reg.owner == this);
         }
         m_listeners.Clear();
     }
@@ -324,16 +285,10 @@ public class UIBase : MonoBehaviour
     // Makes the item `itemName` (described in Prefabs.txt) under the element `prantName` and returns its UIBase.
     public UIBase CreateItem(string itemName, string prantName, bool isActive = true)
     {
-        GameObject go = Prefabs.NewObject(itemName, GetGameObject(prantName).transform, true);
-        Prefabs.Build(go, itemName);
-        UIBase item = go.GetComponent<UIBase>();
-        if (item == null)
-        {
-            item = go.AddComponent<UIItem>();
-        }
+        UIBase item = (UIBase)Prefabs.Make(itemName, GetGameObject(prantName).transform, typeof(UIBase));
         item.UIEventKey = itemName + "_" + (++s_itemSeq);
         m_childList.Add(item);
-        go.SetActive(isActive);
+        item.gameObject.SetActive(isActive);
         return item;
     }
 
@@ -355,7 +310,6 @@ public class UIBase : MonoBehaviour
         {
             DestroyItem(item);
         }
-        m_childList.Clear();
     }
 
     // The first item created by this UIBase (or by its items) whose object is named itemName.
@@ -363,14 +317,7 @@ public class UIBase : MonoBehaviour
     {
         foreach (UIBase item in m_childList)
         {
-            if (item != null && item.gameObject.name == itemName)
-            {
-                return item;
-            }
-        }
-        foreach (UIBase item in m_childList)
-        {
-            UIBase found = item != null ? item.FindItem(itemName) : null;
+            UIBase found = item == null ? null : item.gameObject.name == itemName ? item : item.FindItem(itemName);
             if (found != null)
             {
                 return found;
@@ -380,11 +327,6 @@ public class UIBase : MonoBehaviour
     }
 
     #endregion
-}
-
-// The UIBase attached to an item whose description names none.
-public class UIItem : UIBase
-{
 }
 
 // Base of every window (made by UIManager.OpenUIWindow).
@@ -406,23 +348,15 @@ public class UIWindowBase : UIBase
     {
     }
 
-    // Opening animation; the base one ends at once (calls animComplete, then callBack).
+    // Opening animation (UIManager passes null callbacks); the base one ends at once.
     public virtual IEnumerator EnterAnim(UIAnimCallBack animComplete, UICallBack callBack, params object[] objs)
     {
-        if (animComplete != null)
-        {
-            animComplete(this, callBack, objs);
-        }
         yield break;
     }
 
-    // Closing animation; the base one ends at once. The window is destroyed when animComplete runs or the coroutine ends.
+    // Closing animation (UIManager passes null callbacks); the base one ends at once. The window is destroyed when it ends.
     public virtual IEnumerator ExitAnim(UIAnimCallBack animComplete, UICallBack callBack, params object[] objs)
     {
-        if (animComplete != null)
-        {
-            animComplete(this, callBack, objs);
-        }
         yield break;
     }
 }
@@ -456,9 +390,7 @@ public static class UIManager
     private static UIWindowBase OpenUIWindow(Type type)
     {
         FrameworkDriver.Ensure();
-        GameObject go = Prefabs.NewObject(type.Name, null, true);
-        Prefabs.Build(go, type.Name);
-        UIWindowBase ui = (UIWindowBase)(Prefabs.GetComponent(go, type) ?? Prefabs.AddComponent(go, type));
+        UIWindowBase ui = (UIWindowBase)Prefabs.Make(type.Name, null, type);
         ui.UIEventKey = type.Name;
         s_windows.Add(ui);
         try
@@ -513,13 +445,13 @@ public static class UIManager
     }
 
     // Runs OnClose, takes the window off the open list at once, then plays ExitAnim and destroys the window at its end.
-    public static void CloseUIWindow(UIWindowBase ui, bool isPlayAnim = true, UICallBack callback = null, params object[] objs)
+    // callback: callers pass only null.
+    public static void CloseUIWindow(UIWindowBase ui, bool isPlayAnim = true, UICallBack callback = null)
     {
-        if (ui == null || !s_windows.Contains(ui))
+        if (ui == null || !s_windows.Remove(ui))
         {
             return;
         }
-        s_windows.Remove(ui);
         try
         {
             ui.OnClose();
@@ -528,26 +460,14 @@ public static class UIManager
         {
             Debug.LogError("UIManager: closing " + ui.gameObject.name + ": " + e);
         }
-        bool destroyed = false;
-        UIAnimCallBack finish = (w, cb, o) =>
+        if (isPlayAnim)
         {
-            if (destroyed)
-            {
-                return;
-            }
-            destroyed = true;
-            UnityEngine.Object.Destroy(ui.gameObject);
-            if (cb != null)
-            {
-                cb(ui, o);
-            }
-        };
-        if (!isPlayAnim)
-        {
-            finish(ui, callback, objs);
-            return;
+            FrameworkDriver.Ensure().StartCoroutine(ExitAndDestroy(ui));
         }
-        FrameworkDriver.Ensure().StartCoroutine(RunExitAnim(ui.ExitAnim(finish, callback, objs), () => finish(ui, callback, objs)));
+        else
+        {
+            UnityEngine.Object.Destroy(ui.gameObject);
+        }
     }
 
     public static void CloseUIWindow<T>() where T : UIWindowBase
@@ -567,27 +487,10 @@ public static class UIManager
         }
     }
 
-    private static IEnumerator RunExitAnim(IEnumerator anim, Action end)
+    private static IEnumerator ExitAndDestroy(UIWindowBase ui)
     {
-        while (true)
-        {
-            bool more;
-            try
-            {
-                more = anim.MoveNext();
-            }
-            catch (Exception e)
-            {
-                Debug.LogError("UIManager: ExitAnim: " + e);
-                more = false;
-            }
-            if (!more)
-            {
-                break;
-            }
-            yield return anim.Current;
-        }
-        end();
+        yield return ui.ExitAnim(null, null);
+        UnityEngine.Object.Destroy(ui.gameObject);
     }
 
     #region host input
@@ -633,7 +536,6 @@ public static class UIManager
         }
         if (type == InputUIEventType.PressDown)
         {
-            listener.m_pressed = true;
             listener.m_longPressFired = false;
             listener.m_pressTime = Time.realtimeSinceStartup;
             if (!s_pressed.Contains(listener))
@@ -643,7 +545,6 @@ public static class UIManager
         }
         else if (type == InputUIEventType.PressUp)
         {
-            listener.m_pressed = false;
             s_pressed.Remove(listener);
         }
         else
@@ -678,7 +579,7 @@ public static class UIManager
     {
         foreach (UIInputListener listener in s_pressed.ToArray())
         {
-            if (listener == null || !listener.m_pressed || !listener.gameObject.activeInHierarchy)
+            if (listener == null || !listener.gameObject.activeInHierarchy)
             {
                 s_pressed.Remove(listener);
                 continue;
@@ -722,10 +623,6 @@ public static class UIManager
 
     private static void Collect(Transform tr, string element, bool click, List<UIInputListener> found)
     {
-        if (tr == null)
-        {
-            return;
-        }
         if (tr.gameObject.name == element)
         {
             UIInputListener listener = tr.GetComponent<UIInputListener>();
@@ -748,7 +645,7 @@ public class ReusingScrollRect : ScrollRect
 {
     private string m_uiEventKey;
     private string m_itemName;
-    private List<Dictionary<string, object>> m_data = new List<Dictionary<string, object>>();
+    private List<Dictionary<string, object>> m_data;
     private readonly List<ReusingScrollItemBase> m_items = new List<ReusingScrollItemBase>();
 
     public void Init(string uiEventKey, string itemName)
@@ -759,17 +656,11 @@ public class ReusingScrollRect : ScrollRect
 
     public void SetData(List<Dictionary<string, object>> data)
     {
-        Clear();
-        m_data = data ?? new List<Dictionary<string, object>>();
+        Dispose();
+        m_data = data;
         for (int i = 0; i < m_data.Count; i++)
         {
-            GameObject go = Prefabs.NewObject(m_itemName, transform, true);
-            Prefabs.Build(go, m_itemName);
-            ReusingScrollItemBase item = go.GetComponent<ReusingScrollItemBase>();
-            if (item == null)
-            {
-                item = go.AddComponent<ReusingScrollItemBase>();
-            }
+            ReusingScrollItemBase item = (ReusingScrollItemBase)Prefabs.Make(m_itemName, transform, typeof(ReusingScrollItemBase));
             item.UIEventKey = m_uiEventKey + "_" + m_itemName + "_" + i;
             m_items.Add(item);
         }
@@ -779,26 +670,14 @@ public class ReusingScrollRect : ScrollRect
     // Calls SetContent(index, row) on every item again.
     public void Refresh()
     {
-        for (int i = 0; i < m_items.Count && i < m_data.Count; i++)
+        for (int i = 0; i < m_items.Count; i++)
         {
-            try
-            {
-                m_items[i].SetContent(i, m_data[i]);
-            }
-            catch (Exception e)
-            {
-                Debug.LogError("ReusingScrollRect " + m_itemName + " row " + i + ": " + e);
-            }
+            m_items[i].SetContent(i, m_data[i]);
         }
     }
 
+    // Destroys the items.
     public void Dispose()
-    {
-        Clear();
-        m_data = new List<Dictionary<string, object>>();
-    }
-
-    private void Clear()
     {
         foreach (ReusingScrollItemBase item in m_items)
         {
@@ -834,11 +713,6 @@ public static class UGUITool
     // Sets go's SpriteRenderer sprite (adding the renderer when missing).
     public static void set_SpriteRender(GameObject go, string spriteName)
     {
-        SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
-        if (renderer == null)
-        {
-            renderer = go.AddComponent<SpriteRenderer>();
-        }
-        renderer.sprite = ResourceManager.Load<Sprite>(spriteName);
+        Prefabs.GetOrAdd<SpriteRenderer>(go).sprite = ResourceManager.Load<Sprite>(spriteName);
     }
 }

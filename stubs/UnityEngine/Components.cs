@@ -11,31 +11,26 @@ namespace UnityEngine
 
         public Camera()
         {
-            if (m_gameObject != null)
-                s_cameras.Add(this);
+            s_cameras.Add(this);
         }
 
         // The first enabled, active Camera on a GameObject named "Main Camera", else the first enabled
-        // active Camera, else the first live Camera; null when there is none.
+        // active Camera; null when there is none.
         public static Camera main
         {
             get
             {
-                Camera firstActive = null, firstAlive = null;
+                Camera first = null;
                 foreach (var c in s_cameras)
                 {
-                    if (!c.m_alive)
-                        continue;
-                    if (firstAlive == null)
-                        firstAlive = c;
-                    if (!c.enabled || !c.m_gameObject.activeInHierarchy)
+                    if (!c.m_alive || !c.enabled || !c.m_gameObject.activeInHierarchy)
                         continue;
                     if (c.m_gameObject.m_name == "Main Camera")
                         return c;
-                    if (firstActive == null)
-                        firstActive = c;
+                    if (first == null)
+                        first = c;
                 }
-                return firstActive ?? firstAlive;
+                return first;
             }
         }
 
@@ -47,7 +42,7 @@ namespace UnityEngine
 
         public Ray ScreenPointToRay(Vector3 pos)
         {
-            return new Ray(transform.position, transform.forward);
+            return new Ray();
         }
     }
 
@@ -55,12 +50,11 @@ namespace UnityEngine
     {
         public float speed { get; set; } = 1f;
 
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1,
-            float normalizedTimeOffset = float.NegativeInfinity)
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer, float normalizedTimeOffset)
         {
         }
 
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        public void Play(string stateName, int layer, float normalizedTime)
         {
         }
     }

@@ -8,19 +8,20 @@
 //   GameObject also swaps its Transform for a RectTransform in place (same parent, children and values).
 // - An Object is "fake null" (== null is true, converts to false) when it is a Component that was never
 //   attached through AddComponent (made with `new`), or when it was destroyed.
-// - Object.Destroy acts at once (Unity waits for the end of the frame): OnDisable/OnDestroy run, the
-//   object leaves its GameObject / the hierarchy and compares equal to null from then on. A destroyed
-//   component keeps its gameObject/transform references, so code after `Destroy(this)` still runs.
-// - Messages (Awake, Start, Update, FixedUpdate, LateUpdate, OnEnable, OnDisable, OnDestroy) are
-//   parameterless methods found by name, public or not, on the class or its bases. Awake and OnEnable run
-//   inside AddComponent (when the GameObject is active); Start is deferred to the next PlayerLoop.Tick.
-// - StartCoroutine on an inactive GameObject logs an error and returns null, as Unity does.
-//   Deactivating a GameObject stops the coroutines of its behaviours.
+// - Object.Destroy (of a GameObject or a component) acts at once (Unity waits for the end of the frame):
+//   OnDisable runs, the object leaves its GameObject / the hierarchy and compares equal to null from then
+//   on. A destroyed component keeps its gameObject/transform references, so code after `Destroy(this)`
+//   still runs.
+// - Messages (Start, Update, FixedUpdate, LateUpdate, OnEnable, OnDisable) are parameterless void methods
+//   found by name, public or not, on the class or its bases. OnEnable runs inside AddComponent (when the
+//   GameObject is active); Start is deferred to the next PlayerLoop.Tick.
+// - Coroutines resume on the next frame, or at the end of the frame after `yield return new
+//   WaitForEndOfFrame()`. StartCoroutine on an inactive GameObject logs an error and returns null, as Unity
+//   does. Deactivating a GameObject stops the coroutines of its behaviours.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.ExceptionServices;
 
 namespace UnityEngine
 {
@@ -54,12 +55,8 @@ namespace UnityEngine
                 return;
             if (obj is GameObject go)
                 go.DestroyTree();
-            else if (obj is Transform)
-                Debug.LogError("Destroying the transform component is not allowed (destroy its GameObject): " + obj.name);
-            else if (obj is Component c)
-                c.DestroyComponent();
             else
-                obj.m_alive = false;
+                ((Component)obj).DestroyComponent();
         }
 
         public static bool operator ==(Object a, Object b)
@@ -100,14 +97,11 @@ namespace UnityEngine
 
         public int layer { get; set; }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, null)
         {
         }
 
+        // Only typeof(RectTransform) is looked for in components (it makes the transform a RectTransform).
         public GameObject(string name, params Type[] components)
         {
             m_name = name;
@@ -115,14 +109,6 @@ namespace UnityEngine
             m_transform = rect ? new RectTransform() : new Transform();
             Attach(m_transform);
             s_all.Add(this);
-            if (components != null)
-            {
-                foreach (var t in components)
-                {
-                    if (t != typeof(RectTransform) && t != typeof(Transform))
-                        AddComponent(t);
-                }
-            }
         }
 
         public Transform transform
@@ -164,7 +150,7 @@ namespace UnityEngine
         {
             foreach (var go in s_all)
             {
-                if (go.m_alive && go.m_name == name && go.activeInHierarchy)
+                if (go.m_name == name && go.activeInHierarchy)
                     return go;
             }
             return null;
@@ -177,8 +163,6 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            if (!m_alive)
-                throw new InvalidOperationException("AddComponent on a destroyed GameObject: " + m_name);
             if (componentType == typeof(Transform))
                 return m_transform;
             if (componentType == typeof(RectTransform))
@@ -190,11 +174,6 @@ namespace UnityEngine
             {
                 c = (Component)Activator.CreateInstance(componentType, true);
             }
-            catch (TargetInvocationException e)
-            {
-                ExceptionDispatchInfo.Capture(e.InnerException).Throw();
-                throw;
-            }
             finally
             {
                 Component.s_constructing = prev;
@@ -204,12 +183,8 @@ namespace UnityEngine
             {
                 b.ResolveMessages();
                 PlayerLoop.Register(b);
-                if (activeInHierarchy)
-                {
-                    PlayerLoop.Awake(b);
-                    if (b.enabled)
-                        PlayerLoop.CallEnable(b);
-                }
+                if (activeInHierarchy && b.enabled)
+                    PlayerLoop.CallEnable(b);
             }
             return c;
         }
@@ -245,26 +220,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public T[] GetComponentsInChildren<T>()
-        {
-            var list = new List<T>();
-            CollectInChildren(m_transform, list);
-            return list.ToArray();
-        }
-
-        static void CollectInChildren<T>(Transform t, List<T> list)
-        {
-            if (!t.m_gameObject.activeInHierarchy)
-                return;
-            foreach (var c in t.m_gameObject.m_components)
-            {
-                if (c is T x)
-                    list.Add(x);
-            }
-            foreach (var child in t.m_children)
-                CollectInChildren(child, list);
-        }
-
         void Attach(Component c)
         {
             c.m_gameObject = this;
@@ -297,9 +252,8 @@ namespace UnityEngine
 
         internal void DestroyTree()
         {
-            bool wasActive = activeInHierarchy;
             var parent = m_transform.m_parent;
-            DestroyRecursive(this, wasActive);
+            DestroyRecursive(this, activeInHierarchy);
             if ((object)parent != null)
                 parent.m_children.Remove(m_transform);
             m_transform.m_parent = null;
@@ -309,12 +263,8 @@ namespace UnityEngine
         {
             foreach (var c in go.m_components.ToArray())
             {
-                if (c is MonoBehaviour b && b.m_alive)
-                {
-                    if (active && b.enabled)
-                        PlayerLoop.CallDisable(b);
-                    PlayerLoop.CallDestroy(b);
-                }
+                if (active && c is MonoBehaviour b && b.m_alive && b.enabled)
+                    PlayerLoop.CallDisable(b);
             }
             foreach (var child in go.m_transform.m_children.ToArray())
                 DestroyRecursive(child.m_gameObject, active && child.m_gameObject.m_activeSelf);
@@ -331,7 +281,7 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        [ThreadStatic] internal static GameObject s_constructing;
+        internal static GameObject s_constructing;
         internal GameObject m_gameObject;
 
         public Component()
@@ -356,28 +306,37 @@ namespace UnityEngine
             return (object)m_gameObject != null ? m_gameObject.GetComponent<T>() : default(T);
         }
 
-        public T GetComponentInParent<T>()
-        {
-            return (object)m_gameObject != null ? m_gameObject.GetComponentInParent<T>() : default(T);
-        }
-
+        // Inactive objects (and their children) are skipped.
         public T[] GetComponentsInChildren<T>()
         {
-            return (object)m_gameObject != null ? m_gameObject.GetComponentsInChildren<T>() : new T[0];
+            var list = new List<T>();
+            CollectInChildren(transform, list);
+            return list.ToArray();
+        }
+
+        static void CollectInChildren<T>(Transform t, List<T> list)
+        {
+            if (!t.m_gameObject.activeInHierarchy)
+                return;
+            foreach (var c in t.m_gameObject.m_components)
+            {
+                if (c is T x)
+                    list.Add(x);
+            }
+            foreach (var child in t.m_children)
+                CollectInChildren(child, list);
         }
 
         internal void DestroyComponent()
         {
-            var go = m_gameObject;
             if (this is MonoBehaviour b)
             {
-                if (b.enabled && go.activeInHierarchy)
+                if (b.enabled && m_gameObject.activeInHierarchy)
                     PlayerLoop.CallDisable(b);
-                PlayerLoop.CallDestroy(b);
                 PlayerLoop.Unregister(b);
             }
             m_alive = false;
-            go.m_components.Remove(this);
+            m_gameObject.m_components.Remove(this);
         }
     }
 
@@ -408,11 +367,10 @@ namespace UnityEngine
     {
         static readonly Dictionary<Type, MethodInfo[]> s_messageCache = new Dictionary<Type, MethodInfo[]>();
         static readonly string[] s_messageNames =
-            { "Awake", "Start", "Update", "FixedUpdate", "LateUpdate", "OnEnable", "OnDisable", "OnDestroy" };
+            { "Start", "Update", "FixedUpdate", "LateUpdate", "OnEnable", "OnDisable" };
 
-        internal Action m_awake, m_update, m_fixedUpdate, m_lateUpdate, m_onEnable, m_onDisable, m_onDestroy;
-        internal Delegate m_start;
-        internal bool m_awoken, m_started;
+        internal Action m_start, m_update, m_fixedUpdate, m_lateUpdate, m_onEnable, m_onDisable;
+        internal bool m_started;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -435,19 +393,12 @@ namespace UnityEngine
                     found[i] = FindMessage(type, s_messageNames[i]);
                 s_messageCache[type] = found;
             }
-            m_awake = Bind(found[0]);
-            if (found[1] != null)
-            {
-                m_start = found[1].ReturnType == typeof(IEnumerator)
-                    ? (Delegate)Delegate.CreateDelegate(typeof(Func<IEnumerator>), this, found[1])
-                    : Delegate.CreateDelegate(typeof(Action), this, found[1]);
-            }
-            m_update = Bind(found[2]);
-            m_fixedUpdate = Bind(found[3]);
-            m_lateUpdate = Bind(found[4]);
-            m_onEnable = Bind(found[5]);
-            m_onDisable = Bind(found[6]);
-            m_onDestroy = Bind(found[7]);
+            m_start = Bind(found[0]);
+            m_update = Bind(found[1]);
+            m_fixedUpdate = Bind(found[2]);
+            m_lateUpdate = Bind(found[3]);
+            m_onEnable = Bind(found[4]);
+            m_onDisable = Bind(found[5]);
         }
 
         Action Bind(MethodInfo m)
@@ -459,42 +410,26 @@ namespace UnityEngine
         {
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic
                 | BindingFlags.DeclaredOnly;
-            for (var t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            for (var t = type; t != typeof(MonoBehaviour); t = t.BaseType)
             {
                 var m = t.GetMethod(name, flags, null, Type.EmptyTypes, null);
-                if (m != null && (m.ReturnType == typeof(void) || (name == "Start" && m.ReturnType == typeof(IEnumerator))))
+                if (m != null && m.ReturnType == typeof(void))
                     return m;
             }
             return null;
         }
     }
 
-    public class YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float m_seconds;
-
-        public WaitForSeconds(float seconds)
-        {
-            m_seconds = seconds;
-        }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour m_owner;
-        internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
-        internal int m_kind;            // 0 next frame, 1 seconds, 2 end of frame, 3 another coroutine
-        internal int m_frame;           // frame of the last yield (end of frame: frame to resume in)
-        internal double m_until;
-        internal Coroutine m_waitFor;
+        internal IEnumerator m_routine;
+        internal bool m_endOfFrame;     // resumes at the end of frame m_frame, else in its coroutine step
+        internal int m_frame;           // frame to resume in
         internal bool m_done;
 
         internal Coroutine()
@@ -604,36 +539,22 @@ namespace UnityEngine
             return b.m_alive && b.m_started && b.enabled && b.m_gameObject.activeInHierarchy;
         }
 
+        // Starts run until none is left, so objects made by a Start start in the same frame.
         static void RunStarts()
         {
-            for (int pass = 0; pass < 16; pass++)
+            bool any = true;
+            while (any)
             {
-                bool any = false;
+                any = false;
                 foreach (var b in s_behaviours.ToArray())
                 {
                     if (b.m_started || !b.m_alive || !b.enabled || !b.m_gameObject.activeInHierarchy)
                         continue;
                     b.m_started = true;
                     any = true;
-                    if (b.m_start is Action a)
-                        Call(a);
-                    else if (b.m_start is Func<IEnumerator> f)
-                    {
-                        IEnumerator routine = null;
-                        try
-                        {
-                            routine = f();
-                        }
-                        catch (Exception e)
-                        {
-                            Debug.LogError(e);
-                        }
-                        if (routine != null)
-                            StartCoroutine(b, routine);
-                    }
+                    if (b.m_start != null)
+                        Call(b.m_start);
                 }
-                if (!any)
-                    break;
             }
         }
 
@@ -663,15 +584,6 @@ namespace UnityEngine
             StopCoroutines(b);
         }
 
-        internal static void Awake(MonoBehaviour b)
-        {
-            if (b.m_awoken)
-                return;
-            b.m_awoken = true;
-            if (b.m_awake != null)
-                Call(b.m_awake);
-        }
-
         internal static void CallEnable(MonoBehaviour b)
         {
             if (b.m_onEnable != null)
@@ -684,12 +596,6 @@ namespace UnityEngine
                 Call(b.m_onDisable);
         }
 
-        internal static void CallDestroy(MonoBehaviour b)
-        {
-            if (b.m_awoken && b.m_onDestroy != null)
-                Call(b.m_onDestroy);
-        }
-
         // A GameObject's active-in-hierarchy state flipped: OnEnable/OnDisable through its subtree.
         internal static void HierarchyActiveChanged(GameObject go, bool active)
         {
@@ -697,18 +603,15 @@ namespace UnityEngine
             {
                 if (!(c is MonoBehaviour b) || !b.m_alive)
                     continue;
-                if (active)
+                if (b.enabled)
                 {
-                    Awake(b);
-                    if (b.enabled && b.m_alive)
+                    if (active)
                         CallEnable(b);
-                }
-                else
-                {
-                    if (b.enabled)
+                    else
                         CallDisable(b);
-                    StopCoroutines(b);
                 }
+                if (!active)
+                    StopCoroutines(b);
             }
             foreach (var child in go.m_transform.m_children.ToArray())
             {
@@ -719,11 +622,6 @@ namespace UnityEngine
 
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            if (routine == null)
-            {
-                Debug.LogError("StartCoroutine: routine is null");
-                return null;
-            }
             if (!owner.m_alive || !owner.m_gameObject.activeInHierarchy)
             {
                 Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
@@ -731,7 +629,7 @@ namespace UnityEngine
             }
             var co = new Coroutine();
             co.m_owner = owner;
-            co.m_stack.Push(routine);
+            co.m_routine = routine;
             s_coroutines.Add(co);
             Step(co);
             return co;
@@ -748,83 +646,31 @@ namespace UnityEngine
 
         static void Step(Coroutine co)
         {
-            while (true)
+            bool more;
+            try
             {
-                var top = co.m_stack.Peek();
-                bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogError(e);
-                    co.m_done = true;
-                    return;
-                }
-                if (!more)
-                {
-                    co.m_stack.Pop();
-                    if (co.m_stack.Count == 0)
-                    {
-                        co.m_done = true;
-                        return;
-                    }
-                    continue;
-                }
-                object y = top.Current;
-                co.m_frame = s_frame;
-                if (y is IEnumerator nested)
-                {
-                    co.m_stack.Push(nested);
-                    continue;
-                }
-                if (y is Coroutine other)
-                {
-                    co.m_kind = 3;
-                    co.m_waitFor = other;
-                }
-                else if (y is WaitForSeconds w)
-                {
-                    co.m_kind = 1;
-                    co.m_until = s_time + w.m_seconds;
-                }
-                else if (y is WaitForEndOfFrame)
-                {
-                    co.m_kind = 2;
-                    co.m_frame = s_inTick && !s_inEndOfFrame ? s_frame : s_frame + 1;
-                }
-                else
-                {
-                    co.m_kind = 0;
-                }
+                more = co.m_routine.MoveNext();
+            }
+            catch (Exception e)
+            {
+                Debug.LogError(e);
+                more = false;
+            }
+            if (!more)
+            {
+                co.m_done = true;
                 return;
             }
+            co.m_endOfFrame = co.m_routine.Current is WaitForEndOfFrame;
+            co.m_frame = co.m_endOfFrame && s_inTick && !s_inEndOfFrame ? s_frame : s_frame + 1;
         }
 
+        // The coroutines due in this frame's coroutine step (endOfFrame false) or at its end (true).
         static void RunCoroutines(bool endOfFrame)
         {
             foreach (var co in s_coroutines.ToArray())
             {
-                if (co.m_done)
-                    continue;
-                if (!co.m_owner.m_alive || !co.m_owner.m_gameObject.activeInHierarchy)
-                {
-                    co.m_done = true;
-                    continue;
-                }
-                bool ready;
-                if (endOfFrame)
-                    ready = co.m_kind == 2 && s_frame >= co.m_frame;
-                else if (co.m_kind == 0)
-                    ready = s_frame > co.m_frame;
-                else if (co.m_kind == 1)
-                    ready = s_frame > co.m_frame && s_time >= co.m_until - 1e-7;
-                else if (co.m_kind == 3)
-                    ready = co.m_waitFor == null || co.m_waitFor.m_done;
-                else
-                    ready = false;
-                if (ready)
+                if (!co.m_done && co.m_endOfFrame == endOfFrame && s_frame >= co.m_frame)
                     Step(co);
             }
             s_coroutines.RemoveAll(c => c.m_done);

@@ -1,12 +1,12 @@
 // Stand-in for Unity's math value types: Vector2, Vector3, Vector4, Vector2Int, Color, Rect, RectOffset,
-// Mathf and Random (deterministic: fixed seed, Random.InitState reseeds). Mutable structs with public
-// fields, as in Unity. Vector3 == is approximate (squared distance < 1e-10), Equals is exact.
+// Mathf and Random (deterministic: fixed seed). Mutable structs with public fields, as in Unity. Vector3 == is
+// approximate (squared distance < 1e-10), Equals is exact.
 using System;
 using System.Globalization;
 
 namespace UnityEngine
 {
-    public struct Vector2 : IEquatable<Vector2>
+    public struct Vector2
     {
         public float x;
         public float y;
@@ -35,26 +35,6 @@ namespace UnityEngine
         public static implicit operator Vector2(Vector3 v)
         {
             return new Vector2(v.x, v.y);
-        }
-
-        public bool Equals(Vector2 other)
-        {
-            return x.Equals(other.x) && y.Equals(other.y);
-        }
-
-        public override bool Equals(object other)
-        {
-            return other is Vector2 v && Equals(v);
-        }
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(x, y);
-        }
-
-        public override string ToString()
-        {
-            return "(" + Fmt.F(x) + ", " + Fmt.F(y) + ")";
         }
     }
 
@@ -172,11 +152,16 @@ namespace UnityEngine
 
         public override string ToString()
         {
-            return "(" + Fmt.F(x) + ", " + Fmt.F(y) + ", " + Fmt.F(z) + ")";
+            return "(" + F(x) + ", " + F(y) + ", " + F(z) + ")";
+        }
+
+        static string F(float f)
+        {
+            return f.ToString("F2", CultureInfo.InvariantCulture);
         }
     }
 
-    public struct Vector4 : IEquatable<Vector4>
+    public struct Vector4
     {
         public float x;
         public float y;
@@ -189,26 +174,6 @@ namespace UnityEngine
             this.y = y;
             this.z = z;
             this.w = w;
-        }
-
-        public bool Equals(Vector4 other)
-        {
-            return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w);
-        }
-
-        public override bool Equals(object other)
-        {
-            return other is Vector4 v && Equals(v);
-        }
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(x, y, z, w);
-        }
-
-        public override string ToString()
-        {
-            return "(" + Fmt.F(x) + ", " + Fmt.F(y) + ", " + Fmt.F(z) + ", " + Fmt.F(w) + ")";
         }
     }
 
@@ -265,7 +230,7 @@ namespace UnityEngine
         }
     }
 
-    public struct Color : IEquatable<Color>
+    public struct Color
     {
         public float r;
         public float g;
@@ -278,26 +243,6 @@ namespace UnityEngine
             this.g = g;
             this.b = b;
             this.a = a;
-        }
-
-        public bool Equals(Color other)
-        {
-            return r.Equals(other.r) && g.Equals(other.g) && b.Equals(other.b) && a.Equals(other.a);
-        }
-
-        public override bool Equals(object other)
-        {
-            return other is Color c && Equals(c);
-        }
-
-        public override int GetHashCode()
-        {
-            return HashCode.Combine(r, g, b, a);
-        }
-
-        public override string ToString()
-        {
-            return "RGBA(" + Fmt.F3(r) + ", " + Fmt.F3(g) + ", " + Fmt.F3(b) + ", " + Fmt.F3(a) + ")";
         }
     }
 
@@ -328,10 +273,6 @@ namespace UnityEngine
         public int right { get; set; }
         public int top { get; set; }
         public int bottom { get; set; }
-
-        public RectOffset()
-        {
-        }
 
         public RectOffset(int left, int right, int top, int bottom)
         {
@@ -372,11 +313,7 @@ namespace UnityEngine
         // t is clamped to 0..1.
         public static float Lerp(float a, float b, float t)
         {
-            if (t < 0f)
-                t = 0f;
-            else if (t > 1f)
-                t = 1f;
-            return a + (b - a) * t;
+            return a + (b - a) * Clamp01(t);
         }
 
         public static int Min(int a, int b)
@@ -387,31 +324,12 @@ namespace UnityEngine
 
     public static class Random
     {
-        const int DefaultSeed = 12345;
-        static System.Random s_rng = new System.Random(DefaultSeed);
+        static readonly System.Random s_rng = new System.Random(12345);
 
-        public static void InitState(int seed)
-        {
-            s_rng = new System.Random(seed);
-        }
-
-        // max is excluded; returns min when max <= min.
+        // max is excluded; returns min when max == min.
         public static int Range(int min, int max)
         {
-            return max <= min ? min : s_rng.Next(min, max);
-        }
-    }
-
-    internal static class Fmt
-    {
-        public static string F(float f)
-        {
-            return f.ToString("F2", CultureInfo.InvariantCulture);
-        }
-
-        public static string F3(float f)
-        {
-            return f.ToString("F3", CultureInfo.InvariantCulture);
+            return s_rng.Next(min, max);
         }
     }
 }

@@ -2,8 +2,7 @@
 // logged as one Debug.Log line "AndroidJavaClass <class>.<method>(<args>)", arrays element by element) and
 // Social (Game Center sign-in: Authenticate answers true on the next frame with a local user).
 using System;
-using System.Collections;
-using System.Text;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -25,39 +24,8 @@ namespace UnityEngine
 
         public void CallStatic(string methodName, params object[] args)
         {
-            var sb = new StringBuilder();
-            sb.Append("AndroidJavaClass ").Append(m_className).Append('.').Append(methodName).Append('(');
-            if (args != null)
-            {
-                for (int i = 0; i < args.Length; i++)
-                {
-                    if (i > 0)
-                        sb.Append(", ");
-                    AppendArg(sb, args[i]);
-                }
-            }
-            sb.Append(')');
-            Debug.Log(sb.ToString());
-        }
-
-        static void AppendArg(StringBuilder sb, object arg)
-        {
-            if (arg is Array array)
-            {
-                sb.Append('[');
-                int n = 0;
-                foreach (var e in (IEnumerable)array)
-                {
-                    if (n++ > 0)
-                        sb.Append(", ");
-                    AppendArg(sb, e);
-                }
-                sb.Append(']');
-            }
-            else if (arg is string s)
-                sb.Append('"').Append(s).Append('"');
-            else
-                sb.Append(arg == null ? "null" : arg.ToString());
+            var parts = args.Select(a => a is Array array ? "[" + string.Join(", ", array.Cast<object>()) + "]" : a.ToString());
+            Debug.Log("AndroidJavaClass " + m_className + "." + methodName + "(" + string.Join(", ", parts) + ")");
         }
     }
 

@@ -1,7 +1,9 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), the store billing: a headless store that is never paid.
 // UnityPurchasing.Initialize answers the listener's OnInitialized on the next frame, with a controller whose
 // products are the ProductDefinitions added (all available) and extensions whose IAppleExtensions works.
-// Every InitiatePurchase is answered OnPurchaseFailed(product, PaymentDeclined) on the next frame.
+// Every InitiatePurchase is answered OnPurchaseFailed(product, PaymentDeclined) on the next frame. No store
+// configuration exists (ConfigurationBuilder.Configure answers null): Application.platform is neither Android
+// nor iPhone, so nothing asks for one.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Purchasing.Extension;
@@ -22,7 +24,6 @@ namespace UnityEngine.Purchasing
 
     public enum FakeStoreUIMode
     {
-        Default,
         StandardUser,
     }
 
@@ -35,8 +36,6 @@ namespace UnityEngine.Purchasing
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
         AppNotKnown,
     }
 
@@ -56,11 +55,9 @@ namespace UnityEngine.Purchasing
         public ProductDefinition(string id, ProductType type)
         {
             this.id = id;
-            this.type = type;
         }
 
         public string id { get; }
-        public ProductType type { get; }
     }
 
     public class Product
@@ -88,13 +85,9 @@ namespace UnityEngine.Purchasing
         public Product[] all { get; }
     }
 
+    // Never made: the headless store is never paid (ProcessPurchase is not called).
     public class PurchaseEventArgs
     {
-        internal PurchaseEventArgs(Product purchasedProduct)
-        {
-            this.purchasedProduct = purchasedProduct;
-        }
-
         public Product purchasedProduct { get; }
     }
 
@@ -154,7 +147,6 @@ namespace UnityEngine.Purchasing
     public class ConfigurationBuilder
     {
         internal readonly List<ProductDefinition> m_products = new List<ProductDefinition>();
-        readonly StoreConfiguration m_config = new StoreConfiguration();
 
         ConfigurationBuilder()
         {
@@ -165,27 +157,16 @@ namespace UnityEngine.Purchasing
             return new ConfigurationBuilder();
         }
 
-        // T = IGooglePlayConfiguration or IAppleConfiguration.
+        // T = IGooglePlayConfiguration or IAppleConfiguration: none exists headless.
         public T Configure<T>()
         {
-            return m_config is T t ? t : default(T);
+            return default(T);
         }
 
         public ConfigurationBuilder AddProducts(IEnumerable<ProductDefinition> products)
         {
             m_products.AddRange(products);
             return this;
-        }
-
-        sealed class StoreConfiguration : IGooglePlayConfiguration, IAppleConfiguration
-        {
-            public void SetPublicKey(string key)
-            {
-            }
-
-            public void SetApplePromotionalPurchaseInterceptorCallback(Action<Product> callback)
-            {
-            }
         }
     }
 

@@ -1,13 +1,12 @@
 // Stand-in for Unity's static services: Time (the simulated clock PlayerLoop advances), Input (state set by
 // the host: Input.SetKey / SetMouseButton / SetTouches / mousePosition), Debug (one line per call on
 // Console.Out, errors prefixed "ERROR: "), Application, Resources (blank placeholder Sprites), LayerMask,
-// ColorUtility, Shader/Material/Sprite assets, ScreenCapture, Physics (Rigidbody spheres kept out of colliders; Raycast hits nothing), Ray/RaycastHit and
-// the ContextMenu attribute.
+// ColorUtility, Shader/Material/Sprite assets, ScreenCapture, Physics (Rigidbody spheres kept out of colliders;
+// Raycast hits nothing), Ray/RaycastHit and the ContextMenu attribute.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Text;
 
 namespace UnityEngine
 {
@@ -98,7 +97,7 @@ namespace UnityEngine
 
         public static Touch[] touches
         {
-            get { return (Touch[])s_touches.Clone(); }
+            get { return s_touches; }
         }
 
         public static float GetAxis(string axisName)
@@ -152,60 +151,23 @@ namespace UnityEngine
     {
         public static void Log(object message)
         {
-            Write(Format(message));
+            Write(message);
         }
 
         public static void LogError(object message)
         {
-            Write("ERROR: " + Format(message));
+            Write("ERROR: " + (message ?? "Null"));
         }
 
         public static void LogFormat(string format, params object[] args)
         {
-            string line;
-            try
-            {
-                line = string.Format(format, args);
-            }
-            catch (FormatException)
-            {
-                line = format;
-            }
-            Write(line);
+            Write(string.Format(format, args));
         }
 
-        static void Write(string line)
+        // One line per call: line breaks (e.g. of an exception's stack trace) become spaces.
+        static void Write(object message)
         {
-            Console.Out.WriteLine(line.Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' '));
-        }
-
-        // Exceptions become one line: type, message and the first stack frames.
-        static string Format(object message)
-        {
-            if (message == null)
-                return "Null";
-            if (message is Exception e)
-            {
-                var sb = new StringBuilder();
-                sb.Append(e.GetType().FullName).Append(": ").Append(e.Message);
-                if (e.StackTrace != null)
-                {
-                    int n = 0;
-                    foreach (var frame in e.StackTrace.Split('\n'))
-                    {
-                        var f = frame.Trim();
-                        if (f.Length == 0)
-                            continue;
-                        sb.Append(n == 0 ? " | " : " <- ").Append(f);
-                        if (++n == 6)
-                            break;
-                    }
-                }
-                if (e.InnerException != null)
-                    sb.Append(" | inner: ").Append(Format(e.InnerException));
-                return sb.ToString();
-            }
-            return message.ToString();
+            Console.Out.WriteLine((message ?? "Null").ToString().ReplaceLineEndings(" "));
         }
     }
 
@@ -232,57 +194,34 @@ namespace UnityEngine
 
     public static class Resources
     {
-        static readonly Dictionary<string, Sprite> s_sprites = new Dictionary<string, Sprite>();
-
-        // A Sprite request answers a blank placeholder named after the path's last segment (the same
-        // object for the same path); any other type answers null.
+        // A Sprite request answers a new blank placeholder named after the path's last segment; any other
+        // type (or no path) answers null.
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (systemTypeInstance != typeof(Sprite) || path == null)
                 return null;
-            Sprite s;
-            if (!s_sprites.TryGetValue(path, out s))
-            {
-                int slash = path.LastIndexOf('/');
-                s = new Sprite(slash >= 0 ? path.Substring(slash + 1) : path);
-                s_sprites[path] = s;
-            }
-            return s;
+            return new Sprite(path.Substring(path.LastIndexOf('/') + 1));
         }
     }
 
     public struct LayerMask
     {
+        // Only Unity's built-in "UI" layer (5) is known.
         public static int NameToLayer(string layerName)
         {
-            switch (layerName)
-            {
-                case "Default": return 0;
-                case "TransparentFX": return 1;
-                case "Ignore Raycast": return 2;
-                case "Water": return 4;
-                case "UI": return 5;
-                default: return -1;
-            }
+            return layerName == "UI" ? 5 : -1;
         }
     }
 
     public static class ColorUtility
     {
-        // "#RGB", "#RGBA", "#RRGGBB" or "#RRGGBBAA".
+        // "#RRGGBB" or "#RRGGBBAA".
         public static bool TryParseHtmlString(string htmlString, out Color color)
         {
             color = new Color(0f, 0f, 0f, 1f);
             if (string.IsNullOrEmpty(htmlString) || htmlString[0] != '#')
                 return false;
             string hex = htmlString.Substring(1);
-            if (hex.Length == 3 || hex.Length == 4)
-            {
-                var sb = new StringBuilder();
-                foreach (var ch in hex)
-                    sb.Append(ch).Append(ch);
-                hex = sb.ToString();
-            }
             if (hex.Length != 6 && hex.Length != 8)
                 return false;
             uint v;
@@ -311,11 +250,8 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Shader m_shader;
-
         public Material(Shader shader)
         {
-            m_shader = shader;
         }
 
         public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
@@ -338,33 +274,23 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
+    // Editor menu entry: nothing reads it headless.
     public sealed class ContextMenu : Attribute
     {
         public ContextMenu(string itemName)
         {
-            menuItem = itemName;
         }
-
-        public readonly string menuItem;
     }
 
+    // No physics world: a ray carries nothing (Physics.Raycast hits nothing anyway).
     public struct Ray
     {
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            this.origin = origin;
-            this.direction = direction.normalized;
-        }
-
-        public Vector3 origin { get; set; }
-        public Vector3 direction { get; set; }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point { get; set; }
-        public Transform transform { get; internal set; }
+        public Vector3 point { get; }
+        public Transform transform { get; }
     }
 
     // Contacts: after each fixed step, the sphere collider of every Rigidbody is pushed out of the other enabled box and
@@ -376,14 +302,14 @@ namespace UnityEngine
         {
             foreach (var go in GameObject.s_all.ToArray())
             {
-                if (!go.m_alive || !go.activeInHierarchy || go.GetComponent<Rigidbody>() == null) continue;
+                if (!go.activeInHierarchy || go.GetComponent<Rigidbody>() == null) continue;
                 var sphere = go.GetComponent<SphereCollider>();
                 if (sphere == null || !sphere.enabled) continue;
                 Vector3 p = go.transform.position + sphere.center;
                 float r = sphere.radius;
                 foreach (var other in GameObject.s_all.ToArray())
                 {
-                    if (other == go || !other.m_alive || !other.activeInHierarchy) continue;
+                    if (other == go || !other.activeInHierarchy) continue;
                     Vector3 o = other.transform.position;
                     var box = other.GetComponent<BoxCollider>();
                     if (box != null && box.enabled)

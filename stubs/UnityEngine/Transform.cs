@@ -1,7 +1,7 @@
 // Stand-in for Unity's Transform and RectTransform: a parent/children hierarchy holding local position,
 // rotation (kept as a quaternion in doubles) and scale; world position/rotation are composed from the
-// parents. Setting parent keeps the world position, rotation and (axis-wise) scale. forward and the euler
-// angles snap values within 1e-6 of -1/0/1 (1e-4 degrees), so axis directions come back exact.
+// parents. Setting parent keeps the world position, rotation and (axis-wise) scale. forward snaps values
+// within 1e-6 of -1/0/1, so axis directions come back exact. The euler angles can only be set (nothing reads them).
 // RectTransform: anchoredPosition is localPosition.x/y (centred anchors), rect.size is sizeDelta.
 using System;
 using System.Collections.Generic;
@@ -40,13 +40,11 @@ namespace UnityEngine
 
         public Vector3 localEulerAngles
         {
-            get { return m_localRotation.ToEuler(); }
             set { m_localRotation = Quat.Euler(value); }
         }
 
         public Vector3 eulerAngles
         {
-            get { return WorldRotation.ToEuler(); }
             set { SetWorldRotation(Quat.Euler(value)); }
         }
 
@@ -63,14 +61,6 @@ namespace UnityEngine
             {
                 if ((object)value == m_parent)
                     return;
-                for (var p = value; (object)p != null; p = p.m_parent)
-                {
-                    if ((object)p == this)
-                    {
-                        Debug.LogError("Transform.parent: cannot parent " + name + " under its own child");
-                        return;
-                    }
-                }
                 var worldPos = position;
                 var worldRot = WorldRotation;
                 var lossy = LossyScale;
@@ -97,37 +87,23 @@ namespace UnityEngine
 
         public Transform GetChild(int index)
         {
-            if (index < 0 || index >= m_children.Count)
-                throw new ArgumentOutOfRangeException(nameof(index), "Transform child out of bounds");
             return m_children[index];
         }
 
-        // Direct child by name ("a/b" walks down the path); null when absent.
+        // Direct child by name; null when absent.
         public Transform Find(string n)
         {
-            var t = this;
-            foreach (var part in n.Split('/'))
+            foreach (var c in m_children)
             {
-                Transform next = null;
-                foreach (var c in t.m_children)
-                {
-                    if (c.name == part)
-                    {
-                        next = c;
-                        break;
-                    }
-                }
-                if ((object)next == null)
-                    return null;
-                t = next;
+                if (c.name == n)
+                    return c;
             }
-            return t;
+            return null;
         }
 
         public void LookAt(Vector3 worldPosition)
         {
-            var p = position;
-            var dir = new Vector3(worldPosition.x - p.x, worldPosition.y - p.y, worldPosition.z - p.z);
+            var dir = worldPosition - position;
             if (dir.x == 0f && dir.y == 0f && dir.z == 0f)
                 return;
             SetWorldRotation(Quat.LookRotation(dir));
@@ -265,40 +241,6 @@ namespace UnityEngine
         {
             return AngleAxis(e.y, new Vector3(0f, 1f, 0f)) * AngleAxis(e.x, new Vector3(1f, 0f, 0f))
                 * AngleAxis(e.z, new Vector3(0f, 0f, 1f));
-        }
-
-        public Vector3 ToEuler()
-        {
-            double m02 = 2 * (x * z + w * y), m12 = 2 * (y * z - w * x), m22 = 1 - 2 * (x * x + y * y);
-            double m10 = 2 * (x * y + w * z), m11 = 1 - 2 * (x * x + z * z);
-            double m00 = 1 - 2 * (y * y + z * z), m20 = 2 * (x * z - w * y);
-            double ex = Math.Asin(Math.Max(-1, Math.Min(1, -m12)));
-            double ey, ez;
-            if (Math.Abs(m12) < 0.9999999)
-            {
-                ey = Math.Atan2(m02, m22);
-                ez = Math.Atan2(m10, m11);
-            }
-            else
-            {
-                ey = Math.Atan2(-m20, m00);
-                ez = 0;
-            }
-            return new Vector3(Degrees(ex), Degrees(ey), Degrees(ez));
-        }
-
-        static float Degrees(double radians)
-        {
-            double d = radians * 180.0 / Math.PI;
-            d %= 360.0;
-            if (d < 0)
-                d += 360.0;
-            double r = Math.Round(d);
-            if (Math.Abs(d - r) < 1e-4)
-                d = r;
-            if (d >= 360.0)
-                d -= 360.0;
-            return (float)(d + 0.0);
         }
 
         public static Quat LookRotation(Vector3 forward)

@@ -28,9 +28,9 @@ namespace UnityEngine.UI
 {
     public abstract class Graphic : UIBehaviour
     {
-        public virtual Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
+        public Color color { get; set; } = new Color(1f, 1f, 1f, 1f);
 
-        public virtual Material material { get; set; }
+        public Material material { get; set; }
 
         protected bool useLegacyMeshGeneration { get; set; } = true;
 
@@ -54,7 +54,7 @@ namespace UnityEngine.UI
         string m_text = "";
 
         // Never null: null is stored as "".
-        public virtual string text
+        public string text
         {
             get { return m_text; }
             set { m_text = value ?? ""; }
@@ -86,7 +86,7 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
-        public virtual float value { get; set; }
+        public float value { get; set; }
     }
 
     // Used by the framework (SetInputText); holds its text.
@@ -114,7 +114,7 @@ namespace UnityEngine.UI
 
     public abstract class LayoutGroup : UIBehaviour
     {
-        public RectOffset padding { get; set; } = new RectOffset();
+        public RectOffset padding { get; set; }
     }
 
     public class GridLayoutGroup : LayoutGroup
