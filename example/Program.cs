@@ -206,7 +206,11 @@ public static class Program
             }
             if (order.IndexOf(ch) > order.IndexOf(cells[o.x, o.y])) cells[o.x, o.y] = ch;
         }
-        Console.WriteLine("map level " + info.m_levelID + " hp " + PlayerModel.GetInstence().hero.ATTR_hp);
+        // the hero's position in tiles (x, y), as `tap` and the grid count them
+        Vector3 zero = LorvaLor.GetInstence().GetPos(0, 0), unit = LorvaLor.GetInstence().GetPos(1, 1) - zero;
+        Vector3 hero = LorvaLor.GetInstence().GetPlayerPos();
+        Console.WriteLine("map level " + info.m_levelID + " hp " + PlayerModel.GetInstence().hero.ATTR_hp
+            + " at " + ((hero.x - zero.x) / unit.x).ToString("F2") + " " + ((hero.z - zero.z) / unit.z).ToString("F2"));
         for (int y = info.m_y_pos - 1; y >= 0; y--)
         {
             StringBuilder sb = new StringBuilder();

@@ -53,6 +53,7 @@ public partial class Game
     {
         if (!start_is_ok) { return; }
         game_time = Time.realtimeSinceStartup - off_set_game_time;
+        AutoControl();
         if (click_save_move.x != -1)
         {
             Point sa = new Point();
@@ -190,6 +191,7 @@ public partial class Game
             }
             last_player_side = side_4;
             PlayerMoveSound_play = true;
+            do_start_auto_control(false);
             LorvaLor.GetInstence().PlayerMove(side);
         }
         else if (push_type.m_LongPressType == InputUIEventType.PressUp)

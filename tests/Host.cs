@@ -148,10 +148,11 @@ public class Host
         return end < 0 ? part.Substring(i) : part.Substring(i, end + 1 - i);
     }
 
-    // A grid printed by `map`: the hero's hp and the rows from the top (highest y) down.
+    // A grid printed by `map`: the hero's hp and position in tiles, and the rows from the top (highest y) down.
     public class Map
     {
         public int Hp;
+        public float X, Y;
         public string[] Rows;
 
         // Cell (x, y), y counted from the bottom.
@@ -164,8 +165,9 @@ public class Host
     // Each `map` printed, in output order.
     public List<Map> Maps()
     {
-        return Regex.Matches(Output, @"map level \d+ hp (\d+)\n((?:[ .BMP*]+\n)+)")
-            .Select(m => new Map { Hp = int.Parse(m.Groups[1].Value), Rows = m.Groups[2].Value.TrimEnd('\n').Split('\n') })
+        return Regex.Matches(Output, @"map level \d+ hp (\d+) at (\S+) (\S+)\n((?:[ .BMP*]+\n)+)")
+            .Select(m => new Map { Hp = int.Parse(m.Groups[1].Value), X = float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture),
+                Y = float.Parse(m.Groups[3].Value, CultureInfo.InvariantCulture), Rows = m.Groups[4].Value.TrimEnd('\n').Split('\n') })
             .ToList();
     }
 }

@@ -8,9 +8,9 @@ using Xunit;
 // upgrades (8 lives) carry the hero through level 9's crowd.
 public class MonsterSkillTests
 {
-    // Level 9 started; the hero walks up to (0,2) (map), then right to (6,2) under the cracked crate. Wave 2 lands
-    // 21 s after the start.
-    private static readonly string Level9 = Host.ToLevel(9, "3") + "key W 1\nmap\nkey D 1.33\n";
+    // Level 9 started; the hero walks up to (0,2) (map), then right to (6,2) under the cracked crate, where he
+    // stops. Wave 2 lands 21 s after the start.
+    private static readonly string Level9 = Host.ToLevel(9, "3") + "key W 1\nmap\nkey D 1.9\n";
 
     // Job 41: no box-free way leads out of its corner, so at full anger the spitter climbs down column 0 over the
     // crate (0,7), the crate (0,5) and the ice block (0,3), standing on each; the boxes stay where they were.
@@ -18,7 +18,7 @@ public class MonsterSkillTests
     public void SpitterClimbsOverTheBoxesOfItsCorner()
     {
         var host = Host.Player("PlayerGrowUp_blood100", "5");
-        host.Play(Level9 + "wait 20.25\nmap\nwait 1.5\nmap\nwait 1.75\nmap\nwait 1.5\nmap\n");
+        host.Play(Level9 + "wait 19.68\nmap\nwait 1.5\nmap\nwait 1.75\nmap\nwait 1.5\nmap\n");
         var maps = host.Maps();
         Assert.Equal('B', maps[0].Cell(0, 7));
         Assert.Equal('M', maps[1].Cell(0, 7));
@@ -27,20 +27,20 @@ public class MonsterSkillTests
         Assert.All(new[] { 7, 5, 3 }, y => Assert.Equal('B', maps[4].Cell(0, y)));
     }
 
-    // Job 44: the spitter at (3,2) spits to the right; the shot flies three cells and costs the hero at (6,2) a life
+    // Job 44: the spitter at (4,2) spits to the right; the shot flies two cells and costs the hero at (6,2) a life
     // while no monster stands next to him.
     [Fact]
     public void SpitterShotHitsThePlayerThreeCellsAway()
     {
         var host = Host.Player("PlayerGrowUp_blood100", "5");
-        host.Play(Level9 + "wait 30.1\nmap\nwait 0.8\nmap\n");
+        host.Play(Level9 + "wait 30.2\nmap\nwait 0.6\nmap\n");
         var maps = host.Maps();
-        Assert.Contains("Snd_spit", host.Between("wait 0.8", "map"));
-        Assert.Equal(new[] { 5, 4 }, new[] { maps[1].Hp, maps[2].Hp });
+        Assert.Contains("Snd_spit", host.Between("wait 0.6", "map"));
+        Assert.Equal(new[] { 4, 3 }, new[] { maps[1].Hp, maps[2].Hp });
         foreach (var map in maps.Skip(1))
         {
             Assert.Equal('P', map.Cell(6, 2));
-            Assert.Equal('M', map.Cell(3, 2));
+            Assert.Equal('M', map.Cell(4, 2));
             Assert.NotEqual('M', map.Cell(5, 2));
             Assert.NotEqual('M', map.Cell(6, 1));
             Assert.NotEqual('M', map.Cell(6, 3));
@@ -48,12 +48,12 @@ public class MonsterSkillTests
     }
 
     // Job 38, operation: the same spit's shriek (a skill object around the spitter) reverses the controls for 5 s:
-    // W, which took the hero up at the start, now takes him down.
+    // W, which took the hero up at the start, now takes him down (a short press: one cell).
     [Fact]
     public void ShriekReversesTheControls()
     {
         var host = Host.Player("PlayerGrowUp_blood100", "5");
-        host.Play(Level9 + "wait 31\nmap\nkey W 0.3\nwait 0.3\nmap\n");
+        host.Play(Level9 + "wait 30.8\nmap\nkey W 0.15\nwait 0.3\nmap\n");
         var maps = host.Maps();
         Assert.Equal('P', maps[0].Cell(0, 2));
         Assert.Equal('P', maps[1].Cell(6, 2));

@@ -70,6 +70,20 @@ public class PlayTests
         Assert.Equal('P', maps[3].Cell(0, 5));
     }
 
+    // Job 31: letting go stops the hero on a tile centre: a tap on the d-pad or a key moves him one tile, a held key
+    // moves him on without a stop at the centres he passes, and a release between two tiles ends on the next one.
+    [Fact]
+    public void LettingGoStopsTheHeroOnTheNextTile()
+    {
+        var host = Host.Player();
+        host.Run(ToLevel(1) + "press real_ctrl 100 0\nwait 0.05\nrelease real_ctrl\nwait 1\nmap\nkey A 0.05\nwait 1\nmap\nkey A 0.5\nmap\nwait 1\nmap\n");
+        var maps = host.Maps();
+        Assert.Equal((3f, 0f), (maps[0].X, maps[0].Y));
+        Assert.Equal((2f, 0f), (maps[1].X, maps[1].Y));
+        Assert.InRange(maps[2].X, 0.3f, 0.6f);
+        Assert.Equal((0f, 0f), (maps[3].X, maps[3].Y));
+    }
+
     // Job 31: before the stage has started (0.5 s after the build) the keys do nothing.
     [Fact]
     public void KeysBeforeTheStartAreIgnored()
