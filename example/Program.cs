@@ -24,9 +24,15 @@ public static class Program
 
         GameObject main = new GameObject("Main Camera");
         Camera camera = main.AddComponent<Camera>();
-        main.AddComponent<CameraMove>().MainCamer = camera;
+        CameraMove follow = main.AddComponent<CameraMove>();
+        follow.MainCamer = camera;
+        // at CameraMove's offset behind and above the map's centre, looking at it (CameraMove then keeps the offset to
+        // its target, the hero or the map's centre)
+        main.transform.position = follow.offpos;
+        main.transform.LookAt(Vector3.zero);
         GameObject ui = new GameObject("UICamera");
         UIManager.s_UIcamera = ui.AddComponent<Camera>();
+        UIManager.s_UIcamera.orthographic = true;
         GameStart start = new GameObject("GameStart").AddComponent<GameStart>();
         if (first != null) start.firstWindow = first;
         PlayerLoop.Tick(Step);
@@ -76,6 +82,14 @@ public static class Program
                 Input.SetKey(key, true);
                 PlayerLoop.Run(c.Length > 2 ? float.Parse(c[2]) : Step, Step);
                 Input.SetKey(key, false);
+                PlayerLoop.Tick(Step);
+                break;
+            case "tap":
+                // a finger on the level (on no window's control) over the centre of tile (X, Y)
+                Input.mousePosition = Camera.main.WorldToScreenPoint(LorvaLor.GetInstence().GetPos(int.Parse(c[1]), int.Parse(c[2])));
+                Input.SetMouseButton(0, true);
+                PlayerLoop.Tick(Step);
+                Input.SetMouseButton(0, false);
                 PlayerLoop.Tick(Step);
                 break;
             case "drag":

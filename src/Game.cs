@@ -73,7 +73,7 @@ public partial class Game
                     (obj) =>
                     {
                         bool outbool = false;
-                        if (obj.type == LorvaLor.Layer.box)
+                        if (obj.type == LorvaLor.Layer.box || (obj.type == LorvaLor.Layer.back && !GetCanWalkSpace(obj.x, obj.y)))
                         {
                             outbool = true;
                         }

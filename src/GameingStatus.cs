@@ -42,6 +42,15 @@ public class GameingStatus : ApplicationStatus
         Time.timeScale = 1;
     }
 
+    //点地面走过去，点身边的箱子推它
+    public override void OnUpdate()
+    {
+        if (Input.GetMouseButtonDown(0))
+        {
+            Game.GetInstence().mouse_click_move(LorvaLor.GetInstence().GetClickPos());
+        }
+    }
+
     private void OnWin(object[] args)
     {
         UIManager.OpenUIWindow<WinWindow>();

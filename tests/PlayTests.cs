@@ -113,6 +113,29 @@ public class PlayTests
         Assert.Equal('P', maps[1].Cell(1, 1));
     }
 
+    // Job 33: a tap on a floor tile walks the hero there, round the crate; a tap on the crate beside him pushes it.
+    [Fact]
+    public void TapWalksTheHeroToTheTileAndPushesTheCrateBesideHim()
+    {
+        var host = Host.Player();
+        host.Run(ToLevel(1) + "tap 1 1\nwait 1\nmap\ntap 3 1\nwait 2\nmap\ntap 2 1\nwait 1\nmap\n");
+        var maps = host.Maps();
+        Assert.Equal('P', maps[0].Cell(1, 1));
+        Assert.Equal('P', maps[1].Cell(3, 1));
+        Assert.Equal('B', maps[2].Cell(0, 1));
+        Assert.Equal('P', maps[2].Cell(3, 1));
+    }
+
+    // Job 33: a tap on a tile that water and the crate shut off (here behind the monster), or off the map, leaves
+    // the hero where he is.
+    [Fact]
+    public void TapOnATileOutOfReachLeavesTheHeroWhereHeIs()
+    {
+        var host = Host.Player();
+        host.Run(ToLevel(1) + "tap 2 5\nwait 1\nmap\ntap 9 3\nwait 1\nmap\n");
+        Assert.All(host.Maps(), map => Assert.Equal((2f, 0f), (map.X, map.Y)));
+    }
+
     // Job 34: the pushed crate slides to the last free cell (the top row); the `push` button pushes.
     [Fact]
     public void PushSlidesTheBoxToTheLastFreeCell()

@@ -17,6 +17,11 @@ public abstract class ApplicationStatus
     public virtual void OnExitStatus()
     {
     }
+
+    // Every frame while this is the current status.
+    public virtual void OnUpdate()
+    {
+    }
 }
 
 public static class ApplicationStatusManager
@@ -264,7 +269,7 @@ public class LoadState
     public bool isDone;
 }
 
-// The framework's frame driver: a MonoBehaviour on "[Framework]", made on first use, ticking timers, anims, UI presses and the guide.
+// The framework's frame driver: a MonoBehaviour on "[Framework]", made on first use, running the current status and ticking timers, anims, UI presses and the guide.
 public class FrameworkDriver : MonoBehaviour
 {
     private static FrameworkDriver s_instance;
@@ -280,6 +285,7 @@ public class FrameworkDriver : MonoBehaviour
 
     private void Update()
     {
+        Step("Status", () => ApplicationStatusManager.GetCurrentStatus()?.OnUpdate());
         Step("Timer", Timer.Tick);
         Step("AnimSystem", AnimSystem.Tick);
         Step("UIManager", UIManager.Tick);

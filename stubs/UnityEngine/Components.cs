@@ -1,4 +1,4 @@
-// Stand-in for Unity's scene components: Camera (Camera.main lookup, trivial projections), Animator,
+// Stand-in for Unity's scene components: Camera (Camera.main lookup, perspective projection), Animator,
 // Rigidbody, colliders, renderers (SpriteRenderer for the framework) and TextMesh. They only hold values; no
 // rendering or animation runs (contacts of Rigidbody spheres: see Physics in Services.cs).
 using System.Collections.Generic;
@@ -34,15 +34,34 @@ namespace UnityEngine
             }
         }
 
-        // Nothing is projected: the screen point is the world point.
+        // The screen the perspective cameras draw on (pixels) and their vertical field of view (degrees).
+        internal const float ScreenWidth = 1080f, ScreenHeight = 1920f, FieldOfView = 60f;
+
+        // An orthographic camera (the UI camera) maps a world point to itself: the canvas is laid out in screen units.
+        public bool orthographic { get; set; }
+
+        // Perspective: x, y in pixels from the bottom left, z the depth along the camera's forward.
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
-            return position;
+            if (orthographic)
+                return position;
+            Vector3 p = transform.position;
+            Vector3 v = transform.WorldRotation.Inverse().Rotate(position.x - p.x, position.y - p.y, position.z - p.z);
+            float f = Focal();
+            return new Vector3(ScreenWidth * 0.5f + v.x / v.z * f, ScreenHeight * 0.5f + v.y / v.z * f, v.z);
         }
 
+        // The ray from the camera's position through the screen point (the inverse of WorldToScreenPoint).
         public Ray ScreenPointToRay(Vector3 pos)
         {
-            return new Ray();
+            Vector3 d = transform.WorldRotation.Rotate(pos.x - ScreenWidth * 0.5f, pos.y - ScreenHeight * 0.5f, Focal());
+            return new Ray(transform.position, d);
+        }
+
+        // Distance in pixels from the eye to the screen.
+        static float Focal()
+        {
+            return ScreenHeight * 0.5f / (float)System.Math.Tan(FieldOfView * System.Math.PI / 360.0);
         }
     }
 
@@ -94,6 +113,12 @@ namespace UnityEngine
     public class BoxCollider2D : Behaviour
     {
         public Vector2 size { get; set; } = new Vector2(1f, 1f);
+    }
+
+    // A model's own collider: the stand-in has no meshes, so it is taken as the unit tile the model stands on (a 1 x 1
+    // square at the object's height, scale and rotation ignored). Raycasts hit it; it keeps no Rigidbody out.
+    public class MeshCollider : Collider
+    {
     }
 
     public class CharacterController : Collider

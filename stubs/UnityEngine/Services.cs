@@ -2,7 +2,7 @@
 // the host: Input.SetKey / SetMouseButton / SetTouches / mousePosition), Debug (one line per call on
 // Console.Out, errors prefixed "ERROR: "), Application, Resources (blank placeholder Sprites), LayerMask,
 // ColorUtility, Shader/Material/Sprite assets, ScreenCapture, Physics (Rigidbody spheres kept out of colliders;
-// Raycast hits nothing), Ray/RaycastHit and the ContextMenu attribute.
+// Raycast finds the nearest collider), Ray/RaycastHit and the ContextMenu attribute.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -88,6 +88,11 @@ namespace UnityEngine
         {
             var s = Get(s_buttons, button);
             return s.held || s.down;
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return Get(s_buttons, button).down;
         }
 
         public static int touchCount
@@ -282,15 +287,22 @@ namespace UnityEngine
         }
     }
 
-    // No physics world: a ray carries nothing (Physics.Raycast hits nothing anyway).
     public struct Ray
     {
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            this.origin = origin;
+            this.direction = direction.normalized;
+        }
+
+        public Vector3 origin { get; }
+        public Vector3 direction { get; }
     }
 
     public struct RaycastHit
     {
-        public Vector3 point { get; }
-        public Transform transform { get; }
+        public Vector3 point { get; internal set; }
+        public Transform transform { get; internal set; }
     }
 
     // Contacts: after each fixed step, the sphere collider of every Rigidbody is pushed out of the other enabled box and
@@ -338,11 +350,56 @@ namespace UnityEngine
             }
         }
 
-        // No physics world: nothing is ever hit.
+        // The nearest enabled collider of an active object that the ray enters: boxes and spheres as above (scale and
+        // rotation ignored), a MeshCollider as its unit tile.
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
             hitInfo = default(RaycastHit);
-            return false;
+            float best = float.MaxValue;
+            Vector3 o = ray.origin, d = ray.direction;
+            foreach (var go in GameObject.s_all)
+            {
+                if (!go.activeInHierarchy) continue;
+                Vector3 p = go.transform.position;
+                float t = float.MaxValue;
+                var box = go.GetComponent<BoxCollider>();
+                if (box != null && box.enabled) t = Math.Min(t, EnterBox(o, d, p + box.center, box.size * 0.5f));
+                var ball = go.GetComponent<SphereCollider>();
+                if (ball != null && ball.enabled)
+                {
+                    Vector3 oc = o - (p + ball.center);
+                    float b = Vector3.Dot(oc, d), disc = b * b - Vector3.Dot(oc, oc) + ball.radius * ball.radius;
+                    if (disc >= 0 && -b - (float)Math.Sqrt(disc) >= 0) t = Math.Min(t, -b - (float)Math.Sqrt(disc));
+                }
+                var mesh = go.GetComponent<MeshCollider>();
+                if (mesh != null && mesh.enabled) t = Math.Min(t, EnterBox(o, d, p, new Vector3(0.5f, 0f, 0.5f)));
+                if (t < best)
+                {
+                    best = t;
+                    hitInfo.point = o + d * t;
+                    hitInfo.transform = go.transform;
+                }
+            }
+            return best < float.MaxValue;
+        }
+
+        // Where the ray enters the box of centre c and half size h (slab method); MaxValue when it misses or starts inside.
+        static float EnterBox(Vector3 o, Vector3 d, Vector3 c, Vector3 h)
+        {
+            float enter = 0f, exit = float.MaxValue;
+            float[] os = { o.x, o.y, o.z }, ds = { d.x, d.y, d.z }, lo = { c.x - h.x, c.y - h.y, c.z - h.z }, hi = { c.x + h.x, c.y + h.y, c.z + h.z };
+            for (int i = 0; i < 3; i++)
+            {
+                if (ds[i] == 0f)
+                {
+                    if (os[i] < lo[i] || os[i] > hi[i]) return float.MaxValue;
+                    continue;
+                }
+                float a = (lo[i] - os[i]) / ds[i], b = (hi[i] - os[i]) / ds[i];
+                enter = Math.Max(enter, Math.Min(a, b));
+                exit = Math.Min(exit, Math.Max(a, b));
+            }
+            return enter <= exit && enter > 0f ? enter : float.MaxValue;
         }
     }
 }
