@@ -369,7 +369,8 @@ namespace UnityEngine
                 {
                     Vector3 oc = o - (p + ball.center);
                     float b = Vector3.Dot(oc, d), disc = b * b - Vector3.Dot(oc, oc) + ball.radius * ball.radius;
-                    if (disc >= 0 && -b - (float)Math.Sqrt(disc) >= 0) t = Math.Min(t, -b - (float)Math.Sqrt(disc));
+                    float enter = disc < 0 ? -1f : -b - (float)Math.Sqrt(disc);
+                    if (enter >= 0) t = Math.Min(t, enter);
                 }
                 var mesh = go.GetComponent<MeshCollider>();
                 if (mesh != null && mesh.enabled) t = Math.Min(t, EnterBox(o, d, p, new Vector3(0.5f, 0f, 0.5f)));
