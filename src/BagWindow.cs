@@ -1020,6 +1020,8 @@ public class BagWindow : UIWindowBase
             return isdisplay;
         }
         );
+        keys = new List<string>(items.Keys);
+        SetActive("lay_detail_info", false);
 
         rsr.Refresh();
 

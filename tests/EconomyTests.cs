@@ -181,7 +181,7 @@ public class EconomyTests
         Assert.Contains("txt_item_num_01: 3", bag);
         Assert.Contains("item_02 (hidden)", bag);
         Assert.Contains("txt_detail_name: Small Chest", bag);
-        Assert.Contains("\n  btn_open\n", bag);
+        Assert.Contains("\n    btn_open\n", bag);
         string piece = host.Show(2, "BagWindow");
         Assert.Contains("txt_detail_name: Hero Piece (Jumper)", piece);
         Assert.Contains("txt_detail_4item: Collect 10 to unlock the jumping hero.", piece);
@@ -204,6 +204,22 @@ public class EconomyTests
         Assert.Equal("50", items["3596"]);
         Assert.DoesNotContain("ChestOpenWindow", host.Show(2));
         Assert.Contains("txt_item_num_00: 1", host.Show(2, "BagWindow"));
+    }
+
+    // Issue 12: after the last chest is opened, the bag selects from what is left; with nothing left the details
+    // (and their open button) are hidden, so the gone chest can't be opened again.
+    [Fact]
+    public void OpeningTheLastChestLeavesNoChestToOpenAgain()
+    {
+        var host = new Host();
+        host.Save("player_item", "3400", "2");
+        string open = "click btn_open\nwait 0.5\nclick chest_open\nwait 0.5\n";
+        host.Run(Bag + "click btn_bag\nwait 0.5\nclick item_00\n" + open + open + "show\nclick btn_open\n");
+        string bag = host.Show(1, "BagWindow");
+        Assert.Contains("item_00 (hidden)", bag);
+        Assert.Contains("lay_detail_info (hidden)", bag);
+        Assert.Contains("no clickable element btn_open", host.After("click btn_open"));
+        Assert.Equal("200", host.Record("player_item")["3599"]);
     }
 
     // Job 18: selecting an unlocked hero shows its stats; btn_attr_use makes it the fighting hero.
