@@ -294,7 +294,7 @@
 		UnityEngine.Debug.Log("====="+"TryAdPlay "+ad_id+" "+is_play_ad);
 		if (is_play_ad)
 		{ UnityEngine.Debug.Log("AD_IS_PLAYING!!!! ==="); return; }
-		if (!Together.TGSDK.CouldShowAd(now_play_ad_scene))
+		if (!Together.TGSDK.CouldShowAd(PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetString("ad_play")))
 		{ 
 			return; }
 		int t = PlayerModel.GetInstence().SignData().GetLineFromKey(ad_id.ToString()).GetInt("ad_type");

@@ -10,7 +10,8 @@ public class AutoTest : MonoBehaviour
 
     public void Play()
     {
-        if (input == null || int.Parse(input.text) < 1) return;
-        VibrateTool.Play(int.Parse(input.text));
+        int time;
+        if (input == null || !int.TryParse(input.text, out time) || time < 1) return;
+        VibrateTool.Play(time);
     }
 }

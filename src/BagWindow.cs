@@ -822,14 +822,18 @@ public class BagWindow : UIWindowBase
             AudioManager.PlaySound2D("Snd_0036");   //角色购买成功声音
 
             AllCharactor[hls[curridx_SelectCharactor]].GetGameObject("EFX_ui_shengji").SetActive(true);  //图标发光
+            can_buy_charactor = false;
+            int buy_idx = curridx_SelectCharactor;
+            string buy_piece_id = need_piece_id;
+            int buy_piece_num = need_piece_num;
             Timer.DelayCallBack(1.7f, (object[] t) =>
             {
-                PlayerModel.GetInstence().SetItem(need_piece_id, -need_piece_num);               //扣除碎片
-                Debug.Log("Btn_attr_buyA " + hls[curridx_SelectCharactor]);
-                PlayerModel.GetInstence().SaveInfo("unlock_" + hls[curridx_SelectCharactor],1);  //解锁
-                AllCharactor[hls[curridx_SelectCharactor]].GetImage("one_player_icon").material = none_material;    //头像颜色复原
+                PlayerModel.GetInstence().SetItem(buy_piece_id, -buy_piece_num);               //扣除碎片
+                Debug.Log("Btn_attr_buyA " + hls[buy_idx]);
+                PlayerModel.GetInstence().SaveInfo("unlock_" + hls[buy_idx],1);  //解锁
+                AllCharactor[hls[buy_idx]].GetImage("one_player_icon").material = none_material;    //头像颜色复原
                 InputUIOnClickEvent inputNew = new InputUIOnClickEvent ();
-                inputNew.m_pram = curridx_SelectCharactor.ToString();
+                inputNew.m_pram = buy_idx.ToString();
                 GetGameObject("EFX_ui_shengji_model").SetActive(true);      //升级正面特效
                 SelectCharactor(inputNew,true);
             });

@@ -48,7 +48,7 @@ public class Fly : MonoBehaviour
     void Hit(object[] args)
     {
         var hitdata = args[0] as LorvaLor.HitData;
-        if (hitdata.fromtype == LorvaLor.Layer.player)
+        if (hitdata.fromtype == LorvaLor.Layer.player && hitdata.toid == id)
         {
             if (!ishit)
             {

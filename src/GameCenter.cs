@@ -10,15 +10,9 @@ public class GameCenter
     /// </summary>
     public static void Login(System.Action OK, System.Action NotOk)
     {
-        Social.localUser.Authenticate(HandLogin);
         _OK = OK;
         _NotOK = NotOk;
-
-        if(_NotOK!=null)
-        {
-            _NotOK();
-        }
-
+        Social.localUser.Authenticate(HandLogin);
     }
 
     private static void HandLogin(bool success)

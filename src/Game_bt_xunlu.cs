@@ -126,9 +126,9 @@ public partial class Game
                                             int ppf = 0;
                                             if (p0.x == pp.x || p0.y == pp.y)
                                             {
-                                                ppf = p0.G + 10;
+                                                ppf = p0.G + 1;
                                             }
-                                            else ppf = p0.G + 14;
+                                            else ppf = p0.G + 14000;
                                             if (ppf < pp.G)
                                             {
                                                 Open_List.Remove(pp);

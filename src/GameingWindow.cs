@@ -102,6 +102,8 @@ public class GameingWindow : UIWindowBase
     public override void OnClose()
     {
         GlobalEvent.RemoveEvent(LorvaLor.Event4Game.Clock, Clock);
+        GlobalEvent.RemoveEvent(LorvaLor.Event4Game.monsterdie, NowLiveMonster);
+        GlobalEvent.RemoveEvent(LorvaLor.Event4Game.AddScore, AddScore);
     }
 
     private void Clock(object[] args) {

@@ -272,11 +272,13 @@ public class Level_InfoWindow : UIWindowBase
 
 
 
-        // With less than one health power, the locks are released and an alert is shown instead of
-        // starting the level.
+        // With less than one health power, the locks are released, the overlay and the power count
+        // are put back, and an alert is shown instead of starting the level.
         if (PlayerModel.GetInstence().GetHealthPower()<1) {
             clicklock = false;
             shopbar.clicklock = false;
+            SetActive("img_go_bg", false);
+            shopbar.SetText("txt_power_num", PlayerModel.GetInstence().GetHealthPower().ToString());
 
             SetActive("btn_go_down", false);
             AlterManager.GetInstence().Alter(CfgData.GetLanString("3"));

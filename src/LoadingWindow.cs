@@ -123,10 +123,12 @@ public class LoadingWindow : UIWindowBase
         // turn.
         p = 0;
         lsres = res;
-        reslen = res.Count;
+        reslen = res == null ? 0 : res.Count;
         gols = new List<GameObject>();
-        if (lsres != null) {
+        if (reslen > 0) {
             doloading(res[p]);
+        } else {
+            Progressing(new LoadState { progress = 1, isDone = true });
         }
 	}
     int p;

@@ -83,10 +83,10 @@ public class LorvaLor
             }
             if (info.id == id)
             {
-                break;
+                return info;
             }
         }
-        return info;
+        return null;
     }
 
     internal CameraMove GetCameras(CameraMove _cm = null)
@@ -186,8 +186,13 @@ public class LorvaLor
         Popblood ph = bloodls[0];
 
         float time = ph.Doit();
+        List<Popblood> ls = bloodls;
         Timer.DelayCallBack(time + 0.2f, (_ob) =>
         {
+            if (ls != bloodls)
+            {
+                return;
+            }
             bloodls.RemoveAt(0);
             LoopPopBlood();
         });
@@ -1115,7 +1120,7 @@ public class LorvaLor
                         {
                             continue;
                         }
-                        if (sc_obj.x == ftsc_obj.x && sc_obj.x == ftsc_obj.x
+                        if (sc_obj.x == ftsc_obj.x && sc_obj.y == ftsc_obj.y
                             && sc_obj.type == Layer.monster )
                         {
                             sc_obj.isjumpup = true;

@@ -108,15 +108,9 @@ public class NewLevelWindow : UIWindowBase
         
         GameObject GOTARGET = null;
 
-        int page = lv / pagenum;
+        int page = (lv - 1) / pagenum;
         int idx = (lv - 1) % pagenum;
 
-        int all_item_num = LevelInfo.GetAllMapNum();
-
-        if (all_item_num == lv)
-        {
-            page--;
-        }
         NewLevel_item item = all_items[page];
 
 
@@ -312,11 +306,6 @@ public class NewLevelWindow : UIWindowBase
         int page = (lv - 1) / pagenum;
 
         int idx = (lv - 1) % pagenum;
-
-        if( all_item_num ==lv)
-        {
-            page--;
-        }
 
         if(lv <=5)
         {

@@ -57,7 +57,7 @@ public class NewLevel_item : UIBase
             };
 
             string eff_select = string.Format("eff_selecte_0{0}",i);
-            string img_video = string.Format("img_video_0{0}", 0);
+            string img_video = string.Format("img_video_0{0}", i);
 
             all_item_pos.Add(i, GetRectTransform(item_go_name).anchoredPosition);
 

@@ -288,13 +288,13 @@ public class PlayerModel
         }
         else if (attr_type == PlayerGrowUp.GAIN_SCORE)
         {
-            int n = int.Parse((set_growup_gain_score * 100).ToString()) * GetGrowUp_LV(attr_type, cfg_id);
+            int n = Mathf.RoundToInt(set_growup_gain_score * 100) * GetGrowUp_LV(attr_type, cfg_id);
             float g = n / 100.0f;
             return g;
         }
         else if (attr_type == PlayerGrowUp.GAIN_GOLD)
         {
-            int n = int.Parse((set_growup_gain_money * 100).ToString()) * GetGrowUp_LV(attr_type, cfg_id);
+            int n = Mathf.RoundToInt(set_growup_gain_money * 100) * GetGrowUp_LV(attr_type, cfg_id);
             float g = n / 100.0f;
             return g;
         }
@@ -322,13 +322,13 @@ public class PlayerModel
         }
         else if (attr_type == PlayerGrowUp.GAIN_SCORE)
         {
-            int n = int.Parse((set_growup_gain_score * 100).ToString()) * (PlayerGrowUp_gain_score[cfg_id] + 1);
+            int n = Mathf.RoundToInt(set_growup_gain_score * 100) * (PlayerGrowUp_gain_score[cfg_id] + 1);
             float g = n / 100.0f;
             return g;
         }
         else if (attr_type == PlayerGrowUp.GAIN_GOLD)
         {
-            int n = int.Parse((set_growup_gain_money * 100).ToString()) * (PlayerGrowUp_gain_gold[cfg_id] + 1);
+            int n = Mathf.RoundToInt(set_growup_gain_money * 100) * (PlayerGrowUp_gain_gold[cfg_id] + 1);
             float g = n / 100.0f;
             return g;
         }
@@ -942,7 +942,7 @@ public class PlayerModel
         {
             var key = keys[i];
             var val = this.hero.item[key];
-            if (filter(key, val))
+            if (filter == null || filter(key, val))
             {
                 result.Add(key, val);
             }
@@ -1156,10 +1156,10 @@ public class PlayerModel
             string itemid = result.GetString("item_id");
             if (id == itemid)
             {
-                break;
+                return result;
             }
         }
-        return result;
+        return null;
     }
     public delegate bool MFilterFun(int page);
     public List<SingleData> GetShopFilter(MFilterFun mfun, string key = "page")

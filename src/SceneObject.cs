@@ -72,6 +72,11 @@ public class SceneObject : MonoBehaviour
 
     public virtual void Die()
     {
+        if (te != null)
+        {
+            Timer.DestroyTimer(te);
+            te = null;
+        }
         R2Def();
         AnimSystem.StopAnim(transform.gameObject);
         transform.forward = Vector3.forward;

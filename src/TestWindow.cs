@@ -18,11 +18,11 @@ public class TestWindow : UIWindowBase
     void Btn_test(InputUIOnClickEvent e)
     {
         string idx = GetText("txt_test_level").text;
-        if (string.IsNullOrEmpty(idx))
+        Int32 level;
+        if (string.IsNullOrEmpty(idx) || !Int32.TryParse(idx, out level))
         {
             return;
         }
-        Int32 level = int.Parse(idx);
         Debug.Log(string.Format("==>{0}", level));
         ApplicationStatusManager.GetStatus<MainMenuStatus>().StartGame(level);
 

@@ -315,6 +315,11 @@ namespace UnityEngine
             return (int)Math.Floor(f);
         }
 
+        public static int RoundToInt(float f)
+        {
+            return (int)Math.Round(f);
+        }
+
         // t is clamped to 0..1.
         public static float Lerp(float a, float b, float t)
         {
