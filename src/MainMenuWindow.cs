@@ -24,8 +24,9 @@ public class MainMenuWindow : UIWindowBase
         {
             lv = 1;
         }
-        else {
-            lv = int.Parse(GetText("txt_lv").text);
+        else if (!int.TryParse(text, out lv))
+        {
+            return;
         }
 
         ApplicationStatusManager.GetStatus<MainMenuStatus>().StartGame(lv);

@@ -236,19 +236,21 @@ public class EconomyTests
         Assert.Equal("101", host.Record("CustonInfo")["fight_id"]);
     }
 
-    // Job 19: enough pieces unlock the hero 1.7 s after the click, spending the pieces.
+    // Job 19: enough pieces unlock the hero 1.7 s after the click, spending the pieces; a second click or another
+    // hero chosen meanwhile neither spends them again nor changes the hero unlocked.
     [Fact]
     public void UnlockingAHeroSpendsThePiecesAfterTheEffect()
     {
         var host = new Host();
         host.Save("player_item", "3601", "12");
-        host.Run(Bag + "click one_player_icon#2\nshow\nclick btn_attr_buy\nwait 1\nshow\nwait 1\nshow\n");
+        host.Run(Bag + "click one_player_icon#2\nshow\nclick btn_attr_buy\nclick btn_attr_buy\nclick one_player_icon#3\nwait 1\nshow\nwait 1\nshow\n");
         Assert.Contains("buy_charactor_txt: 12/10", host.Show(1));
         Assert.Contains("btn_attr_use (hidden)", host.Show(2));
         string unlocked = host.Show(3, "BagWindow");
         Assert.Contains("\n  btn_attr_use\n", unlocked);
         Assert.Contains("buy_charactor (hidden)", unlocked);
         Assert.Equal("1", host.Record("CustonInfo")["unlock_101"]);
+        Assert.False(host.Record("CustonInfo").ContainsKey("unlock_102"));
         Assert.Equal("2", host.Record("player_item")["3601"]);
     }
 

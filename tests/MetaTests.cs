@@ -29,7 +29,7 @@ public class MetaTests
         Assert.Equal("1", host.Record("CustonInfo")["unlock_100"]);
     }
 
-    // Jobs 2 and 54: the start signs in to Game Center; "not logged in" hides the login button, the answer shows it.
+    // Jobs 2 and 54: the start signs in to Game Center; the login button stays hidden until the answer shows it.
     [Fact]
     public void LoginShowsItsButtonAfterGameCenterAnswersAndEntersTheLevelMap()
     {
