@@ -230,8 +230,13 @@ public class LorvaLor
         Super_info si = spinfo[0];
 
         float time = si.Doit();
+        List<Super_info> ls = spinfo;
         Timer.DelayCallBack(time + 0.2f, (_ob) =>
         {
+            if (ls != spinfo)
+            {
+                return;
+            }
             spinfo.RemoveAt(0);
             LoopPopSp();
         });
