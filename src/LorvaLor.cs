@@ -297,7 +297,7 @@ public class LorvaLor
 
     public void PlayerDie()
     {
-        this.DeleteObjectID((GetPlayer() as SceneObject).id);
+        this.DeleteObjectID(GetPlayer().id);
     }
 
     public List<int> GetAllObjectID()
@@ -492,7 +492,7 @@ public class LorvaLor
                     {
                         obj = g.AddComponent<Box>();
                     }
-                    (obj as Box).hp = curr_node.GetInt("boxhp");
+                    obj.hp = curr_node.GetInt("boxhp");
                     BoxCollider bcd = g.GetComponent<BoxCollider>();
                     if (bcd == null)
                     {

@@ -282,8 +282,8 @@ void BehaviorRunFailedRoad()
 
 void BehaviorRunCheck()
 {
-    if ((int)BehaviorIsSkill != (int)BehaviorPlayerStatusType.MonsterStop) { return; }
-    if ((int)BehaviorPlayerStatus != (int)BehaviorPlayerStatusType.MonsterRun) { return; }
+    if (BehaviorIsSkill != BehaviorPlayerStatusType.MonsterStop) { return; }
+    if (BehaviorPlayerStatus != BehaviorPlayerStatusType.MonsterRun) { return; }
     Monster_RUN();
     if (NowAniName == "move")
     {
@@ -296,7 +296,7 @@ void BehaviorRunCheck()
 
 void BehaviorReWalkCheck()
 {
-    if ((int)BehaviorIsSkill != (int)BehaviorPlayerStatusType.MonsterStop) { return; }
+    if (BehaviorIsSkill != BehaviorPlayerStatusType.MonsterStop) { return; }
     if (clamp_complate)
     {
         clamp_complate = false;
@@ -329,7 +329,7 @@ void BehaviorClampCheck()//爬
 void BehaviorStandCheck()
 {
 
-    if ((int)BehaviorPlayerStatus != (int)BehaviorPlayerStatusType.MonsterStop) { return; }
+    if (BehaviorPlayerStatus != BehaviorPlayerStatusType.MonsterStop) { return; }
     Monster_STOP();
 
 
@@ -677,7 +677,7 @@ public void monster_Astar_check()
     for (int i = 0; i < len; i++)
     {
 
-        monster_Astar_check_obj = (SceneObject)monster_Astar_check_all_obj[i];
+        monster_Astar_check_obj = monster_Astar_check_all_obj[i];
 
         if (monster_Astar_check_obj.type == LorvaLor.Layer.player)
         {

@@ -34,7 +34,7 @@ public class VibrateTool : MonoBehaviour
         Init();
 
 
-        sjc.CallStatic("Play", l_pattern, (int)loop);
+        sjc.CallStatic("Play", l_pattern, loop);
     }
 
     public static void PlayTest()
