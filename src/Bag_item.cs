@@ -6,11 +6,10 @@ public class Bag_item : ReusingScrollItemBase
 	{
 		var item_temp = BagWindow.items; //item表
 		var key_list = new List<string>(item_temp.Keys); //表的key
-		int begin = 0;
 		int data_length = key_list.Count; //实际数据的大小
 		const int line_max = 12;
 
-		begin = index * line_max; //开始index
+		int begin = index * line_max; //开始index
 		//因为可能不是整数倍
 		for (int i = begin; i < begin + line_max; i++) {
 			int new_i = i - begin;

@@ -62,9 +62,7 @@ public class Fly : MonoBehaviour
 
     public override string ToString()
     {
-        string str = string.Empty;
-        str = "id: " + id + " tspeed: " + speed + " effecttime: " + effecttime + " damagetime: " + damagetime+" ishit: "+ishit;
-        return str;
+        return "id: " + id + " tspeed: " + speed + " effecttime: " + effecttime + " damagetime: " + damagetime+" ishit: "+ishit;
     }
 
     void Update()

@@ -171,7 +171,6 @@ public partial class Game
         else
         {
             PlayerMoveSound_play = false;
-            do_start_auto_control(true);
         }
         do_start_auto_control(true);
     }
@@ -266,9 +265,7 @@ public partial class Game
 
     private bool check_shake_pos()
     {
-        bool out_bool = false;
-        out_bool = (Vector3.Distance(LorvaLor.GetInstence().GetPos(save_player_pos.x, save_player_pos.y), player_obj_save.transform.position) < 0.4f);
-        return out_bool;
+        return Vector3.Distance(LorvaLor.GetInstence().GetPos(save_player_pos.x, save_player_pos.y), player_obj_save.transform.position) < 0.4f;
     }
 
     private bool check_shake_move(Vector3 side)
@@ -2203,9 +2200,8 @@ public partial class Game
         }
         MonsterKillCount += 1;
         int add_score = PlayerModel.GetInstence().MonsterData().GetLineFromKey(Monsters[monster_id].script.cfg_id).GetInt("diescore");
-        int out_score = add_score;
         Kill_sd = PlayerModel.GetInstence().KillScoreData().GetLineFromKey(MonsterKillCount.ToString());
-        out_score = add_score + Kill_sd.GetInt("score");
+        int out_score = add_score + Kill_sd.GetInt("score");
         LorvaLor.GetInstence().PopBlood(LorvaLor.GetInstence().GetPlayer().id, out_score.ToString(), "#FF800000");
         StageAddScore(out_score);
     }
@@ -2596,8 +2592,7 @@ PlayerModel.GetInstence().hero.cfgid) * 100;
                     bd.cfgid = monster_cfgid;
                     bd.X = 1000;
                     bd.Y = 1000;
-                    var ss = LorvaLor.GetInstence().CreateBox(bd, LorvaLor.Layer.monster);
-                    Monster sko = (Monster)ss;
+                    Monster sko = (Monster)LorvaLor.GetInstence().CreateBox(bd, LorvaLor.Layer.monster);
                     sko.pre_save_x = x;
                     sko.pre_save_y = y;
                     sko.monster_sd = PlayerModel.GetInstence().MonsterData().GetLineFromKey(sko.cfg_id);
@@ -2619,8 +2614,7 @@ PlayerModel.GetInstence().hero.cfgid) * 100;
         new_bd.X = x;
         new_bd.Y = y;
 
-        var ss = LorvaLor.GetInstence().CreateBox(new_bd, LorvaLor.Layer.monster);
-        Monster sko = (Monster)ss;
+        Monster sko = (Monster)LorvaLor.GetInstence().CreateBox(new_bd, LorvaLor.Layer.monster);
         sko.monster_sd = PlayerModel.GetInstence().MonsterData().GetLineFromKey(sko.cfg_id);
         sko.skill_id = sko.monster_sd.GetString("skill");
         sko.skill_sd = PlayerModel.GetInstence().SkillData().GetLineFromKey(sko.skill_id);

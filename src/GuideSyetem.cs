@@ -68,7 +68,6 @@ public class GuideSyetem : GuideSystemBase
         UIManager.GetUI<GuideWindow>().ShowMask(m_currentGuideData.GetBool("ShowMask"));
         if (m_currentGuideData.GetString("GetLevel") != null)
         {
-            GameObject gameObject = UIManager.GetUI<NewLevelWindow>().GetLvItem(m_currentGuideData.GetInt("GetLevel"));
             UIManager.GetUI<NewLevelWindow>().SetGuideMode(UIManager.GetUI<NewLevelWindow>().GetLvItem(m_currentGuideData.GetInt("GetLevel")), 1);
         }
         click_lock = true;

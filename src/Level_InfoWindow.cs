@@ -113,7 +113,6 @@ public class Level_InfoWindow : UIWindowBase
         for (int i = items.Count,idx = 0; idx < i; idx++) {
             //创建描述
 
-            string item_str = string.Format("item_0{0}", idx);
             string img_str = string.Format("img_item_icon_0{0}", idx);
             string num_str = string.Format("txt_item_num_0{0}", idx);
             string imgbuy_str = string.Format("img_buy_icon_0{0}", idx);

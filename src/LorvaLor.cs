@@ -366,42 +366,34 @@ public class LorvaLor
     {
         return allcheckhits = this.allcheckhits ?? GetListWithType((obj) =>
         {
-            bool bl = false;
-            bl = obj.type == Layer.player ||
+            return obj.type == Layer.player ||
             obj.type == Layer.monster ||
             obj.type == Layer.box ||
             obj.type == Layer.drop ||
             obj.type == Layer.skillobject;
-            return bl;
         });
     }
 
     public Vector3 GetPos(int x, int y)
     {
-        Vector3 pos = Vector3.zero;
         Vector3 corner = new Vector3(-mapw * boxwh * 0.5f + boxwh * 0.5f, 0, -maph * boxwh * 0.5f + boxwh * 0.5f);
-        pos = new Vector3(x * boxwh, 0, y * boxwh) + corner;
-        return pos;
+        return new Vector3(x * boxwh, 0, y * boxwh) + corner;
     }
 
     public Vector2Int GetLogicPos(Vector3 fpos)
     {
-        Vector2Int pos =Vector2Int.zero;
         Vector3 corner = new Vector3(-mapw * boxwh * 0.5f + boxwh * 0.5f, 0, -maph * boxwh * 0.5f + boxwh * 0.5f);
         Vector3 fcpos = fpos - corner;
         Vector3 fcdpos = fcpos / boxwh;
-        pos = new Vector2Int((int)(fcdpos.x+.5f),(int)(fcdpos.z+.5f));
-        return pos;
+        return new Vector2Int((int)(fcdpos.x+.5f),(int)(fcdpos.z+.5f));
     }
 
     public Vector2Int GetLogicPos_click(Vector3 fpos)
     {
-        Vector2Int pos = Vector2Int.zero;
         Vector3 corner = new Vector3(-mapw * boxwh * 0.5f + boxwh * 0.5f, 0, -maph * boxwh * 0.5f + boxwh * 0.5f);
         Vector3 fcpos = fpos - corner;
         Vector3 fcdpos = fcpos / boxwh;
-        pos = new Vector2Int((int)(fcdpos.x + .5f), (int)(fcdpos.z));
-        return pos;
+        return new Vector2Int((int)(fcdpos.x + .5f), (int)(fcdpos.z));
     }
 
      public SceneObject CreateBox(Boxdata item, Layer layer)
@@ -657,7 +649,7 @@ public class LorvaLor
     {
         foreach (Boxdata item in gbd)
         {
-            SceneObject obj = CreateBox(item, layer);
+            CreateBox(item, layer);
         }
     }
 
@@ -682,8 +674,7 @@ public class LorvaLor
     }
     public void CreateMapStyle(LevelInfo info)
     {
-        SingleData curr_node = null;
-        curr_node = PlayerModel.GetInstence().StyleData().GetLineFromKey(info.environmentID);
+        SingleData curr_node = PlayerModel.GetInstence().StyleData().GetLineFromKey(info.environmentID);
         if (curr_node != null)
         {
             AudioManager.PlayMusic2D(curr_node.GetString("bgm"), true, curr_node.GetFloat("volume"));
@@ -796,8 +787,7 @@ public class LorvaLor
 
     public SceneObject DropSceneObjcet(Boxdata gb)
     {
-        var gb_obj = CreateBox(gb, Layer.drop);
-        return gb_obj;
+        return CreateBox(gb, Layer.drop);
     }
 
     public SceneObject GetSceneObjectByXY(int x, int y, Layer layer)
@@ -1072,9 +1062,7 @@ public class LorvaLor
         public Layer totype;
         public override string ToString()
         {
-            string str = string.Empty;
-            str = "fromid: " + fromid + " toid: " + toid + " fromtype: " + fromtype + " totype: " + totype;
-            return str;
+            return "fromid: " + fromid + " toid: " + toid + " fromtype: " + fromtype + " totype: " + totype;
         }
     }
 
@@ -1221,7 +1209,7 @@ public class LorvaLor
                     effct.transform.position = sc.transform.position;
                 }
 
-                if(time == 9999f || time == 9999f)
+                if(time == 9999f)
                 {
                     if (moutefx == null)
                     {

@@ -669,7 +669,6 @@ public void monster_Astar_check()
     }
 
 
-    monster_Astar_check_all_obj = new List<SceneObject>();
     monster_Astar_check_all_obj = LorvaLor.GetInstence().GetAllScObjects();
     int len = monster_Astar_check_all_obj.Count;
 
@@ -1240,8 +1239,7 @@ public void HitMove(Game.Boxdata gb = null)
     Vector3 from = transform.position;
     Vector3 to = LorvaLor.GetInstence().GetPos(gb.to_X, gb.to_Y);
     float d = Vector3.Distance(from, to);
-    float rd = d == 0 ? 0.4f : d;
-    d = rd;
+    d = d == 0 ? 0.4f : d;
     PlayAction(Actions.behit, d / speed);
     AnimSystem.Move(gameObject, null, to, 0, d / speed, true, InterpType.Default
           , false, RepeatType.Once, -1, null,
@@ -1328,7 +1326,6 @@ public GameObject FX_GO;
 public void CreateMonsterSkillEffect()
 {
     string FX = skill_sd.GetString("FX");
-    float FXtime = skill_sd.GetFloat("effecttime");
     FX_GO = GameObjectManager.CreateGameObjectByPool(FX, this.gameObject, true);
     FX_GO.transform.localPosition = Vector3.forward;
     FX_GO.transform.forward = transform.forward;
@@ -1359,7 +1356,6 @@ public int NumCrossWall()
     }
     else
     {
-        to_point_xy_func = new Game.Point();
         to_point_xy_func = numnearpoint;
     }
 
@@ -1436,7 +1432,6 @@ void CrossWall()
     }
     else
     {
-        pp = new Game.Point();
         pp = neargp;
     }
 

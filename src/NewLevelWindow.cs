@@ -51,10 +51,6 @@ public class NewLevelWindow : UIWindowBase
 
         int all_item_num = LevelInfo.GetAllMapNum();
         int page_t = Mathf.CeilToInt((float)all_item_num / (float)pagenum);
-        int curr_lv = PlayerModel.GetInstence().GetClearStage();
-        int cont = Mathf.Min(curr_lv, all_item_num);
-
-        int pos = (cont - 1) % pagenum;
 
 
         sr = GetScrollRect("rsr_rect");
@@ -105,18 +101,13 @@ public class NewLevelWindow : UIWindowBase
     /// <returns></returns>
     public GameObject GetLvItem(int lv)
     {
-        
-        GameObject GOTARGET = null;
-
         int page = (lv - 1) / pagenum;
         int idx = (lv - 1) % pagenum;
 
         NewLevel_item item = all_items[page];
 
 
-        GOTARGET = item.GetGameObject("btn_item_0" + idx);
-
-        return GOTARGET;
+        return item.GetGameObject("btn_item_0" + idx);
     }
     
     List<GameObject> redpoint;

@@ -31,10 +31,6 @@ public class NewLevel_item : UIBase
         int allnum = LevelInfo.GetAllMapNum();
 
 
-        //一共的页数
-
-        int page = allnum / pagenum;
-
         //设置当前 等级锁住位置
 
         int curr_lv = PlayerModel.GetInstence().GetClearStage();

@@ -146,7 +146,6 @@ public class Player : SceneObject
         var sceneob = LorvaLor.GetInstence().GetObjectID(boxid);
 
         sceneob.transform.parent = null;
-        var play = LorvaLor.GetInstence().GetPlayer();
         var from = sceneob.transform.position;
         var to = LorvaLor.GetInstence().GetPos(tox, toy);
         LorvaLor.GetInstence().ResetMonsterPos(boxid, tox, toy);

@@ -134,7 +134,7 @@ public class PlayerModel
     bool do_try_attrup(string p_id)
     {
         bool hasnew = false;
-        DataTable dt = GrowUpData(); ;
+        DataTable dt = GrowUpData();
         int n = dt.GetLineFromKey((PlayerGrowUp_blood[p_id] + 1).ToString()).GetInt("blood");
         int h = GetItem("3596");
         if (h >= n)

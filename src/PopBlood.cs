@@ -22,8 +22,7 @@ public class Popblood : UIBase
 		if (Camera.main != null)
 			transform.forward = Camera.main.transform.forward;
 
-		var color = new Color();
-		color.a = 0;
+		Color color;
 		ColorUtility.TryParseHtmlString("#FF800000", out color);
 		GetTextMesh("Popblood").color = color;
 

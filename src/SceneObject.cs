@@ -180,7 +180,7 @@ public class SceneObject : MonoBehaviour
         {
             return;
         }
-        if (time == 9999 || time == 9999f)
+        if (time == 9999f)
             return;
         if (te != null)
         {

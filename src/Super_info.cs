@@ -18,11 +18,7 @@ public class Super_info : UIBase
             GameObjectManager.DestroyGameObjectByPool(gameObject, hidetime + waittime);
             return 0.7f;
         }
-        Camera mc = null;
-        if (cm != null)
-        {
-            mc = cm.MainCamer;
-        }
+        Camera mc = cm.MainCamer;
 
         transform.position = mc.transform.position + mc.transform.forward * 20f;
         transform.forward = mc.transform.forward;

@@ -105,7 +105,6 @@ public class WinWindow : UIWindowBase
         AddOnClickListener("btn_again", Btn_again);
 
 
-        int level = LevelInfo.GetAllMapNum("allNormalMapInfo");
         SetActive("lay_score", Game.GetInstence().Score > 0);
         SetText("txt_score", CfgData.GetLanString("Win_2") + "  " + Game.GetInstence().Score.ToString());
 
@@ -211,7 +210,6 @@ public class WinWindow : UIWindowBase
         //播放恢复的动画
         for (int i = 0; i < 2; ++i)
         {
-            string item_icon = "img_icon_" + i;
             string item_num_string = "txt_num_" + i;
             string item_num_string_double = "txt_num_down_" + i;
             SetActive(item_num_string_double, false);
