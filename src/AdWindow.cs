@@ -27,13 +27,11 @@ public class AdWindow : UIWindowBase
 
 	private void UpdateSign (object[] args = null)
 	{
-		var temp = AD.GetInstence ().ADCanSign ();
-		var temp2 = CfgData.GetLanString ("10");
-		temp2 = temp ? temp2 : CfgData.GetLanString ("11");
-		SetText ("ad_info_txt", temp2);
-		GetGameObject ("btn_bouns").SetActive (temp);
-		GetGameObject ("btn_gray_bouns").SetActive (!temp);
-		if (temp) {
+		var can_sign = AD.GetInstence ().ADCanSign ();
+		SetText ("ad_info_txt", can_sign ? CfgData.GetLanString ("10") : CfgData.GetLanString ("11"));
+		GetGameObject ("btn_bouns").SetActive (can_sign);
+		GetGameObject ("btn_gray_bouns").SetActive (!can_sign);
+		if (can_sign) {
 			UGUITool.set_icon (GetImage ("ad_box"), "UI_guanggaojiangli", true);
 		} else {
 			UGUITool.set_icon (GetImage ("ad_box"), "UI_guanggaojiangli01", true);

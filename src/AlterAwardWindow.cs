@@ -40,11 +40,11 @@ public class AlterAwardWindow : UIWindowBase
 			});
 		}
 		for (int i = 0, j = ids.Length; i < j; i++) {
-			var oo = CreateItem ("item_award_goods", "lay_goods");
-			var ddd = PlayerModel.GetInstence ().ItemData ().GetLineFromKey (ids [i]);
+			var item = CreateItem ("item_award_goods", "lay_goods");
+			var item_data = PlayerModel.GetInstence ().ItemData ().GetLineFromKey (ids [i]);
 			var num = nums [i];
-			UGUITool.set_icon (oo.GetImage ("img_icon"), ddd.GetString ("icon"), false);
-			oo.SetText ("txt_num",num);
+			UGUITool.set_icon (item.GetImage ("img_icon"), item_data.GetString ("icon"), false);
+			item.SetText ("txt_num",num);
 		}
 
 		var bg = GetGameObject ("btn_img_bg");

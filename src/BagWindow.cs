@@ -343,16 +343,16 @@ public class BagWindow : UIWindowBase
                     int need_piece_num = csd.GetInt("piecesnum");   //需消耗的碎片数量
                     int curr_piece_num = PlayerModel.GetInstence().GetItem(csd.GetString("pieces")); //当前碎片数量
                     ui.GetText("one_player_txt").text = curr_piece_num + "/" + need_piece_num;      //需求浪潮点
-                    float hp_rate = 0;
+                    float piece_rate = 0;
                     if (curr_piece_num == 0)
-                        hp_rate = 0;                //显示图：无碎片
+                        piece_rate = 0;                //显示图：无碎片
                     else if (need_piece_num == 0)
-                        hp_rate = 1;
+                        piece_rate = 1;
                     else if (curr_piece_num >= need_piece_num)
-                        hp_rate = 1;
+                        piece_rate = 1;
                     else
-                        hp_rate = (float)curr_piece_num / need_piece_num;
-                    ui.GetSlider("one_player_sl").value = hp_rate;
+                        piece_rate = (float)curr_piece_num / need_piece_num;
+                    ui.GetSlider("one_player_sl").value = piece_rate;
                 }
                 ui.GetImage("one_player_bg").color = SelectColor;
                 ui.AddOnClickListener("one_player_icon", SelectCharactor, i.ToString());    //头像可被选中
@@ -471,16 +471,16 @@ public class BagWindow : UIWindowBase
                 can_buy_charactor = false;
             }
 
-            float hp_rate = 0;
+            float piece_rate = 0;
             if (need_piece_num == 0)        //默认满值
-                hp_rate = 1;
+                piece_rate = 1;
             else
             {
-                hp_rate = (float)curr_piece_num / (float)need_piece_num;
-                if (hp_rate > 1)
-                    hp_rate = 1;
+                piece_rate = (float)curr_piece_num / (float)need_piece_num;
+                if (piece_rate > 1)
+                    piece_rate = 1;
             }
-            GetSlider("sl_countdown").value = hp_rate;
+            GetSlider("sl_countdown").value = piece_rate;
             GetImage("buy_charactor_icon").sprite = ResourceManager.Load<Sprite>(piece_sd.GetString("icon"));
 
         }
@@ -1039,12 +1039,12 @@ public class BagWindow : UIWindowBase
         Refresh();
     }
     //替换模型和模型位置
-    private void change_model(bool hide, string cfg_id)
+    private void change_model(bool show, string cfg_id)
     {
         PlayerModel.GetInstence().ClearUIModel(model_go);
         model_go = null;
 
-        GetGameObject("lay_ani_model").SetActive(hide);
+        GetGameObject("lay_ani_model").SetActive(show);
 
         model_go = PlayerModel.GetInstence().SetUIModel(cfg_id, this.GetGameObject("lay_model"), 20f, 180f, 0f, 400f, true, -20f, 0f, 8, 0.05f);
     }

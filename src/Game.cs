@@ -309,12 +309,12 @@ public partial class Game
 
     public Vector2Int GetProRoad(int group_index, int t_index)
     {
-        var ggg = new Vector2Int(-1, -1);
+        var road_pos = new Vector2Int(-1, -1);
         if (all_patrol_road[group_index].ContainsKey(t_index))
         {
-            ggg = all_patrol_road[group_index][t_index];
+            road_pos = all_patrol_road[group_index][t_index];
         }
-        return ggg;
+        return road_pos;
     }
 
     private bool CheckBoxActiveMonster(Vector2Int check_xy)
@@ -973,8 +973,8 @@ public partial class Game
         }
         if (GetCanWalkSpace(LorvaLor.GetInstence().GetPlayer().x, LorvaLor.GetInstence().GetPlayer().y))
         {
-            last_unsafe_x = LorvaLor.GetInstence().GetPlayer().x;
-            last_unsafe_y = LorvaLor.GetInstence().GetPlayer().y;
+            last_safe_x = LorvaLor.GetInstence().GetPlayer().x;
+            last_safe_y = LorvaLor.GetInstence().GetPlayer().y;
         }
     }
 
@@ -1391,16 +1391,16 @@ public partial class Game
         {
             for (int y = 0; y < LvInfo.m_y_pos; y++)
             {
-                SceneObject back = LorvaLor.GetInstence().GetSceneObjectByXY(x, y, LorvaLor.Layer.box);
+                SceneObject box = LorvaLor.GetInstence().GetSceneObjectByXY(x, y, LorvaLor.Layer.box);
                 SceneObject player = LorvaLor.GetInstence().GetSceneObjectByXY(x, y, LorvaLor.Layer.player);
                 SceneObject monster = LorvaLor.GetInstence().GetSceneObjectByXY(x, y, LorvaLor.Layer.monster);
-                SceneObject box = LorvaLor.GetInstence().GetSceneObjectByXY(x, y, LorvaLor.Layer.back);
+                SceneObject back = LorvaLor.GetInstence().GetSceneObjectByXY(x, y, LorvaLor.Layer.back);
                 r_cgf_id = 0;
-                if (box != null)
+                if (back != null)
                 {
-                    r_cgf_id = int.Parse(box.cfg_id);
+                    r_cgf_id = int.Parse(back.cfg_id);
                 }
-                if (back == null && player == null && monster == null && (r_cgf_id > 1000 && r_cgf_id < 1021))
+                if (box == null && player == null && monster == null && (r_cgf_id > 1000 && r_cgf_id < 1021))
                 {
                     Boxdata bd = new Boxdata();
                     bd.X = x;
@@ -1919,10 +1919,10 @@ public partial class Game
                         tar.id = obj.toid;
                         tar.to_X = box_last_move_to[obj.fromid].x;
                         tar.to_Y = box_last_move_to[obj.fromid].y;
-                        var bbb = LorvaLor.GetInstence().GetObjectID(obj.fromid);
-                        if (bbb != null)
+                        var from_box = LorvaLor.GetInstence().GetObjectID(obj.fromid);
+                        if (from_box != null)
                         {
-                            tar.ATTR_speed = bbb.speed;
+                            tar.ATTR_speed = from_box.speed;
                         }
                         else
                         {
@@ -1965,7 +1965,7 @@ public partial class Game
             Monsters[obj.fromid].script.ChongfengHit(obj.toid);
         }
     }
-    private int win_temp_id;
+    private int win_left_num;
     private bool win_temp_bool;
     private void WinCheckDecBox(string ID)
     {
@@ -1976,12 +1976,12 @@ public partial class Game
         win_temp_bool = true;
         if (boxdienumwin.ContainsKey(ID))
         {
-            win_temp_id = boxdienumwin[ID] - 1;
-            if (win_temp_id < 0)
+            win_left_num = boxdienumwin[ID] - 1;
+            if (win_left_num < 0)
             {
-                win_temp_id = 0;
+                win_left_num = 0;
             }
-            boxdienumwin[ID] = win_temp_id;
+            boxdienumwin[ID] = win_left_num;
             for (int i = 0; i < p_key.Count; i++)
             {
                 if (boxdienumwin[p_key[i]] > 0)
@@ -2011,12 +2011,12 @@ public partial class Game
         win_temp_bool = true;
         if (victorycondition.ContainsKey(ID))
         {
-            win_temp_id = victorycondition[ID] - 1;
-            if (win_temp_id < 0)
+            win_left_num = victorycondition[ID] - 1;
+            if (win_left_num < 0)
             {
-                win_temp_id = 0;
+                win_left_num = 0;
             }
-            victorycondition[ID] = win_temp_id;
+            victorycondition[ID] = win_left_num;
             for (int i = 0; i < p_key.Count; i++)
             {
                 if (victorycondition[p_key[i]] > 0)
@@ -3230,8 +3230,8 @@ PlayerModel.GetInstence().hero.cfgid) * 100;
     private float off_set_game_time;
     private bool game_time_is_init;
     private bool StageIsInit;
-    public int last_unsafe_x = -1;
-    public int last_unsafe_y = -1;
+    public int last_safe_x = -1;
+    public int last_safe_y = -1;
     private List<List<int>> monster_id_save = new List<List<int>>();
     private List<int> dead_box = new List<int>();
     private List<int> dead_skill = new List<int>();

@@ -162,10 +162,10 @@ public partial class Game
 
             if (!GetInstence().GetCanWalkSpace(LorvaLor.GetInstence().GetPlayer().x, LorvaLor.GetInstence().GetPlayer().y))
             {
-                if (GetInstence().last_unsafe_x != -1)
+                if (GetInstence().last_safe_x != -1)
                 {
-                    pa.x = GetInstence().last_unsafe_x;
-                    pa.y = GetInstence().last_unsafe_y;
+                    pa.x = GetInstence().last_safe_x;
+                    pa.y = GetInstence().last_safe_y;
                 }
             }
             do_FindWay(pa, pb);

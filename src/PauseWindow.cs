@@ -63,16 +63,16 @@ public class PauseWindow : UIWindowBase
     void ShowSlider(bool isshow = false, LorvaLor.AcFun callback = null)
     {
         SetActive("lay_gettime", true);
-        GameObject gameObject = GetGameObject("lay_gettime");
+        GameObject go = GetGameObject("lay_gettime");
 
-        AnimSystem.StopAnim(gameObject, false);
+        AnimSystem.StopAnim(go, false);
 
         if (isshow == true)
         {
-            AnimSystem.UguiAlpha( gameObject, 0, 1, 0.5f, 0.0f, InterpType.Default, true, true, RepeatType.Once, -1, null, null);
+            AnimSystem.UguiAlpha( go, 0, 1, 0.5f, 0.0f, InterpType.Default, true, true, RepeatType.Once, -1, null, null);
 
             AnimSystem.Move(
-                    gameObject,
+                    go,
                     Vector3.right * 1400,
                     Vector3.right * 960,
                     0, 0.5f, true, InterpType.InOutBack, true, RepeatType.Once, -1, null,
@@ -84,10 +84,10 @@ public class PauseWindow : UIWindowBase
         }
         else
         {
-            AnimSystem.UguiAlpha( gameObject, 1, 0, 0.5f, 0.0f, InterpType.Default, true, true, RepeatType.Once, -1, null, null);
+            AnimSystem.UguiAlpha( go, 1, 0, 0.5f, 0.0f, InterpType.Default, true, true, RepeatType.Once, -1, null, null);
 
             AnimSystem.Move(
-                    gameObject,
+                    go,
                     Vector3.right * 960,
                     Vector3.right * 1400,
                     0, 0.5f, true, InterpType.InOutBack, true, RepeatType.Once, -1, null,

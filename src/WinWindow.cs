@@ -164,10 +164,10 @@ public class WinWindow : UIWindowBase
             //显示提示图标
             all_items.Add(new Vector2Int(-999, 0));
         }
-        // min counts the appended hint entry. Any index past 1 is skipped, so only the first two
+        // count takes in the appended hint entry. Any index past 1 is skipped, so only the first two
         // entries fill goods_icon_0 and goods_icon_1, and a hint at index 2 or later never shows.
-        int min = all_items.Count;
-        for (i = 0; i < min; ++i)
+        int count = all_items.Count;
+        for (i = 0; i < count; ++i)
         {
             if (i > 1) continue;
 
