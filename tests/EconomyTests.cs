@@ -10,7 +10,7 @@ public class EconomyTests
     private const string Shop = Map + "click btn_shop\nwait 1\n";
     private const string Bag = Map + "click btn_storage\nwait 1\n";
 
-    // Job 12: tabs from Shop row "0", the rows of each tab, and the tab asked for by the currency bar.
+    // Tabs from Shop row "0", the rows of each tab, and the tab asked for by the currency bar.
     [Fact]
     public void ShopListsTheTabsAndTheRowsOfEachTab()
     {
@@ -32,7 +32,7 @@ public class EconomyTests
         Assert.Contains("txt_btn_shop: 0.99", diamonds);
     }
 
-    // Job 13: OK in the confirm dialog pays, grants the item, saves it and counts the day's purchase.
+    // OK in the confirm dialog pays, grants the item, saves it and counts the day's purchase.
     [Fact]
     public void BuyingWithGoldThroughTheConfirmDialogPaysAndGrants()
     {
@@ -50,7 +50,7 @@ public class EconomyTests
         Assert.Contains("txt_gold_num: 50", host.Show(2, "ShopWindow"));
     }
 
-    // Job 13: a chest row (id < 4) also opens the bought chest: the chest is spent and its loot granted.
+    // A chest row (id < 4) also opens the bought chest: the chest is spent and its loot granted.
     [Fact]
     public void BuyingAChestRowOpensTheChest()
     {
@@ -64,7 +64,7 @@ public class EconomyTests
         Assert.Contains("== GoodsAlterWindow", host.Show(1));
     }
 
-    // Job 13: energy as the price is the stamina (SetItem routes 3598 to it, GetItem reads it back).
+    // Energy as the price is the stamina (SetItem routes 3598 to it, GetItem reads it back).
     [Fact]
     public void BuyingWithEnergyPaysStamina()
     {
@@ -75,7 +75,7 @@ public class EconomyTests
         Assert.Contains("txt_power_num: 28", host.Show(1, "ShopWindow"));
     }
 
-    // Job 13 rules: without the money OK only shows the money tip; cancel pays nothing; neither counts.
+    // Without the money OK only shows the money tip; cancel pays nothing; neither counts.
     [Fact]
     public void NotEnoughMoneyShowsTheMoneyTipAndCancelPaysNothing()
     {
@@ -93,7 +93,7 @@ public class EconomyTests
         Assert.Equal("0", host.Record("ShopBuyInfo")["2"]);
     }
 
-    // Job 13 rules: the daily limit stops the purchase before the dialog; a counter from another day starts again.
+    // The daily limit stops the purchase before the dialog; a counter from another day starts again.
     [Fact]
     public void DailyLimitStopsTheBuyUntilANewDay()
     {
@@ -117,7 +117,7 @@ public class EconomyTests
         Assert.Equal(Host.Today(), next.Record("ShopBuyInfoDayLog")["41"]);
     }
 
-    // Job 14: an ad row plays the ad through the SDK and grants the SignData reward of its ad slot.
+    // An ad row plays the ad through the SDK and grants the SignData reward of its ad slot.
     [Fact]
     public void BuyingWithAnAdPlaysItAndGrantsTheReward()
     {
@@ -131,7 +131,7 @@ public class EconomyTests
         Assert.InRange(int.Parse(info["AD_CD_202"]) - Host.TimeStamp(), 590, 600);
     }
 
-    // Job 52 (and 14's refusal): no plays left -> tip with the count; cooling down -> tip with a running countdown.
+    // No plays left -> tip with the count; cooling down -> tip with a running countdown.
     [Fact]
     public void AdWithoutPlaysLeftOrCoolingDownOnlyShowsWhy()
     {
@@ -153,7 +153,7 @@ public class EconomyTests
         Assert.Equal(left - 2, int.Parse(later.Groups[1].Value) * 60 + int.Parse(later.Groups[2].Value));
     }
 
-    // Jobs 15 and 53: the store is initialised at the start with the Shop products; a cash row goes to it, the
+    // The store is initialised at the start with the Shop products; a cash row goes to it, the
     // headless store declines (unpaid) -> "Purchase failed", nothing granted or recorded.
     [Fact]
     public void CashPurchaseReachesTheStoreAndUnpaidGrantsNothing()
@@ -169,7 +169,7 @@ public class EconomyTests
         Assert.False(host.Record("CustonInfo").ContainsKey("first_charge"));
     }
 
-    // Job 16: the bag lists shown items with counts; a click shows the details; only chests offer btn_open.
+    // The bag lists shown items with counts; a click shows the details; only chests offer btn_open.
     [Fact]
     public void BagShowsItemDetailsAndOpenOnlyForChests()
     {
@@ -188,7 +188,7 @@ public class EconomyTests
         Assert.Contains("btn_open (hidden)", piece);
     }
 
-    // Job 17: btn_open spends one chest, grants and lists its loot; closing the list refreshes the bag.
+    // btn_open spends one chest, grants and lists its loot; closing the list refreshes the bag.
     [Fact]
     public void OpeningAChestListsTheLootAndRefreshesTheBag()
     {
@@ -206,7 +206,7 @@ public class EconomyTests
         Assert.Contains("txt_item_num_00: 1", host.Show(2, "BagWindow"));
     }
 
-    // Issue 12: after the last chest is opened, the bag selects from what is left; with nothing left the details
+    // After the last chest is opened, the bag selects from what is left; with nothing left the details
     // (and their open button) are hidden, so the gone chest can't be opened again.
     [Fact]
     public void OpeningTheLastChestLeavesNoChestToOpenAgain()
@@ -222,7 +222,7 @@ public class EconomyTests
         Assert.Equal("200", host.Record("player_item")["3599"]);
     }
 
-    // Job 18: selecting an unlocked hero shows its stats; btn_attr_use makes it the fighting hero.
+    // Selecting an unlocked hero shows its stats; btn_attr_use makes it the fighting hero.
     [Fact]
     public void SelectingAnUnlockedHeroSetsTheFightingHero()
     {
@@ -236,7 +236,7 @@ public class EconomyTests
         Assert.Equal("101", host.Record("CustonInfo")["fight_id"]);
     }
 
-    // Job 19: enough pieces unlock the hero 1.7 s after the click, spending the pieces; a second click or another
+    // Enough pieces unlock the hero 1.7 s after the click, spending the pieces; a second click or another
     // hero chosen meanwhile neither spends them again nor changes the hero unlocked.
     [Fact]
     public void UnlockingAHeroSpendsThePiecesAfterTheEffect()
@@ -254,7 +254,7 @@ public class EconomyTests
         Assert.Equal("2", host.Record("player_item")["3601"]);
     }
 
-    // Job 20: a grow-up pays its GrowUpData cost in cookies and saves the level; at the level limit the button is off.
+    // A grow-up pays its GrowUpData cost in cookies and saves the level; at the level limit the button is off.
     [Fact]
     public void GrowUpPaysCookiesAndStopsAtTheLimit()
     {
@@ -276,7 +276,7 @@ public class EconomyTests
         Assert.Equal("5", host.Record("CustonInfo")["PlayerGrowUp_power100"]);
     }
 
-    // Jobs 19 and 20 rules: too few pieces or cookies only alert (TipsData "5" / "7"); nothing is spent.
+    // Too few pieces or cookies only alert (TipsData "5" / "7"); nothing is spent.
     [Fact]
     public void TooFewPiecesOrCookiesOnlyAlert()
     {
@@ -293,7 +293,7 @@ public class EconomyTests
         Assert.Equal("1", host.Record("CustonInfo")["PlayerGrowUp_blood100"]);
     }
 
-    // Job 21: btn_news opens the calendar; btn_get grants today's slot and saves the day; a second claim is refused.
+    // btn_news opens the calendar; btn_get grants today's slot and saves the day; a second claim is refused.
     [Fact]
     public void DailySignInGrantsTheDayOnce()
     {
@@ -310,7 +310,7 @@ public class EconomyTests
         Assert.Equal(Host.Today(), host.Record("PlayerInfo")["last_signday_string"]);
     }
 
-    // Job 21 rule: day 28 is the last of the cycle; claiming it starts the calendar again at day 1.
+    // Day 28 is the last of the cycle; claiming it starts the calendar again at day 1.
     [Fact]
     public void SignInCycleWrapsAfterDay28()
     {
@@ -325,7 +325,7 @@ public class EconomyTests
         Assert.Contains("txt_name_day_06: 20", host.Show(2, "DailyRewardWindow"));
     }
 
-    // Job 22: btn_bouns plays the day's ad, grants its SignData items, moves to the next day and sets the cooldown.
+    // btn_bouns plays the day's ad, grants its SignData items, moves to the next day and sets the cooldown.
     [Fact]
     public void SevenDayAdRewardPlaysTheAdAndAdvancesTheDay()
     {
@@ -346,7 +346,7 @@ public class EconomyTests
         Assert.Contains("txt_num: 300", host.Show(2, "AlterAwardWindow"));
     }
 
-    // Job 23: stamina saved earlier regenerates one point per healthpower_rev_time (300 s), capped at 30.
+    // Stamina saved earlier regenerates one point per healthpower_rev_time (300 s), capped at 30.
     [Fact]
     public void OfflineStaminaRegeneratesPerIntervalUpToTheMax()
     {
@@ -365,7 +365,7 @@ public class EconomyTests
         Assert.Equal("-1", full.Record("PlayerInfo")["HealthTime"]);
     }
 
-    // Job 23: while the game runs, the 1 s timer adds a point once the interval has passed (wall clock).
+    // While the game runs, the 1 s timer adds a point once the interval has passed (wall clock).
     [Fact]
     public void StaminaTimerRegeneratesWhileTheGameRuns()
     {
@@ -379,7 +379,7 @@ public class EconomyTests
         Assert.Equal((since + 300).ToString(), host.Record("PlayerInfo")["HealthTime"]);
     }
 
-    // Job 24: the pause window's toggles save Music / Vibrate and silence sounds and the vibration plugin.
+    // The pause window's toggles save Music / Vibrate and silence sounds and the vibration plugin.
     [Fact]
     public void PauseTogglesSaveAndSwitchOffMusicAndVibration()
     {
@@ -398,7 +398,7 @@ public class EconomyTests
         Assert.DoesNotContain("AndroidJavaClass", push);
     }
 
-    // Job 55: a push vibrates through the Android plugin; the host's vibration test scene plays and stops it
+    // A push vibrates through the Android plugin; the host's vibration test scene plays and stops it
     // (stop before anything played and a length below 1 do nothing).
     [Fact]
     public void VibrationReachesThePlugin()
@@ -413,7 +413,7 @@ public class EconomyTests
         Assert.Contains("SataticVibration.Stop()", host.After("vibrate-stop"));
     }
 
-    // Job 24: the saved settings hold from the start: with vibration and music off nothing vibrates or sounds.
+    // The saved settings hold from the start: with vibration and music off nothing vibrates or sounds.
     [Fact]
     public void SavedSettingsOffHoldFromTheStart()
     {

@@ -6,7 +6,7 @@ using Xunit;
 // start, currency bar, language, guide and popups. Each test plays the host from the start.
 public class MetaTests
 {
-    // Job 1: the player model is read from the records before the first window.
+    // The player model is read from the records before the first window.
     [Fact]
     public void BootReadsTheSavedHeroStarsItemsAndRegainsOfflineStamina()
     {
@@ -29,7 +29,7 @@ public class MetaTests
         Assert.Equal("1", host.Record("CustonInfo")["unlock_100"]);
     }
 
-    // Jobs 2 and 54: the start signs in to Game Center; the login button stays hidden until the answer shows it.
+    // The start signs in to Game Center; the login button stays hidden until the answer shows it.
     [Fact]
     public void LoginShowsItsButtonAfterGameCenterAnswersAndEntersTheLevelMap()
     {
@@ -42,7 +42,7 @@ public class MetaTests
         Assert.Equal("com.example.boxpuzzle", host.Record("CustonInfo")["MID"]);
     }
 
-    // Job 3: the debug menu starts the typed level, level 1 when empty (without the stamina gate), or opens the map.
+    // The debug menu starts the typed level, level 1 when empty (without the stamina gate), or opens the map.
     [Fact]
     public void DebugMenuStartsTheTypedLevelOrLevelOneOrOpensTheMap()
     {
@@ -61,7 +61,6 @@ public class MetaTests
         Assert.Contains("== NewLevelWindow", map.After("show"));
     }
 
-    // Job 4.
     [Fact]
     public void TestWindowIgnoresAnEmptyLevelAndStartsTheTypedOne()
     {
@@ -72,7 +71,7 @@ public class MetaTests
         Assert.Contains("map level 3", host.After("map"));
     }
 
-    // Job 5: one effect loads each frame; at the end the window closes and the level starts.
+    // One effect loads each frame; at the end the window closes and the level starts.
     [Fact]
     public void LoadingScreenCountsUpThenClosesAndStartsTheLevel()
     {
@@ -87,7 +86,7 @@ public class MetaTests
         Assert.Contains("map level 1", host.After("map"));
     }
 
-    // Job 6: a locked level cannot be clicked.
+    // A locked level cannot be clicked.
     [Fact]
     public void LockedLevelClickOpensNothing()
     {
@@ -98,7 +97,7 @@ public class MetaTests
         Assert.DoesNotContain("== Level_InfoWindow", host.After("show"));
     }
 
-    // Job 6: level 9 is on the second page; a second click within 0.5 s is ignored, a later one is taken.
+    // Level 9 is on the second page; a second click within 0.5 s is ignored, a later one is taken.
     [Fact]
     public void SecondPageOpensLevelNineAndAQuickSecondClickIsIgnored()
     {
@@ -113,7 +112,7 @@ public class MetaTests
         Assert.DoesNotContain("Level 9", host.Show(2));
     }
 
-    // Job 7: the sign-in badge while today's sign-in is due; the bag badge once an upgrade is affordable.
+    // The sign-in badge while today's sign-in is due; the bag badge once an upgrade is affordable.
     [Fact]
     public void RedPointsFollowSignInAndAffordableUpgrades()
     {
@@ -130,7 +129,7 @@ public class MetaTests
         Assert.Matches(@"lay_storage_fx\n\s+EFX_ui_head_worlds\n\s+txt_ad_num: Level up!", rich.After("show"));
     }
 
-    // Job 8 (+ job 27's reward popup): the reward comes after the ad; during the ad's cool-down a click does nothing.
+    // The reward comes after the ad; during the ad's cool-down a click does nothing.
     [Fact]
     public void StageBoardVideoPaysAfterTheAdAndNothingDuringItsCooldown()
     {
@@ -145,7 +144,7 @@ public class MetaTests
         Assert.Equal("102", host.Record("CustonInfo")["AD_SIGN_DAY_STAGE_BOARD"]);
     }
 
-    // Job 9 (+ job 11: the bar follows the spent gold).
+    // The currency bar follows the spent gold.
     [Fact]
     public void BoostersSelectDeselectAndBuyWithOrWithoutEnoughMoney()
     {
@@ -166,7 +165,7 @@ public class MetaTests
         Assert.Equal("1", host.Record("player_item")["3501"]);
     }
 
-    // Job 10: one stamina spent, the chosen boosters used up and dropped on the map, the intro shown.
+    // One stamina spent, the chosen boosters used up and dropped on the map, the intro shown.
     [Fact]
     public void StartingALevelSpendsStaminaAndDropsTheChosenBoosters()
     {
@@ -181,7 +180,7 @@ public class MetaTests
         Assert.Equal("0", host.Record("player_item")["3501"]);
     }
 
-    // Job 10: a booster chosen on an info screen that was closed is not spent by the next start (the reopened
+    // A booster chosen on an info screen that was closed is not spent by the next start (the reopened
     // screen shows it unchosen).
     [Fact]
     public void BoosterChosenOnAClosedInfoScreenIsNotSpent()
@@ -194,7 +193,7 @@ public class MetaTests
         Assert.Equal("2", host.Record("player_item")["3505"]);
     }
 
-    // Job 10's gate (+ job 27: the alert closes itself after 2 s).
+    // The alert closes itself after 2 s.
     [Fact]
     public void NoStaminaAlertsInsteadOfStartingAndTheAlertClosesItself()
     {
@@ -208,7 +207,7 @@ public class MetaTests
         Assert.Equal("0", host.Record("PlayerInfo")["HealthPower"]);
     }
 
-    // Job 11: the bar shows player_item; each add button opens the shop on its tab.
+    // The bar shows player_item; each add button opens the shop on its tab.
     [Fact]
     public void CurrencyBarShowsTheItemsAndOpensTheShopOnTheRightTab()
     {
@@ -232,7 +231,7 @@ public class MetaTests
         }
     }
 
-    // Job 25: texts come from TipsData's English column (LanguageSet).
+    // Texts come from TipsData's English column (LanguageSet).
     [Fact]
     public void TextsComeFromTheEnglishColumn()
     {
@@ -244,7 +243,7 @@ public class MetaTests
         Assert.Contains("txt_skill_add_title: Bonus", host.After("show"));
     }
 
-    // Job 26: the guide points at level 1 and GO, then at the d-pad in level 1; the first d-pad press ends it, so the
+    // The guide points at level 1 and GO, then at the d-pad in level 1; the first d-pad press ends it, so the
     // level is still won with no guide window over the win screen, and level 2's pause button works (it is ignored
     // while a guide runs).
     [Fact]
@@ -265,7 +264,7 @@ public class MetaTests
         Assert.Equal("1", host.Record("PlayerInfo")["ClearStage"]);
     }
 
-    // Job 27: the purchase confirmation closes on cancel without buying; the goods popup closes on its background.
+    // The purchase confirmation closes on cancel without buying; the goods popup closes on its background.
     [Fact]
     public void ConfirmCancelBuysNothingAndTheGoodsPopupClosesOnItsBackground()
     {

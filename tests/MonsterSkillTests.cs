@@ -12,7 +12,7 @@ public class MonsterSkillTests
     // stops. Wave 2 lands 21 s after the start.
     private static readonly string Level9 = Host.ToLevel(9, "3") + "key W 1\nmap\nkey D 1.9\n";
 
-    // Job 41: no box-free way leads out of its corner, so at full anger the spitter climbs down column 0 over the
+    // No box-free way leads out of its corner, so at full anger the spitter climbs down column 0 over the
     // crate (0,7), the crate (0,5) and the ice block (0,3), standing on each; the boxes stay where they were.
     [Fact]
     public void SpitterClimbsOverTheBoxesOfItsCorner()
@@ -27,7 +27,7 @@ public class MonsterSkillTests
         Assert.All(new[] { 7, 5, 3 }, y => Assert.Equal('B', maps[4].Cell(0, y)));
     }
 
-    // Job 44: the spitter at (4,2) spits to the right; the shot flies two cells and costs the hero at (6,2) a life
+    // The spitter at (4,2) spits to the right; the shot flies two cells and costs the hero at (6,2) a life
     // while no monster stands next to him.
     [Fact]
     public void SpitterShotHitsThePlayerThreeCellsAway()
@@ -47,7 +47,7 @@ public class MonsterSkillTests
         }
     }
 
-    // Job 38, operation: the same spit's shriek (a skill object around the spitter) reverses the controls for 5 s:
+    // Operation: the same spit's shriek (a skill object around the spitter) reverses the controls for 5 s:
     // W, which took the hero up at the start, now takes him down (a short press: one cell).
     [Fact]
     public void ShriekReversesTheControls()

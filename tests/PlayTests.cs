@@ -18,7 +18,7 @@ public class PlayTests
         return Regex.Matches(text, Regex.Escape(part)).Count;
     }
 
-    // Job 28: the grid is the level file's (5x7 floor, crate at (2,1), hero at the birth point (2,0)); the
+    // The grid is the level file's (5x7 floor, crate at (2,1), hero at the birth point (2,0)); the
     // monster lands at (2,4) only after the first wave's alarm.
     [Fact]
     public void StartingAStageBuildsTheLevelAndTheMonsterLandsAfterTheWave()
@@ -32,7 +32,7 @@ public class PlayTests
         Assert.Contains("[Audio] music Bgm_grass", host.Output);
     }
 
-    // Job 29: StageGoWindow fades in, shows `go_img` after 1 s and closes itself 1.7 s after opening.
+    // StageGoWindow fades in, shows `go_img` after 1 s and closes itself 1.7 s after opening.
     [Fact]
     public void StageGoIntroShowsGoThenClosesItself()
     {
@@ -44,7 +44,7 @@ public class PlayTests
         Assert.Contains("== GameingWindow", host.Show(3));
     }
 
-    // Job 30: the HUD clock counts the level's 90 s down; the goal (one monster) shows on the HUD and in
+    // The HUD clock counts the level's 90 s down; the goal (one monster) shows on the HUD and in
     // VictoriesRequiredWindow.
     [Fact]
     public void HudCountsTheTimeDownAndShowsTheGoal()
@@ -57,7 +57,7 @@ public class PlayTests
         Assert.Matches(@"== VictoriesRequiredWindow\n  img_icon\n  txt_dec: Goal\n  txt_num: X1", host.Show(2));
     }
 
-    // Job 31: W/A/S/D walk the hero; the crate, water and the map's border stop him, always on the grid.
+    // W/A/S/D walk the hero; the crate, water and the map's border stop him, always on the grid.
     [Fact]
     public void KeysWalkTheHeroUntilABoxWaterOrTheBorderStopsHim()
     {
@@ -70,7 +70,7 @@ public class PlayTests
         Assert.Equal('P', maps[3].Cell(0, 5));
     }
 
-    // Job 31: letting go stops the hero on a tile centre: a tap on the d-pad or a key moves him one tile, a held key
+    // Letting go stops the hero on a tile centre: a tap on the d-pad or a key moves him one tile, a held key
     // moves him on without a stop at the centres he passes, and a release between two tiles ends on the next one.
     [Fact]
     public void LettingGoStopsTheHeroOnTheNextTile()
@@ -84,7 +84,7 @@ public class PlayTests
         Assert.Equal((0f, 0f), (maps[3].X, maps[3].Y));
     }
 
-    // Job 31: before the stage has started (0.5 s after the build) the keys do nothing.
+    // Before the stage has started (0.5 s after the build) the keys do nothing.
     [Fact]
     public void KeysBeforeTheStartAreIgnored()
     {
@@ -93,7 +93,7 @@ public class PlayTests
         Assert.Equal('P', host.Maps()[0].Cell(2, 0));
     }
 
-    // Job 31: a finger on the d-pad (`real_ctrl`) walks the hero toward the nearest of its points until a blocker.
+    // A finger on the d-pad (`real_ctrl`) walks the hero toward the nearest of its points until a blocker.
     [Fact]
     public void DpadWalksTheHeroTowardTheTouchedPoint()
     {
@@ -102,7 +102,7 @@ public class PlayTests
         Assert.Equal('P', host.Maps()[0].Cell(0, 0));
     }
 
-    // Job 32: the joystick walks the hero in the nearest of four directions and stops him when let go.
+    // The joystick walks the hero in the nearest of four directions and stops him when let go.
     [Fact]
     public void JoystickWalksTheHeroAndStopsWhenLetGo()
     {
@@ -113,7 +113,7 @@ public class PlayTests
         Assert.Equal('P', maps[1].Cell(1, 1));
     }
 
-    // Job 33: a tap on a floor tile walks the hero there, round the crate; a tap on the crate beside him pushes it.
+    // A tap on a floor tile walks the hero there, round the crate; a tap on the crate beside him pushes it.
     [Fact]
     public void TapWalksTheHeroToTheTileAndPushesTheCrateBesideHim()
     {
@@ -126,7 +126,7 @@ public class PlayTests
         Assert.Equal('P', maps[2].Cell(3, 1));
     }
 
-    // Job 33: a tap on a tile that water and the crate shut off (here behind the monster), or off the map, leaves
+    // A tap on a tile that water and the crate shut off (here behind the monster), or off the map, leaves
     // the hero where he is.
     [Fact]
     public void TapOnATileOutOfReachLeavesTheHeroWhereHeIs()
@@ -136,7 +136,7 @@ public class PlayTests
         Assert.All(host.Maps(), map => Assert.Equal((2f, 0f), (map.X, map.Y)));
     }
 
-    // Job 34: the pushed crate slides to the last free cell (the top row); the `push` button pushes.
+    // The pushed crate slides to the last free cell (the top row); the `push` button pushes.
     [Fact]
     public void PushSlidesTheBoxToTheLastFreeCell()
     {
@@ -149,7 +149,7 @@ public class PlayTests
         Assert.NotEqual('B', maps[1].Cell(0, 3));
     }
 
-    // Job 34: the pillar (speed 0) does not move and plays the refusal sound; a push within 0.5 s of the last
+    // The pillar (speed 0) does not move and plays the refusal sound; a push within 0.5 s of the last
     // one is ignored.
     [Fact]
     public void ImmovableBoxRefusesAndPushesWaitHalfASecond()
@@ -162,7 +162,7 @@ public class PlayTests
         Assert.Equal('P', host.Maps()[0].Cell(3, 3));
     }
 
-    // Job 34: a push with an empty cell in front moves nothing and plays no push sound.
+    // A push with an empty cell in front moves nothing and plays no push sound.
     [Fact]
     public void PushWithNothingInFrontDoesNothing()
     {
@@ -173,7 +173,7 @@ public class PlayTests
         Assert.Equal('P', host.Maps()[0].Cell(1, 0));
     }
 
-    // Job 35, dieway 1: a fragile crate pushed against water breaks.
+    // dieway 1: a fragile crate pushed against water breaks.
     [Fact]
     public void FragileBoxBreaksWhenPushedAgainstABlocker()
     {
@@ -185,7 +185,7 @@ public class PlayTests
         Assert.NotEqual('B', maps[1].Cell(0, 2));
     }
 
-    // Job 35, dieway 2: an ice block (pushed with Space) breaks where it stops.
+    // dieway 2: an ice block (pushed with Space) breaks where it stops.
     [Fact]
     public void IceBoxBreaksWhereItStops()
     {
@@ -198,7 +198,7 @@ public class PlayTests
         Assert.Equal('B', map.Cell(0, 5));
     }
 
-    // Job 35, dieway 3: a stone pushed against the border stays whole.
+    // dieway 3: a stone pushed against the border stays whole.
     [Fact]
     public void StoneSurvivesBeingPushedAgainstTheBorder()
     {
@@ -209,7 +209,7 @@ public class PlayTests
         Assert.Equal('B', host.Maps()[0].Cell(0, 8));
     }
 
-    // Job 35, dieway 5: a crate sliding into glass breaks the glass; the glass goal count drops on the HUD.
+    // dieway 5: a crate sliding into glass breaks the glass; the glass goal count drops on the HUD.
     [Fact]
     public void GlassBreaksWhenACrateHitsIt()
     {
@@ -221,7 +221,7 @@ public class PlayTests
         Assert.Matches(@"== GameingWindow(\n .*)*\n  txt_num: X2", host.After("show"));
     }
 
-    // Job 35, dieway 6: the key crate sliding into the lock breaks the lock.
+    // dieway 6: the key crate sliding into the lock breaks the lock.
     [Fact]
     public void KeyBreaksTheLockItHits()
     {
@@ -234,7 +234,7 @@ public class PlayTests
         Assert.NotEqual('B', maps[1].Cell(6, 5));
     }
 
-    // Job 35, dieway 7: the bomb breaks when it stops against stone (its hurtbox); the stone stays.
+    // dieway 7: the bomb breaks when it stops against stone (its hurtbox); the stone stays.
     [Fact]
     public void BombBreaksWhenItHitsStone()
     {
@@ -247,7 +247,7 @@ public class PlayTests
         Assert.Equal('B', maps[1].Cell(1, 7));
     }
 
-    // Job 35, diecall: the nest (dieway 1) pushed against a crate breaks and calls a monster next to it.
+    // diecall: the nest (dieway 1) pushed against a crate breaks and calls a monster next to it.
     [Fact]
     public void NestBrokenAgainstACrateCallsAMonster()
     {
@@ -259,7 +259,7 @@ public class PlayTests
         Assert.NotEqual('B', maps[1].Cell(4, 2));
     }
 
-    // Job 35, boxchange: the cracked crate breaks into a plain crate, which then no longer breaks.
+    // boxchange: the cracked crate breaks into a plain crate, which then no longer breaks.
     [Fact]
     public void CrackedCrateTurnsIntoACrate()
     {
@@ -271,7 +271,7 @@ public class PlayTests
         Assert.Equal('B', host.Maps()[1].Cell(1, 7));
     }
 
-    // Jobs 35 and 39 (and the HUD): the goal crate breaks against a crate and leaves its supply (3450) where it
+    // The goal crate breaks against a crate and leaves its supply (3450) where it
     // stood; walking onto it collects it: the goal count drops and the score lights the first star.
     [Fact]
     public void GoalCrateLeavesItsItemAndWalkingOntoItCollectsIt()
@@ -284,7 +284,7 @@ public class PlayTests
         Assert.Matches(@"== GameingWindow(\n .*)*\n  img_info_star_00\n(  .*\n)*  txt_num: X1", host.Show(2));
     }
 
-    // Job 36: the skill button shows only from ClearStage 2 on.
+    // The skill button shows only from ClearStage 2 on.
     [Fact]
     public void SkillButtonIsHiddenBeforeLevelTwoIsCleared()
     {
@@ -293,7 +293,7 @@ public class PlayTests
         Assert.Contains("  skill (hidden)", host.After("show"));
     }
 
-    // Job 36, hero 100 (501 swap): the crate in front is swapped silently, then the skill cools down.
+    // Hero 100 (501 swap): the crate in front is swapped silently, then the skill cools down.
     [Fact]
     public void SwapSkillTakesTheCrateThenCoolsDown()
     {
@@ -304,7 +304,7 @@ public class PlayTests
         Assert.Equal('B', host.Maps()[0].Cell(2, 1));
     }
 
-    // Job 36, hero 100: a stone is no swap target: the first use is refused with the sound.
+    // Hero 100: a stone is no swap target: the first use is refused with the sound.
     [Fact]
     public void SwapSkillRefusesAStone()
     {
@@ -314,7 +314,7 @@ public class PlayTests
         Assert.Equal('B', host.Maps()[0].Cell(0, 4));
     }
 
-    // Job 36, hero 101 (502 jump): the hero leaps over the crate onto the free cell behind it.
+    // Hero 101 (502 jump): the hero leaps over the crate onto the free cell behind it.
     [Fact]
     public void JumpSkillLeapsOverTheCrate()
     {
@@ -325,7 +325,7 @@ public class PlayTests
         Assert.Equal('B', map.Cell(2, 1));
     }
 
-    // Job 36, hero 102 (503 lift and throw): the crate is lifted (no pushing while it is held), then thrown
+    // Hero 102 (503 lift and throw): the crate is lifted (no pushing while it is held), then thrown
     // onto the free cell in front.
     [Fact]
     public void LiftSkillPicksUpTheCrateAndThrowsItAhead()
@@ -339,7 +339,7 @@ public class PlayTests
         Assert.NotEqual('B', map.Cell(2, 1));
     }
 
-    // Job 37: an owned fight item is used at once: the count drops and the effect shows.
+    // An owned fight item is used at once: the count drops and the effect shows.
     [Fact]
     public void OwnedFightItemIsUsed()
     {
@@ -351,7 +351,7 @@ public class PlayTests
         Assert.Equal("1", host.Record("player_item")["3502"]);
     }
 
-    // Job 37: a missing fight item opens the confirm dialog with its price and pauses the stage; OK buys it
+    // A missing fight item opens the confirm dialog with its price and pauses the stage; OK buys it
     // with gold and uses it.
     [Fact]
     public void MissingFightItemIsBoughtThroughTheConfirmDialog()
@@ -366,7 +366,7 @@ public class PlayTests
         Assert.Equal("0", host.Record("player_item")["3503"]);
     }
 
-    // Job 37: without the gold, OK shows the money alert; cancel closes the dialog and the clock runs again.
+    // Without the gold, OK shows the money alert; cancel closes the dialog and the clock runs again.
     [Fact]
     public void MissingFightItemWithoutGoldAlertsAndCancelResumes()
     {
@@ -378,7 +378,7 @@ public class PlayTests
         Assert.False(host.Record("player_item").ContainsKey("3502"));
     }
 
-    // Job 38, power (3502): the pushed crate slides three times as fast (power 1 + 2 against weight 1).
+    // Power (3502): the pushed crate slides three times as fast (power 1 + 2 against weight 1).
     [Fact]
     public void PowerItemSpeedsUpPushedBoxes()
     {
@@ -392,7 +392,7 @@ public class PlayTests
         Assert.Contains("Snd_kick", strong.After("key J"));
     }
 
-    // Job 38, speed (3503): the hero walks 1.5 times as fast for the item's 10 s, then at his own speed.
+    // Speed (3503): the hero walks 1.5 times as fast for the item's 10 s, then at his own speed.
     [Fact]
     public void SpeedItemSpeedsTheHeroUpForTenSeconds()
     {
@@ -404,7 +404,7 @@ public class PlayTests
         Assert.Equal('P', maps[1].Cell(0, 2));
     }
 
-    // Job 38, stun (3504 ice): the two monsters stand still for the item's 5 s (the patrol monster, which
+    // Stun (3504 ice): the two monsters stand still for the item's 5 s (the patrol monster, which
     // started at (3,6), takes no item effects and walks on).
     [Fact]
     public void IceItemFreezesTheMonsters()
@@ -422,7 +422,7 @@ public class PlayTests
         Assert.Equal("0", host.Record("player_item")["3504"]);
     }
 
-    // Job 38, invincibility (3512 after a hit): touching a monster costs one life, then none for 2 s.
+    // Invincibility (3512 after a hit): touching a monster costs one life, then none for 2 s.
     [Fact]
     public void HitMakesTheHeroInvincibleForTwoSeconds()
     {
