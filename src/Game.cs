@@ -2807,7 +2807,7 @@ PlayerModel.GetInstence().hero.cfgid) * 100;
                 if (box_Sg.GetString("boxchange") != null)
                 {
                     infos2.cfgid = box_Sg.GetString("boxchange");
-                    var new_box = LorvaLor.GetInstence().CreateBox(infos2, LorvaLor.Layer.box);
+                    LorvaLor.GetInstence().CreateBox(infos2, LorvaLor.Layer.box);
                 }
                 else
                 {

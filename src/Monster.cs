@@ -1576,8 +1576,7 @@ public void InitMonster(int ins_id)
 
     string[] tmp1 = skill_sd.GetStringArray("area");
 
-    string[] tmp4 = monster_sd.GetStringArray("skilltrigger " +
-        "");
+    string[] tmp4 = monster_sd.GetStringArray("skilltrigger ");
     this.ins_id = ins_id;
     last_run_time = Game.GetInstence().GetTime();
     rest_time = RandomService.GetRand(300, 900) / 1000.0f;
